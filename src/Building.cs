@@ -1368,7 +1368,8 @@ public class Building {
         Down,
         Left,
         Up,
-        Right
+        Right,
+        Normal = Down
     }
     public enum QueueType {
         Grab,

@@ -547,7 +547,7 @@ public class Building_Main : Building {
 			// writes to goodsVisual.Length - 1 because of this.
 			crafterSingle.goodsVisual = new CrafterSingle.GoodsVisual[goodsGroup.Length + 1];
 			for (int j = 0; j < goodsGroup.Length; j++) {
-				Transform visualTransform = (Transform) Instantiate(Resource_Loader.Load("pfWorldMainGoodsInput"), GetInnerCrafterPosition(index) + new Vector3(4f * j, 11f), Quaternion.identity);
+				Transform visualTransform = (Transform) UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsInput", null), GetInnerCrafterPosition(index) + new Vector3(4f * j, 11f), Quaternion.identity);
 				GoodsType goodsType = goodsGroup[j].type;
 				visualTransform.Find ("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
 				visualTransform.Find ("Sprite").localScale = goodsType.spriteScaleNormalized * 13f;
@@ -558,7 +558,7 @@ public class Building_Main : Building {
 				crafterSingle.goodsVisual[j].textMesh.text = goodsGroup[j].amt.ToString();
 			}
 			// Output
-			Transform outputVisual = (Transform) Instantiate(Resource_Loader.Load("pfWorldMainGoodsOutput"), GetInnerCrafterPosition(index) + new Vector3(18f, 11f), Quaternion.identity);
+			Transform outputVisual = (Transform) UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsOutput", null), GetInnerCrafterPosition(index) + new Vector3(18f, 11f), Quaternion.identity);
 			outputVisual.Find ("Sprite").GetComponent<SpriteRenderer>().sprite = crafterSingle.recipe.GetOutputGoods()[0].sprite;
 			outputVisual.Find ("Sprite").localScale = crafterSingle.recipe.GetOutputGoods()[0].spriteScaleNormalized * 13f;
 			TextMesh outputTextMesh = outputVisual.Find ("Text").GetComponent<TextMesh> ();
@@ -691,7 +691,7 @@ public class Building_Main : Building {
 		{
 			foreach (CrafterSingle.GoodsVisual goodsVisual in crafterSingle.goodsVisual) 
 			{
-				Destroy(goodsVisual.transform.gameObject);
+				UnityEngine.Object.Destroy(goodsVisual.transform.gameObject);
 			}
 		}
 		crafterSingle.goodsVisual = null;
@@ -757,7 +757,7 @@ public class Building_Main : Building {
 		crafterSingle.progressMax = 0;
 		foreach (CrafterSingle.GoodsVisual goodsVisual in crafterSingle.goodsVisual) 
 		{
-			Destroy(goodsVisual.transform.gameObject);
+			UnityEngine.Object.Destroy(goodsVisual.transform.gameObject);
 		}
 		crafterSingle.goodsVisual = null;
 		InnerCrafter_Handler.HideMain(index);
@@ -855,7 +855,7 @@ public class Building_Main : Building {
     public static Building_Main Load(string save) {
         if (save == string.Empty) return null;
         String[] split = save.Split(new string[] { "#MAIN#" }, StringSplitOptions.None);
-        Building_Main main = (Building_Main) Building.Build(Building.Type.Main, int.Parse(split[0]), int.Parse(split[1]));
+        Building_Main main = (Building_Main) Building.Build(Building.Type.Main, int.Parse(split[0]), int.Parse(split[1]), Layout.Down);
 		// Tokens are assigned after Building.Build, so they overwrite whatever the constructor or
 		// research upgrades left in the statics.
 		token1 = int.Parse(split[2]);

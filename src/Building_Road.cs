@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Pathfinding;
+using static Pathfinding;
 
 public class Building_Road : Building
 {

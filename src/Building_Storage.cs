@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CodeControl;
 using static Pathfinding;
 
 /// <summary>
@@ -179,7 +178,7 @@ public class Building_Storage : Building {
         int y = int.Parse(loadArr[loadCount++]);
         Layout layout = MyUtils.GetEnumFromString<Layout>(loadArr[loadCount++]);
         int islandId2 = int.Parse(loadArr[loadCount++]);
-        Building_Storage building = (Building_Storage)Building.Build(Type.Storage, x, y, layout, underConstruction: false, null, saveLoading: true, islandId: islandId2, canRefund: false);
+        Building_Storage building = (Building_Storage)Building.Build(Type.Storage, x, y, layout, false, null, true, true, islandId: islandId2);
         // Sets the tier directly and refreshes timers and caps without going through Upgrade.
         building.SetUpgradeTier(int.Parse(loadArr[loadCount++]));
         building.Load_Dictionary(loadArr[loadCount++]);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CodeControl;
 using static Pathfinding;
 using myNameSpace;
 using System.Linq;
@@ -190,7 +189,7 @@ public class Building_WasteDisposal : Building {
         }
         // The instance takes the tier at the time of this call, which is why tier changes call
         // SetBlueprint again.
-        blueprintInstance = new Crafting.BlueprintInstance(this, blueprint, 0, tier, shouldBeConnectedToPipeline: true);
+        blueprintInstance = new Crafting.BlueprintInstance(this, blueprint, 0, tier, true);
         blueprintInstance.CustomAllGoodsWelded = CustomAllGoodsWelded;
 
         // It stays paused until UnderConstructionComplete unpauses it.
@@ -294,7 +293,7 @@ public class Building_WasteDisposal : Building {
         int y = int.Parse(loadArr[loadCount++]);
         Layout layout = MyUtils.GetEnumFromString<Layout>(loadArr[loadCount++]);
         int islandId2 = int.Parse(loadArr[loadCount++]);
-        Building_WasteDisposal building = (Building_WasteDisposal)Building.Build(Type.WasteDisposal, x, y, layout, underConstruction: false, null, saveLoading: true, islandId: islandId2, canRefund: false);
+        Building_WasteDisposal building = (Building_WasteDisposal)Building.Build(Type.WasteDisposal, x, y, layout, false, null, true, true, islandId: islandId2);
         // The tier is set before Sleep so that the rebuilt blueprint instance is the one that gets
         // paused.
         building.SetUpgradeTier(int.Parse(loadArr[loadCount++]));

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeControl;
 
 public class Button_UI_AddOver : MonoBehaviour {
     /// <summary>

@@ -3,9 +3,7 @@ using UnityEngine;
 using System.IO;
 using myNameSpace;
 using Steamworks;
-using MyTween;
-using Pathfinding;
-using PowerTools;
+using static Pathfinding;
 
 public class Crafting {
 

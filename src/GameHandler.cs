@@ -1,6 +1,3 @@
-using CodeMonkey;
-using CodeMonkey.Utils;
-using Steamworks_TalesOfMidasWorld;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -1188,7 +1185,7 @@ public class GameHandler : MonoBehaviour {
                 GameState.ShowRoadGhost();
                 OnWorldClickPositionInfo = (hasPositionInfo, positionInfo) => {
                     if (hasPositionInfo) {
-                        Building.Build_RoadGlobal(buildPos, new Pathfinding.Pos(positionInfo.globalX, positionInfo.globalY));
+                        Building.Build_RoadGlobal(buildPos, new Pathfinding.Pos(positionInfo.globalX, positionInfo.globalY), false);
                     } else {
                         Tooltip_UI_Warning.ShowWarning("Cannot build here!", 1.5f);
                     }

@@ -1093,7 +1093,7 @@ public static class GameState {
         for (int i = 0; i < MapManager.GetIslandCount(); i++) {
             // Colonize buttons are drawn only on islands that are not yet colonized.
             if (!MapManager.IsIslandColonized(i)) {
-                Transform pfColonizeBtn = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfColonizeBtn"), MapManager.GetCenterPos(i), Quaternion.identity);
+                Transform pfColonizeBtn = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfColonizeBtn", null), MapManager.GetCenterPos(i), Quaternion.identity);
                 // A for-loop variable is shared by all iterations in C#, so the handlers capture
                 // this copy of it.
                 int tmpI = i;
@@ -1114,7 +1114,7 @@ public static class GameState {
                             // The colony count is checked before MapManager.Colonize, so a count
                             // of 1 means this is the first island after the starting one, and the
                             // first ship spawns at the first port.
-                            Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.ColonyCount);
+                            Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.ColonyCount, 1);
 
                             GameTimeline.IslandColonized(tmpI);
 
@@ -1308,7 +1308,7 @@ public static class GameState {
                     }
 
                     // Queue Counter
-                    Transform queueCounterTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldCounterBitmap"), building.GetCenterWorldPosition() + new Vector3(15, 16.5f), Quaternion.identity);
+                    Transform queueCounterTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldCounterBitmap", null), building.GetCenterWorldPosition() + new Vector3(15, 16.5f), Quaternion.identity);
                     BitmapFontLabel queueCounter = queueCounterTrans.Find("Text").GetComponent<BitmapFontLabel>();
                     queueCounter.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
                     queueCounter.SortingLayer = "Buildings";
@@ -1445,7 +1445,7 @@ public static class GameState {
                     }
 
                     // Queue Counter
-                    Transform pfQueueCounterTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldCounterBitmap"), building.GetCenterWorldPosition() + new Vector3(15, 16.5f), Quaternion.identity);
+                    Transform pfQueueCounterTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldCounterBitmap", null), building.GetCenterWorldPosition() + new Vector3(15, 16.5f), Quaternion.identity);
                     BitmapFontLabel pfQueueCounter = pfQueueCounterTrans.Find("Text").GetComponent<BitmapFontLabel>();
                     pfQueueCounter.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
                     pfQueueCounter.SortingLayer = "Buildings";
@@ -1729,7 +1729,7 @@ public static class GameState {
                         // Checks every special position, not only the used ones, and marks those
                         // with no road under them.
                         if (!MapManager.HasRoadAt_Bool(specLocalPos.x, specLocalPos.y, islandId)) {
-                            Transform noRoadTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfNoRoad"), specialPosition.GetWorldVector(), Quaternion.identity);
+                            Transform noRoadTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfNoRoad", null), specialPosition.GetWorldVector(), Quaternion.identity);
                             mapSprites.Add(noRoadTrans);
 
                             MyUtils.DelVoid updateNoRoad = null;
@@ -1840,7 +1840,7 @@ public static class GameState {
                     // Need 
                     for (int i = 0; i < inputGoods.Count; i++) {
                         // Input goods run rightward from the top-left corner, 6 units apart.
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), leftBottom + new Vector3(6 * i, 0), Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), leftBottom + new Vector3(6 * i, 0), Quaternion.identity);
                         GoodsType goodsType = inputGoods[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -1867,7 +1867,7 @@ public static class GameState {
                     // out
                     for (int i = 0; i < outputGoods.Count; i++) {
                         // Output goods run leftward from the bottom-right corner, 6 units apart.
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), rightTop - new Vector3(6 * i, 0), Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), rightTop - new Vector3(6 * i, 0), Quaternion.identity);
                         GoodsType goodsType = outputGoods[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -2066,7 +2066,7 @@ public static class GameState {
 
                     // Need 
                     for (int i = 0; i < inputGoods2.Count; i++) {
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), leftBottom2 + new Vector3(6 * i, 0), Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), leftBottom2 + new Vector3(6 * i, 0), Quaternion.identity);
                         GoodsType goodsType = inputGoods2[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -2085,7 +2085,7 @@ public static class GameState {
 
                     // out
                     for (int i = 0; i < outputGoods2.Count; i++) {
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), rightTop2 - new Vector3(6 * i, 0), Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), rightTop2 - new Vector3(6 * i, 0), Quaternion.identity);
                         GoodsType goodsType = outputGoods2[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -2272,7 +2272,7 @@ public static class GameState {
 
                     // Need 
                     for (int i = 0; i < inputGoods3.Count; i++) {
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), leftBottom3 + new Vector3(6 * i, 0), Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), leftBottom3 + new Vector3(6 * i, 0), Quaternion.identity);
                         GoodsType goodsType = inputGoods3[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -2476,7 +2476,7 @@ public static class GameState {
                         // The no-road marker sits on the entrance tile itself, not on the offset
                         // entrance sprite.
                         if (!MapManager.HasRoadAt_Bool(specLocalPos.x, specLocalPos.y, islandId)) {
-                            Transform noRoadTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfNoRoad"), worldPos, Quaternion.identity);
+                            Transform noRoadTrans = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfNoRoad", null), worldPos, Quaternion.identity);
                             mapSprites.Add(noRoadTrans);
 
                             MyUtils.DelVoid updateNoRoad = null;
@@ -2507,7 +2507,7 @@ public static class GameState {
                     leftBottom4 = building.GetCenterWorldPosition() - new Vector3(5, 0) * (needsList.Count - 1);
 
                     for (int i = 0; i < needsList.Count; i++) {
-                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoods_House"), leftBottom4 + new Vector3(10, 0) * i, Quaternion.identity);
+                        Transform pfWorldGoods = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoods_House", null), leftBottom4 + new Vector3(10, 0) * i, Quaternion.identity);
                         GoodsType goodsType = needsList[i];
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
@@ -2745,7 +2745,7 @@ public static class GameState {
                         // Each further row goes 8 units lower. Example: 7 goods with 4 per row are
                         // placed as 4 at y + 2 and 3 at y - 6.
                         Vector3 multipleOff = new Vector3(xOff + (multipleCurIndex * 8), yOff - (8 * multipleCurLevel), 0);
-                        pfWorldGoods4 = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap"), leftBottom5 + multipleOff, Quaternion.identity);
+                        pfWorldGoods4 = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), leftBottom5 + multipleOff, Quaternion.identity);
                         pfWorldGoods4.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsList[i].sprite;
                         pfWorldGoods4.Find("Sprite").localScale = goodsList[i].spriteScaleNormalized * 10f;
                         BitmapFontLabel waddle = pfWorldGoods4.Find("Text").GetComponent<BitmapFontLabel>();

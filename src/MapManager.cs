@@ -1291,7 +1291,7 @@ public static class MapManager {
         foreach (Building building in Building.instanceList) {
             List<SpecialPosition> specialPositions = building.GetSpecialPositions();
             foreach (SpecialPosition specialPosition in specialPositions) {
-                Transform ioReference = Object.Instantiate(Resource_Loader.Load("pfInputOutput")) as Transform;
+                Transform ioReference = Object.Instantiate(Resource_Loader.Load("pfInputOutput", null)) as Transform;
                 ioReference.position = specialPosition.GetWorldVectorInsideHalf();
 
                 SpriteAnimator spriteAnim = ioReference.Find("Sprite").GetComponent<SpriteAnimator>();

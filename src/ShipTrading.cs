@@ -25,7 +25,7 @@ public class ShipTrading : MonoBehaviour {
     /// </summary>
     public static void Spawn(Building_Port port) {
         // Spawn
-        Transform pfShipTrading = Instantiate(Resource_Loader.Load("pfShipTrading"));
+        Transform pfShipTrading = Instantiate(Resource_Loader.Load("pfShipTrading", null));
         ShipTrading shipTrading = pfShipTrading.gameObject.AddComponent<ShipTrading>();
         shipTrading.Setup(port);
 
@@ -443,7 +443,7 @@ public class ShipTrading : MonoBehaviour {
         if (save == string.Empty) return null;
 
         // Create another shiptrading
-        Transform pfShipTrading = Instantiate(Resource_Loader.Load("pfShipTrading"));
+        Transform pfShipTrading = Instantiate(Resource_Loader.Load("pfShipTrading", null));
         ShipTrading shipTrading = pfShipTrading.gameObject.AddComponent<ShipTrading>();
         shipTrading.Load_Instance(save);
 

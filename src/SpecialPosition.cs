@@ -10,7 +10,8 @@ public class SpecialPosition {
 	public enum Type {
 		None,
 		Input,
-		Output
+		Output,
+		Both = None
 	}
 
 	/// <summary>

@@ -64,7 +64,7 @@ internal class SteamManager : MonoBehaviour {
 			// The first restart may fail if the player does not have Steam. The second should work.
 
 			// Restarting the game is just the easiest way to get the correct environment.
-			if (SteamAPI.RestartAppIfNecessary(new AppId_t(steamworks_id.app_id))) {
+			if (SteamAPI.RestartAppIfNecessary(new AppId_t(GameHandler.appId))) {
 				// "SR" counts restart requests across launches, and i holds the count before this
 				// one. When i is 3 or more (the fourth request onward), the app id is written to
 				// steam_appid.txt in the working directory. The game quits either way.
@@ -74,7 +74,7 @@ internal class SteamManager : MonoBehaviour {
 				Debug.Log("RestartAppIfNecessary");
 
 				if (i >= 3) {
-					File.WriteAllText("steam_appid.txt", "" + steamworks_id.app_id);
+					File.WriteAllText("steam_appid.txt", "" + GameHandler.appId);
 				}
 
 				Application.Quit();
@@ -222,13 +222,13 @@ internal class SteamManager : MonoBehaviour {
 	}
 
 	public static void OpenStorePageOverlay() {
-		SteamFriends.ActivateGameOverlayToStore(new AppId_t(steamworks_id.app_id), EOverlayToStoreFlag.k_EOverlayToStoreFlag_None);
+		SteamFriends.ActivateGameOverlayToStore(new AppId_t(GameHandler.appId), EOverlayToStoreFlag.k_EOverlayToStoreFlag_None);
 	}
 	public static void OpenGameReviewOverlay() {
-		SteamFriends.ActivateGameOverlayToWebPage("http://store.steampowered.com/recommended/recommendgame/"+steamworks_id.app_id);
+		SteamFriends.ActivateGameOverlayToWebPage("http://store.steampowered.com/recommended/recommendgame/"+GameHandler.appId);
 	}
 	public static void ShowForums() {
-		SteamFriends.ActivateGameOverlayToWebPage("http://steamcommunity.com/app/"+steamworks_id.app_id+"/discussions/");
+		SteamFriends.ActivateGameOverlayToWebPage("http://steamcommunity.com/app/"+GameHandler.appId+"/discussions/");
 	}
 	public static void ShowWorkshop(string workshopId) {
 		SteamFriends.ActivateGameOverlayToWebPage("http://steamcommunity.com/sharedfiles/filedetails/?id=" + workshopId);

@@ -1,4 +1,4 @@
-using Pathfinding;
+using static Pathfinding;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using myNameSpace;
-using MyUtils;
 
 /// <summary>
 /// Top-left status panel. Every child is looked up by name, so renaming ClockText, Workers, Wood or

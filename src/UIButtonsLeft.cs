@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MyUtils;
 using System;
 
 /// <summary>
@@ -438,7 +437,7 @@ public class UIButtonsLeft : MonoBehaviour {
         // Tooltip
         Structs.Cost buildingCost = Building.GetBuildCost(Building.Type.House, null, houseType);
         // Without a hotkey the label ends in a trailing space, as in "Worker House ".
-        Tooltip_Worker.AddTip(transform.Find(parent).Find(buttonName), houseType + " House " + (hotkey != KeyCode.None ? "[" + hotkey + "]" : string.Empty), GoodsType.GetNeedsGoodsType(houseType), buildingCost);
+        Tooltip_Worker.AddTip(transform.Find(parent).Find(buttonName), houseType + " House " + (hotkey != KeyCode.None ? "[" + hotkey + "]" : string.Empty), Scenario_Info.sWorkers.GetWorkerNeedsTypes(houseType), buildingCost);
     }
 
     private void SetupButton(string parent, string buttonName, MyUtils.DelVoid clickFunc) {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using MyUtils;
 
 /// <summary>
 /// Binds the bottom side-menu buttons to their windows. The static instance lets HideAllButtons be

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using MyUtils;
 
 /// <summary>
 /// Exposes the main canvas statically. It is usable only after this Awake has run.

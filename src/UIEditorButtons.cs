@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using MyUtils;
 
 /// <summary>
 /// Level editor toolbar. Each named child sets one LevelEditorHandler option.

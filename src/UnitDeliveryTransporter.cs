@@ -42,7 +42,7 @@ public class UnitDeliveryTransporter : Unit {
         fromNode = pathRoute.path[0]; // Start on the first node accepted
         toNode = pathRoute.finalPos;
 
-        transform = Object.Instantiate(Resource_Loader.Load("pfUnitDelivery"));
+        transform = Object.Instantiate(Resource_Loader.Load("pfUnitDelivery", null));
 		spriteRenderer = transform.GetComponent<SpriteRenderer>();
 		InitPathfinder();
 		// Tries a pickup at once. If none happens, Time_Tick retries through waitingFunc.

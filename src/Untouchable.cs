@@ -3,7 +3,6 @@ using UnityEngine;
 
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Collections;
 
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using myNameSpace;
-using MyUtils;
 
 /// <summary>
 /// One window per AirshipStorage, tracked in instanceDic. Show reuses the open window for that

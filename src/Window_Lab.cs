@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CodeMonkey.Utils;
 using myNameSpace;
 
 public class Window_Lab : MonoBehaviour {
@@ -185,7 +184,7 @@ public class Window_Lab : MonoBehaviour {
 				workerRoute.AddWorker();
 			};
 			routeItem.Find("DelWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-				workerRoute.DelWorker(delRoute: true);
+				workerRoute.DelWorker(true);
 				if (workerRoute.GetWorkerCount() == 1) {
 					routeItem.Find("DelWorkerBtn").GetComponent<Image>().sprite = SpriteHolder.i.closeBtn;
 				}
@@ -316,7 +315,7 @@ public class Window_Lab : MonoBehaviour {
 		Crafting.BlueprintSpeed speed = building.GetCraftingSpeed();
 		if (speed != null) {
 			for (int i = 0; i < speed.goodsType.Length; i++) {
-				RectTransform itemTrans = Instantiate(GameHandler.instance.pfWindow_Crafter_SpeedItem);
+				RectTransform itemTrans = (RectTransform)Instantiate(GameHandler.instance.pfWindow_Crafter_SpeedItem);
 				itemTrans.SetParent(speedContainer, false);
 				// Speed entries run right to left, 40 px apart.
 				itemTrans.anchoredPosition = new Vector2(-40 * i, 0);

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using MyUtils;
+using static MyUtils;
 using myNameSpace;
 
 /// <summary>
