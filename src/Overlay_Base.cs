@@ -98,8 +98,11 @@ public abstract class Overlay_Base : MonoBehaviour {
 
     /// <summary>
     /// The mesh takes the new UVs at the end of the frame, once for all the cells set in it.
+    /// Before Start has built the mesh there is nothing to set: a subclass's Start paints its
+    /// cells itself (the ground is repainted on the first tick, before its own Start).
     /// </summary>
     public void SetUV(int x, int y, int uvIndex) {
+        if (uvs == null) return;
         int vIndex = (x * height + y) * 4;
         for (int i=0;i<4;i++) {
             uvs[vIndex + i] = presetUV[uvIndex * 4 + i];

@@ -100,8 +100,10 @@ public static class Scenario {
         // The delivery's transporters look for their path as soon as it is built.
         MapManager.RefreshPathfinding();
         Building.Build(Building.Type.Delivery, deliveryPos.x, deliveryPos.y, Building.Layout.Down, false, null, true, true, islandId: 0);
-        Building.Build(Building.Type.Main, sMapBuildings.mainPos.x, sMapBuildings.mainPos.y, Building.Layout.Down, false, null, true, true, islandId: 0);
+        // A save lists the buildings in build order, and Building_Main.Load queues Main at the
+        // construction, so the construction comes first.
         Building.Build(Building.Type.Construction, sMapBuildings.constructionPos.x, sMapBuildings.constructionPos.y, Building.Layout.Down, false, null, true, true, islandId: 0);
+        Building.Build(Building.Type.Main, sMapBuildings.mainPos.x, sMapBuildings.mainPos.y, Building.Layout.Down, false, null, true, true, islandId: 0);
 
         // Island 0 starts colonized; the others get their port when colonized.
         MapManager.MapSingle.PortInfo portInfo = MapManager.GetMap()[0].portInfo;
