@@ -855,7 +855,7 @@ public class Building_Main : Building {
     public static Building_Main Load(string save) {
         if (save == string.Empty) return null;
         String[] split = save.Split(new string[] { "#MAIN#" }, StringSplitOptions.None);
-        Building_Main main = (Building_Main) Building.Build(Building.Type.Main, int.Parse(split[0]), int.Parse(split[1]), Layout.Down);
+        Building_Main main = (Building_Main) Building.Build(Building.Type.Main, int.Parse(split[0]), int.Parse(split[1]), Layout.Down, false, null, true, true);
 		// Tokens are assigned after Building.Build, so they overwrite whatever the constructor or
 		// research upgrades left in the statics.
 		token1 = int.Parse(split[2]);

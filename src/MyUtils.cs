@@ -32,9 +32,10 @@ public static class MyUtils {
         return save.Split(new[] { separator }, StringSplitOptions.None);
     }
 
+    // A null list (a Normal route's goodsListTotal) saves as an empty one.
     public static string Save_List<T>(List<T> list, ConvertTo_String<T> save, string separator) {
         List<string> saveList = new List<string>();
-        foreach (T item in list) saveList.Add(save(item));
+        if (list != null) foreach (T item in list) saveList.Add(save(item));
         return string.Join(separator, saveList.ToArray());
     }
 

@@ -112,9 +112,9 @@ public class UnitWorkerRoute : Unit {
 	private void Send(WorkerRoute.State state) {
 		routeState = state;
 		if (state == WorkerRoute.State.Going) {
-			unitPathfinder.QueueSend(workerRoute.GetToNode(), PathCallback, UnitMovementCallbackType.WorkerRoute_To, workerRoute.GetToFinalPos() - workerRoute.GetToNode().vector);
+			unitPathfinder.QueueSend(workerRoute.GetToNode(), PathCallback, UnitMovementCallbackType.WorkerRoute_To, workerRoute.GetToFinalPos());
 		} else {
-			unitPathfinder.QueueSend(workerRoute.GetFromNode(), PathCallback, UnitMovementCallbackType.WorkerRoute_From, workerRoute.GetFromFinalPos() - workerRoute.GetFromNode().vector);
+			unitPathfinder.QueueSend(workerRoute.GetFromNode(), PathCallback, UnitMovementCallbackType.WorkerRoute_From, workerRoute.GetFromFinalPos());
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the frame loop and the pointer events (stand-in-only; the host and
-// the tests call RunFrame, Reset, Click, Hover and Unhover).
+// the tests call RunFrame, Reset, Click, Hover, Unhover and NewPrefab).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -64,6 +64,12 @@ namespace UnityEngine
             objects.RemoveAll(go => go.destroyed);
             Time.Advance();
             Input.EndFrame();
+        }
+
+        // A blank prefab: an asset outside the scene, as the inspector's prefab fields hold one.
+        public static GameObject NewPrefab(string name, bool rectTransform)
+        {
+            return new GameObject(name, rectTransform, true);
         }
 
         public static void Reset()
