@@ -64,7 +64,7 @@ public class AirshipConstruction : MonoBehaviour {
 	private void Update() {
 		switch (state) {
 			case State.Going:
-				if (FlyTo(building.GetAirshipPosition())) {
+				if (FlyTo(transform, building.GetAirshipPosition())) {
 					constructionTimer = CONSTRUCTION_TIME;
 					state = State.Constructing;
 				}
@@ -76,7 +76,7 @@ public class AirshipConstruction : MonoBehaviour {
 				}
 				break;
 			case State.Back:
-				if (FlyTo(homePos)) {
+				if (FlyTo(transform, homePos)) {
 					state = State.Idle;
 				}
 				break;
@@ -84,9 +84,9 @@ public class AirshipConstruction : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Moves toward pos at SPEED and returns true once there.
+	/// Moves the airship toward pos at SPEED and returns true once there; AirshipMain flies the same way.
 	/// </summary>
-	private bool FlyTo(Vector3 pos) {
+	public static bool FlyTo(Transform transform, Vector3 pos) {
 		pos.z = -3f;
 		float step = SPEED * Time.deltaTime;
 		if (Vector3.Distance(transform.position, pos) <= step) {

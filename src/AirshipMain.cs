@@ -8,8 +8,6 @@ public class AirshipMain : MonoBehaviour {
 
 	private static Transform pfAirshipMain;
 
-	private const float SPEED = 40f;
-
 	private enum State { Going, Back }
 
 	private State state;
@@ -47,14 +45,14 @@ public class AirshipMain : MonoBehaviour {
 	private void Update() {
 		switch (state) {
 			case State.Going:
-				if (FlyTo(sendBuilding.GetAirshipPosition())) {
+				if (AirshipConstruction.FlyTo(transform, sendBuilding.GetAirshipPosition())) {
 					// A building demolished meanwhile hands out nothing.
 					hasGoods = !sendBuilding.isDemolished && sendBuilding.TryGrabGoods(goods);
 					state = State.Back;
 				}
 				break;
 			case State.Back:
-				if (FlyTo(homePos)) {
+				if (AirshipConstruction.FlyTo(transform, homePos)) {
 					if (hasGoods) {
 						Building_Main.instance.AirshipReturned(slotIndex, this, goods);
 					} else {
@@ -64,19 +62,5 @@ public class AirshipMain : MonoBehaviour {
 				}
 				break;
 		}
-	}
-
-	/// <summary>
-	/// Moves toward pos at SPEED and returns true once there.
-	/// </summary>
-	private bool FlyTo(Vector3 pos) {
-		pos.z = -3f;
-		float step = SPEED * Time.deltaTime;
-		if (Vector3.Distance(transform.position, pos) <= step) {
-			transform.position = pos;
-			return true;
-		}
-		transform.position += (pos - transform.position).normalized * step;
-		return false;
 	}
 }
