@@ -183,10 +183,12 @@ public static class Scenario {
     public static void Load(string save) {
         string[] saveArray = MyUtils.SplitString(save, "#SCENARIO#");
         Setup(saveArray[0], Save_Load_Handler.GetUnCompressedString(saveArray[1]));
-        // The saved roads come back with the buildings, so the scenario's start roads are cleared.
+        // The saved roads and goods come back with the buildings, so the scenario's start roads are
+        // cleared, and so are the start goods that the delivery hands its storage when built.
         foreach (MapManager.MapSingle mapSingle in MapManager.GetMap()) {
             Array.Clear(mapSingle.roadMap, 0, mapSingle.roadMap.Length);
         }
+        Scenario_Info.sMapBuildings.deliveryStorageGoods = new GoodsGroup();
     }
 
     public static void Load_State(string save) {

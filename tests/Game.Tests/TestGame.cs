@@ -5,7 +5,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Boots the game as the start does, on a copy of the repository's Assets folder.
-public static class TestGame {
+public static partial class TestGame {
 
     static string assetsCopy;
 
@@ -15,7 +15,20 @@ public static class TestGame {
             assetsCopy = Path.Combine(Path.GetTempPath(), "GameTests_" + Guid.NewGuid().ToString("N"), "Assets");
             Copy(assets, assetsCopy);
         }
+        ForgetLastBoot();
         Host.Boot(assetsCopy);
+    }
+
+    // Each boot starts as a new process would: the game's once-a-process setup runs again.
+    static partial void ForgetLastBoot();
+
+    // Runs frames until done answers true, at most maxFrames; answers whether it did.
+    public static bool RunUntil(Func<bool> done, int maxFrames) {
+        for (int i = 0; i < maxFrames; i++) {
+            if (done()) return true;
+            Host.Run("frames 1");
+        }
+        return done();
     }
 
     static void Copy(string from, string to) {

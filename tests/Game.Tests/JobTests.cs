@@ -1,0 +1,120 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static TestGame;
+
+// The player's jobs in a game, each driven as the player and the windows drive it.
+public class JobTests {
+
+    [Fact]
+    public void BootingRefusesTheLicenceAndAsksToQuitOnTheFirstFrame() {
+        Boot();
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.True(Application.quitRequested);
+    }
+
+    [Fact]
+    public void AResetFileRestoresWindowedVideoOnceAtStart() {
+        Boot();
+        File.WriteAllText(Application.dataPath + "/reset.txt", "");
+        Boot();
+        Assert.False(File.Exists(Application.dataPath + "/reset.txt"));
+        Assert.Equal(1024, Screen.width);
+        Assert.Equal(768, PlayerPrefs.GetInt("ResolutionHeight", 0));
+    }
+
+    [Fact]
+    public void KeysAndBuildButtonsPlaceBuildings() {
+        NewGame();
+        BuildColony();
+        foreach (string name in new[] { "Storage 2", "Worker House 1", "Marketplace 1", "Wood 1", "Vegetables 1" }) Assert.NotNull(B(name));
+        Assert.Equal(37 + 44, Building.instanceList.FindAll(b => b.type == Building.Type.Road).Count);
+        Assert.True(B("Wood 1").GetStorageCount(G("dWood")) > 0);
+    }
+
+    [Fact]
+    public void ADraggedRouteSendsAWorkerWhoCarriesTheHarvestToTheStorage() {
+        NewGame();
+        BuildColony();
+        DragRoute(23, 20, 14, 2);
+        WorkerRoute route = Assert.Single(WorkerRoute.instanceList);
+        Assert.Same(B("Wood 1"), route.from);
+        Assert.Same(B("Storage 2"), route.to);
+        Assert.Single(UnitWorkerRoute.instanceList);
+        Assert.True(RunUntil(() => B("Storage 2").GetStorageCount(G("dWood")) >= 2, 1800));
+    }
+
+    [Fact]
+    public void MainSendsAirshipsForTheWoodAndCraftsAGreenToken() {
+        NewGame();
+        Building port = B("Port 1");
+        port.AddGoods(new Goods(G("dWood"), 3));
+        // Window_Main's call.
+        Building_Main.QueueCrafting(Crafting.recipeList.Find(r => r.Name == "dToken Green"));
+        Building_Main.CrafterSingle slot = Building_Main.instance.GetCrafterSingle(0);
+        Assert.True(RunUntil(() => slot.airships.Count > 0, 300));
+        Assert.True(RunUntil(() => Building_Main.token1 == 1, 2700));
+        Assert.Equal(0, port.GetStorageCount(G("dWood")));
+        Assert.Null(slot.recipe);
+    }
+
+    [Fact]
+    public void TheInnerCrafterViewHidesAndShowsOneViewWithTheRecipeFloor() {
+        NewGame();
+        BuildColony();
+        Building wood = B("Wood 1");
+        // A crafter shows its view once built.
+        int views = Views().Length;
+        InnerCrafter_Handler.Hide(wood);
+        Run("frames 2");
+        Assert.Equal(views - 1, Views().Length);
+        Assert.Null(wood.GetBlueprintInstance().Time_Tick_Late);
+        InnerCrafter_Handler.Show(wood);
+        InnerCrafter_Handler.Show(wood);
+        Run("frames 2");
+        Assert.Equal(views, Views().Length);
+        Assert.NotNull(wood.GetBlueprintInstance().Time_Tick_Late);
+        // One quad a recipe cell; cell (0,0), where wood is gathered, shows atlas cell 4.
+        Mesh floor = Views()[views - 1].transform.Find("Tile_InnerCrafter").GetComponent<MeshFilter>().mesh;
+        Assert.Equal(4 * wood.GetRecipe().mapWidth * wood.GetRecipe().mapHeight, floor.vertices.Length);
+        Assert.Equal(new Vector2(.5f, 1f), floor.uv[0]);
+    }
+
+    static GameObject[] Views() {
+        return System.Array.FindAll(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == "pfInnerCrafter(Clone)");
+    }
+
+    [Fact]
+    public void TheLabResearchesTier2FromBlueprintsAndThatUnlocksTheFirstUpgrades() {
+        NewGame();
+        BuildLab();
+        Building_Lab lab = (Building_Lab)B("Lab 1");
+        Building storage = B("Delivery Storage");
+        Assert.False(storage.CanUpgradeIgnoreCosts());
+        Research.Single tier2 = Research.GetResearchSingle("sTier2");
+        // Window_PickResearch's call; the red vials stand for a route's deliveries.
+        lab.SetResearchType(tier2);
+        lab.AddGoods(new Goods(G("dRedVial"), 30));
+        Assert.True(RunUntil(() => tier2.completed, 18000));
+        Assert.True(storage.CanUpgradeIgnoreCosts());
+        Assert.False(Research.CanUpgrade(1));
+        Assert.Equal(1, Building_Main.instance.tier);
+        Assert.Contains("Research Complete: Tier 2", Messages());
+    }
+
+    [Fact]
+    public void DemolishingAStorageRemovesItsRoutesAndTheirWorkers() {
+        NewGame();
+        BuildColony();
+        DragRoute(23, 20, 14, 2);
+        WorkerRoute.instanceList[0].AddWorker();
+        Run("frames 100");
+        Assert.Equal(2, UnitWorkerRoute.instanceList.Count);
+        Run("key B"); Tiles(15, 3); Run("tile 0 0 1");
+        Assert.Null(B("Storage 2"));
+        Assert.Empty(WorkerRoute.instanceList);
+        Assert.True(RunUntil(() => UnitWorkerRoute.instanceList.Count == 0, 300));
+        Assert.DoesNotContain("pfUnitWorkerRoute", Host.Run("show"));
+    }
+}

@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static TestGame;
+
+// Games started from a scenario (new game, tutorial, sandbox, editor), its contracts, and a save
+// read back by the matching loaders.
+public class ScenarioSaveTests {
+
+    [Fact]
+    public void NewGameBuildsTheDefaultColony() {
+        NewGame();
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(new[] { "Delivery Storage", "Delivery", "Construction", "Main", "Port 1" },
+            Building.instanceList.FindAll(b => b.type != Building.Type.Road).ConvertAll(b => b.Name));
+        Assert.Equal(37, Building.instanceList.FindAll(b => b.type == Building.Type.Road).Count);
+        Assert.Same(Building_Main.instance, B("Main"));
+        Assert.Equal(20, B("Delivery Storage").GetStorageCount(G("dVegetables")));
+        Assert.Equal(2, Building_Construction.airshipList.Count);
+    }
+
+    [Fact]
+    public void AGrabbedContractSellsTheDeliveredGoods() {
+        NewGame();
+        // The scenario grabs its wood contract at the start and offers vegetables.
+        Contract wood = Assert.Single(Contract.instanceList);
+        Assert.Same(G("dWood"), wood.GetGoods().type);
+        Contract.ContractInfo offer = Contract.GetAvailableContracts().Find(info => info.GetGoodsType() == G("dVegetables"));
+        // Window_AvailableContracts' call.
+        Assert.NotNull(offer.Grab());
+        Run("frames 2700");
+        int sold = 20 - B("Delivery Storage").GetStorageCount(G("dVegetables"));
+        Assert.True(sold > 0);
+        Assert.True(Money.GetHistory(3).Sum(day => day.revenue) >= sold * offer.GetGoldPerGood());
+    }
+
+    [Fact]
+    public void TheTutorialHoldsTheHouseBackUntilItsStepAndStepsOnAsEachActionIsDone() {
+        Boot();
+        string scenarios = Application.dataPath + "/Resources/Scenarios/";
+        File.Copy(scenarios + "dRobotSupplier.txt", scenarios + "dBuildingBasics.txt", true);
+        NewGame("dBuildingBasics");
+        Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20);
+        Assert.Contains("Welcome! Build a Crafter.", Messages());
+        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+        Assert.Null(B("Worker House 1"));
+        Button("SubHarvesters/dWood"); Tiles(23, 20); Run("tile 0 0 1", "frames 300");
+        Assert.Contains("Drag a Worker Route", Messages());
+        DragRoute(23, 20, 4, 2);
+        Assert.Contains("Your Workers carry the goods", Messages());
+        Assert.True(RunUntil(() => Messages().Contains("Build a Worker House"), 1800));
+        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+        Assert.NotNull(B("Worker House 1"));
+    }
+
+    [Fact]
+    public void ASandboxGameStartsOnItsGeneratedIslands() {
+        Boot();
+        string name = Scenario_Info.NewSandboxScenario("Test Sandbox", 3, 1, 1, 1, 1, 1, 1, 1, 1);
+        NewGame(name);
+        Assert.Equal(name, Scenario.name);
+        Assert.Equal(4, MapManager.GetMap().Count);
+        Assert.Same(Building_Main.instance, Building.instanceList.Find(b => b.type == Building.Type.Main));
+        Run("frames 300");
+    }
+
+    [Fact]
+    public void TheEditorOpensANewScenarioInEditorMode() {
+        Start(() => Scenario_Info.NewScenario("Test Isle"));
+        Run("frames 60");
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.True(GameHandler.isInEditorMode);
+        Assert.StartsWith("uTestIsle_", Scenario_Info.sMapInfo.scenarioName);
+    }
+
+    [Fact]
+    public void ALoadedGameKeepsBuildingsGoodsRoutesResearchTiersHappinessAndMessagesAndGoesOn() {
+        NewGame();
+        BuildColony();
+        DragRoute(23, 20, 14, 2);
+        Run("frames 300");
+        Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
+        WorkerHappiness.TickHappiness(3, 0, 10, 0);
+        B("Port 1").AddGoods(new Goods(G("dWood"), 3));
+        Building_Main.QueueCrafting(Crafting.recipeList.Find(r => r.Name == "dToken Green"));
+        Run("frames 30");
+        string saved = State();
+        SaveAndLoad("test");
+        Assert.Equal(saved, State());
+        // The route's worker and Main's crafting carry on.
+        int wood = B("Storage 2").GetStorageCount(G("dWood"));
+        Assert.True(RunUntil(() => B("Storage 2").GetStorageCount(G("dWood")) > wood && Building_Main.token1 == 1, 2700));
+    }
+
+    static string State() {
+        string state = "day " + Clock.date + " money " + Money.GetAmount() + " happiness " + WorkerHappiness.happiness + " tier 2 " + Research.IsUnlocked("sTier2")
+            + " contracts " + Contract.instanceList.Count + " offered " + Contract.GetAvailableContracts().Count + "\n";
+        foreach (Building b in Building.instanceList) {
+            state += b.Name + " " + b.x + "," + b.y + " tier " + b.tier + " " + b.IsUnderConstruction();
+            foreach (GoodsType t in GoodsType.GetAll()) state += " " + b.GetStorageCount(t);
+            state += "\n";
+        }
+        foreach (WorkerRoute r in WorkerRoute.instanceList) state += r.from.Name + " > " + r.to.Name + " " + r.GetTier() + " x" + r.GetWorkerCount() + "\n";
+        return state + Messages();
+    }
+}

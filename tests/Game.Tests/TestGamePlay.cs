@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Starts a game as the main menu does and plays it as a player would: typed commands, and the
+// calls a window makes where the window class is not written yet.
+public static partial class TestGame {
+
+    static StringWriter errors;
+
+    static partial void ForgetLastBoot() {
+        Dont_Destroy_Creator.created = false;
+    }
+
+    // What the main menu's "new game" does.
+    public static void NewGame(string scenario = "dRobotSupplier") {
+        Start(delegate {
+            GameHandler.scenarioName = scenario;
+            GameHandler.load = false;
+            GameHandler.mode = GameHandler.Mode.Normal;
+            Loader.Load("GameScene");
+        });
+    }
+
+    // Boots, makes the main menu's call and runs until the game scene is up.
+    public static void Start(Action menuCall) {
+        Boot();
+        Console.SetError(errors = new StringWriter());
+        menuCall();
+        Run("frames 4");
+    }
+
+    // Runs typed commands; an exception logged by a frame fails the test.
+    public static void Run(params string[] commands) {
+        foreach (string command in commands) Assert.Equal("", Host.Run(command));
+        Assert.DoesNotContain("Exception", errors.ToString());
+    }
+
+    // Clicks tiles of island 0, given as x, y pairs in island coordinates. ("tile 0 0 1", a right
+    // click, ends a build mode.)
+    public static void Tiles(params int[] xy) {
+        Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
+        for (int i = 0; i < xy.Length; i += 2) Run("tile " + (origin.x + xy[i]) + " " + (origin.y + xy[i + 1]));
+    }
+
+    // Clicks a button of the build menu on the left: Button_UI calls its ClickFunc on a click.
+    public static void Button(string name) {
+        Host.Find("GameHandler/UI/Canvas/Buttons_Left/" + name).GetComponent<Button_UI>().ClickFunc();
+        Run("frames 1");
+    }
+
+    public static Building B(string name) {
+        return Building.instanceList.Find(b => b.Name == name);
+    }
+
+    public static GoodsType G(string name) {
+        return GoodsType.Get(name);
+    }
+
+    public static string Messages() {
+        return Host.Run("show GameHandler/UI/Canvas/SideMessages");
+    }
+
+    // Roads, Storage 2, a worker house, a marketplace, wood and vegetables harvesters; then a day.
+    public static void BuildColony() {
+        Run("key E");
+        Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20, 14, 20, 14, 20, 16, 6, 16, 8, 4, 20, 4, 21);
+        Run("key F"); Tiles(14, 2);
+        Run("key T"); Tiles(12, 21);
+        Button("SubHousing/Marketplace"); Tiles(8, 20);
+        Button("SubHarvesters/dWood"); Tiles(23, 20);
+        Button("SubHarvesters/dVegetables"); Tiles(2, 21);
+        Run("tile 0 0 1", "frames 900");
+    }
+
+    // A researcher house, then, once researchers live there, a lab.
+    public static void BuildLab() {
+        Run("key G"); Tiles(17, 21); Run("tile 0 0 1", "frames 600");
+        Button("SubResearch/Lab"); Tiles(27, 20); Run("tile 0 0 1");
+    }
+
+    // Drags a worker route from one tile to another (island coordinates).
+    public static void DragRoute(params int[] fromTo) {
+        Run("key Q"); Tiles(fromTo); Run("tile 0 0 1");
+    }
+
+    // Saves, then loads the save into a fresh game scene as the main menu's "load" does.
+    public static void SaveAndLoad(string name) {
+        SaveLoad.Save(name);
+        Save_Load_Handler.Load(name);
+        GameHandler.load = true;
+        Loader.Load("GameScene");
+        Run("frames 4");
+        GameHandler.load = false;
+    }
+}
