@@ -66,7 +66,7 @@ public class Pathfinding {
         }
 
         public static Pos Load(string save) {
-            string[] split = save.Split(new string[] { "," }, System.StringSplitOptions.None);
+            string[] split = MyUtils.SplitString(save, ",");
             return new Pos(int.Parse(split[0]), int.Parse(split[1]));
         }
     }
