@@ -13,32 +13,9 @@ public static class Host {
     public static void Boot(string dataPath) {
         EngineLoop.Reset();
         Application.dataPath = dataPath;
-        SceneManager.RegisterScene("MainMenu", BuildMainMenu);
-        SceneManager.RegisterScene("LoadingScreen", BuildLoadingScreen);
-        SceneManager.RegisterScene("GameScene", BuildGameScene);
+        Scenes.Register();
         SceneManager.LoadScene("MainMenu");
         EngineLoop.RunFrame();
-    }
-
-    static void BuildMainMenu() {
-        NewCamera();
-    }
-
-    static void BuildLoadingScreen() {
-        NewCamera();
-        new GameObject("Loader").AddComponent<Loader>();
-    }
-
-    static void BuildGameScene() {
-        NewCamera();
-        new GameObject("Loader_Callback").AddComponent<Loader_Callback>();
-    }
-
-    static Camera NewCamera() {
-        GameObject cameraObject = new GameObject("Main Camera");
-        cameraObject.tag = "MainCamera";
-        Camera camera = cameraObject.AddComponent<Camera>();
-        return camera;
     }
 
     // Runs one typed command and returns what it printed.

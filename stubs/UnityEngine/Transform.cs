@@ -78,6 +78,13 @@ namespace UnityEngine
             parent_.children.Insert(0, this);
         }
 
+        public void SetAsLastSibling()
+        {
+            if (parent_ == null) return;
+            parent_.children.Remove(this);
+            parent_.children.Add(this);
+        }
+
         public Transform Find(string n)
         {
             Transform t = this;

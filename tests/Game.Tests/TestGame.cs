@@ -15,12 +15,10 @@ public static partial class TestGame {
             assetsCopy = Path.Combine(Path.GetTempPath(), "GameTests_" + Guid.NewGuid().ToString("N"), "Assets");
             Copy(assets, assetsCopy);
         }
-        ForgetLastBoot();
+        // Each boot starts as a new process would: the game's once-a-process setup runs again.
+        Dont_Destroy_Creator.created = false;
         Host.Boot(assetsCopy);
     }
-
-    // Each boot starts as a new process would: the game's once-a-process setup runs again.
-    static partial void ForgetLastBoot();
 
     // Runs frames until done answers true, at most maxFrames; answers whether it did.
     public static bool RunUntil(Func<bool> done, int maxFrames) {

@@ -9,10 +9,6 @@ public static partial class TestGame {
 
     static StringWriter errors;
 
-    static partial void ForgetLastBoot() {
-        Dont_Destroy_Creator.created = false;
-    }
-
     // What the main menu's "new game" does.
     public static void NewGame(string scenario = "dRobotSupplier") {
         Start(delegate {

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using myNameSpace;
+
+/// <summary>
+/// Blueprint editor: up to four unit crafters, one per colour, each with a start position, a tool
+/// and a program of actions. Changes go to a working copy; Save writes it to a new blueprint, or
+/// back into the one being edited.
+/// </summary>
+public class Window_BlueprintMaker : MonoBehaviour {
+	private static Window_BlueprintMaker instance;
+	public Transform pfWindow_BlueprintMaker_ActionItem;
+
+	private Crafting.Recipe recipe;
+	private Crafting.Blueprint blueprint;
+	// Null while making a new blueprint.
+	private Crafting.Blueprint editBlueprint;
+	private int selected;
+
+	private void Awake() {
+		instance = this;
+		UICanvas.Center(transform);
+		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = () => {
+			Window_Handler.SendToTop(transform);
+		};
+		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
+			gameObject.SetActive(false);
+		};
+
+		// One button per action code; Idle and the follow-up phases have none and are skipped.
+		Transform container = transform.Find("Program").Find("Actions");
+		int index = 0;
+		foreach (Crafting.Blueprint.Action action in Enum.GetValues(typeof(Crafting.Blueprint.Action))) {
+			string code = Crafting.Blueprint.ParseAction(action);
+			if (code == string.Empty) continue;
+			Transform actionTrans = Instantiate(pfWindow_BlueprintMaker_ActionItem);
+			actionTrans.SetParent(container, false);
+			actionTrans.name = code;
+			actionTrans.localPosition = new Vector3(100 * (index % 4), -20 * (index / 4));
+			actionTrans.Find("Text").GetComponent<Text>().text = Crafting.Blueprint.ActionToString(action);
+			actionTrans.GetComponent<Button_UI>().ClickFunc = () => {
+				SetCrafter(blueprint.workers[selected].startPos, Codes(blueprint.workers[selected]) + code, blueprint.workers[selected].tool);
+			};
+			index++;
+		}
+		transform.Find("Program").Find("UndoBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			string codes = Codes(blueprint.workers[selected]);
+			SetCrafter(blueprint.workers[selected].startPos, codes.Substring(0, Math.Max(0, codes.Length - 2)), blueprint.workers[selected].tool);
+		};
+		// Moves the start; y grows upward, as in Move_U.
+		string[] directions = { "L", "R", "U", "D" };
+		Pathfinding.Pos[] steps = { new Pathfinding.Pos(-1, 0), new Pathfinding.Pos(1, 0), new Pathfinding.Pos(0, 1), new Pathfinding.Pos(0, -1) };
+		for (int i = 0; i < directions.Length; i++) {
+			Pathfinding.Pos step = steps[i];
+			transform.Find("Program").Find("Start" + directions[i] + "Btn").GetComponent<Button_UI>().ClickFunc = () => {
+				Pathfinding.Pos startPos = blueprint.workers[selected].startPos + step;
+				if (recipe.IsInsideBounds(startPos)) { SetCrafter(startPos, Codes(blueprint.workers[selected]), blueprint.workers[selected].tool); }
+			};
+		}
+		transform.Find("AddCrafterBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			blueprint.AddUnitCrafter(0, 0, string.Empty, Crafting.UnitCrafter.Tool.None);
+			selected = blueprint.workers.Count - 1;
+			Refresh();
+		};
+		transform.Find("ClearBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			blueprint.ClearUnitCrafters();
+			Refresh();
+		};
+		transform.Find("SaveBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			blueprint.Name = transform.Find("NameInput").GetComponent<InputField>().text;
+			if (editBlueprint == null) { blueprint.Save_File(); }
+			else {
+				editBlueprint.Name = blueprint.Name;
+				editBlueprint.ClearUnitCrafters();
+				foreach (Crafting.Blueprint.UnitCrafterBlueprint crafter in blueprint.workers) { editBlueprint.AddUnitCrafter(crafter); }
+				editBlueprint.Update_File();
+				// Buildings running it rebuild their instance on this.
+				Event_Speaker.Broadcast(Event_Trigger.Blueprint_Changed, editBlueprint);
+			}
+			gameObject.SetActive(false);
+		};
+		// Saves the working copy as a new blueprint and leaves the edited one as it was.
+		transform.Find("DuplicateBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			blueprint.Name = transform.Find("NameInput").GetComponent<InputField>().text;
+			Crafting.Blueprint.Duplicate(blueprint);
+			gameObject.SetActive(false);
+		};
+		gameObject.SetActive(false);
+	}
+
+	private void Show_Instance(Crafting.Recipe recipe, Crafting.Blueprint editBlueprint) {
+		gameObject.SetActive(true);
+		this.recipe = recipe;
+		this.editBlueprint = editBlueprint;
+		blueprint = new Crafting.Blueprint(recipe, editBlueprint == null ? string.Empty : editBlueprint.Name);
+		if (editBlueprint != null) {
+			foreach (Crafting.Blueprint.UnitCrafterBlueprint crafter in editBlueprint.workers) { blueprint.AddUnitCrafter(crafter); }
+		}
+		selected = 0;
+		transform.Find("Title").GetComponent<Text>().text = (editBlueprint == null ? "NEW BLUEPRINT: " : "EDIT BLUEPRINT: ") + recipe.NameReadable;
+		transform.Find("NameInput").GetComponent<InputField>().text = blueprint.Name;
+		transform.Find("DuplicateBtn").gameObject.SetActive(editBlueprint != null);
+		Refresh();
+		Window_Handler.SendToTop(transform);
+	}
+
+	/// <summary>
+	/// Redraws the crafter slots, named after their colours, and the blueprint's speed.
+	/// </summary>
+	private void Refresh() {
+		List<Crafting.Blueprint.UnitCrafterBlueprint> crafters = blueprint.workers;
+		foreach (Crafting.UnitCrafter.ColorCode colorCode in Enum.GetValues(typeof(Crafting.UnitCrafter.ColorCode))) {
+			int index = Crafting.UnitCrafter.GetIndexFromColorCode(colorCode);
+			Transform crafterTrans = transform.Find("Crafters").Find(colorCode.ToString());
+			crafterTrans.gameObject.SetActive(index < crafters.Count);
+			if (index >= crafters.Count) continue;
+			Crafting.Blueprint.UnitCrafterBlueprint crafter = crafters[index];
+			crafterTrans.Find("Color").GetComponent<Image>().color = Crafting.UnitCrafter.GetColor(colorCode);
+			crafterTrans.Find("Selected").gameObject.SetActive(index == selected);
+			crafterTrans.Find("Tool").GetComponent<Image>().sprite = Crafting.UnitCrafter.GetToolSprite(crafter.tool);
+			crafterTrans.Find("Pos").GetComponent<Text>().text = crafter.startPos.Save();
+			crafterTrans.Find("Actions").GetComponent<Text>().text = string.Join(", ", crafter.actions.FindAll(a => Crafting.Blueprint.ParseAction(a) != string.Empty).ConvertAll(Crafting.Blueprint.ActionToString).ToArray());
+			crafterTrans.Find("Button").GetComponent<Button_UI>().ClickFunc = () => {
+				selected = index;
+				Refresh();
+			};
+			crafterTrans.Find("ToolBtn").GetComponent<Button_UI>().ClickFunc = () => {
+				selected = index;
+				SetCrafter(crafter.startPos, Codes(crafter), (Crafting.UnitCrafter.Tool)(((int)crafter.tool + 1) % Enum.GetValues(typeof(Crafting.UnitCrafter.Tool)).Length));
+			};
+			crafterTrans.Find("DeleteBtn").GetComponent<Button_UI>().ClickFunc = () => {
+				crafters.RemoveAt(index);
+				selected = 0;
+				Refresh();
+			};
+		}
+		// The program controls act on the selected crafter, so they need one.
+		transform.Find("Program").gameObject.SetActive(crafters.Count > 0);
+		transform.Find("AddCrafterBtn").gameObject.SetActive(crafters.Count < Enum.GetValues(typeof(Crafting.UnitCrafter.ColorCode)).Length);
+		Window_Crafter.ShowSpeed(transform.Find("Speed"), Crafting.GetBlueprintSpeed(blueprint));
+	}
+
+	private void SetCrafter(Pathfinding.Pos startPos, string codes, Crafting.UnitCrafter.Tool tool) {
+		blueprint.workers[selected] = new Crafting.Blueprint.UnitCrafterBlueprint(startPos, Crafting.Blueprint.ParseActionList(codes), tool);
+		Refresh();
+	}
+
+	/// <summary>
+	/// The program as two-letter codes; the follow-up phases have none, as in the saves.
+	/// </summary>
+	private static string Codes(Crafting.Blueprint.UnitCrafterBlueprint crafter) {
+		return string.Concat(crafter.actions.ConvertAll(Crafting.Blueprint.ParseAction).ToArray());
+	}
+
+	/// <summary>
+	/// Makes a new blueprint for the recipe, or edits the given one.
+	/// </summary>
+	public static void Show(Crafting.Recipe recipe, Crafting.Blueprint blueprint = null) {
+		instance.Show_Instance(recipe, blueprint);
+	}
+
+	public static void Edit(Crafting.Blueprint blueprint) {
+		Show(blueprint.recipe, blueprint);
+	}
+}

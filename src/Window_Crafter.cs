@@ -1,0 +1,289 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using myNameSpace;
+
+/// <summary>
+/// Panel for one Building_Crafter, rebuilt on each Refresh and closed when its building is
+/// demolished. Window_Lab and Window_WasteDisposal are its specialised copies.
+/// </summary>
+public class Window_Crafter : MonoBehaviour {
+	public static Dictionary<Building_Crafter, Window_Crafter> instanceDic;
+	public static Transform pfWindow_Crafter {
+		get { return GameHandler.instance.pfWindow_Crafter; }
+	}
+
+	/// <summary>
+	/// Must run before Show, which reads instanceDic.
+	/// </summary>
+	public static void Init_Static() {
+		instanceDic = new Dictionary<Building_Crafter, Window_Crafter>();
+	}
+
+	public Building_Crafter building;
+	// Storage_Changed only marks the counts dirty; the next Time_Tick redraws them once.
+	MyUtils.DelVoid updateStorage; bool refreshStorage;
+	Transform speedContainer;
+	FunctionUpdater sleepFuncUpdater;
+
+	public void MyAwake(Building_Crafter building) {
+		transform.SetParent(UICanvas.uiCanvas.transform, false);
+		UICanvas.Center(transform);
+		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
+			Window_Handler.SendToTop(transform);
+		};
+		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
+			Hide_Instance();
+		};
+		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
+		speedContainer = transform.Find("Speed");
+		Event_Speaker.Add_Listener(Event_Callback, "Window_Crafter");
+
+		Color color = new Color(1, 1, 1, 1);
+		float alpha = 1f; float alphaChanger = 2;
+		Image sleepIcon = transform.Find("SleepBtn").Find("SleepIcon").Find("IconBack").GetComponent<Image>();
+		sleepFuncUpdater = FunctionUpdater.NewFunc(delegate () {
+			// The alpha ping-pongs between 0 and 1; at a bound the direction flips and the step is undone.
+			alpha += alphaChanger * Time.deltaTime;
+			if (alpha <= 0 || alpha >= 1) {
+				alphaChanger *= -1;
+				alpha += alphaChanger * Time.deltaTime;
+			}
+			color.a = alpha;
+			sleepIcon.color = color;
+			return false;
+		}, "Crafter_SleepIcon");
+		// Show_Instance resumes it only while the building is sleeping.
+		sleepFuncUpdater.PauseFunc();
+
+		Show_Instance(building);
+	}
+
+	public void Event_Callback(Event_Trigger trigger, object obj) {
+		switch (trigger) {
+			case Event_Trigger.Blueprint_Assigned:
+			case Event_Trigger.Blueprint_Created:
+			case Event_Trigger.Blueprint_Deleted:
+			case Event_Trigger.Building_Upgraded:
+			case Event_Trigger.Building_Constructed:
+			case Event_Trigger.WorkerRoute_Added:
+			case Event_Trigger.WorkerRoute_ChangedWorkers:
+			case Event_Trigger.WorkerRoute_Removed:
+			case Event_Trigger.WorkerRoute_Upgraded:
+			case Event_Trigger.WorkerRoute_ChangedGoods:
+				Refresh(); break;
+			case Event_Trigger.Storage_Changed:
+				if ((Building)obj == building) { refreshStorage = true; }
+				break;
+			case Event_Trigger.Time_Tick:
+				if (refreshStorage) { updateStorage?.Invoke(); refreshStorage = false; }
+				break;
+			case Event_Trigger.Building_Demolished:
+				if (obj == building) { Hide_Instance(); }
+				break;
+			case Event_Trigger.Time_Tick_10:
+				ShowSpeed(speedContainer, building.GetCraftingSpeed());
+				break;
+		}
+	}
+
+	private void Show_Instance(Building_Crafter building) {
+		this.building = building;
+		transform.Find("Title").GetComponent<Text>().text = "" + building.Name;
+		// The old delegates point at Count texts about to be destroyed.
+		updateStorage = null;
+		Crafting.Recipe recipe = building.GetRecipe();
+		ShowGoods(transform.Find("InputContainer"), recipe.input);
+		ShowGoods(transform.Find("OutputContainer"), recipe.output);
+		updateStorage?.Invoke();
+
+		Transform container = transform.Find("RouteContainer").Find("Container");
+		foreach (Transform child in container) { Destroy(child.gameObject); }
+		List<WorkerRoute> routes = WorkerRoute.GetWorkerRoutesContainingSortInputOutput(building);
+		for (int i = 0; i < routes.Count; i++) {
+			WorkerRoute workerRoute = routes[i];
+			Transform routeItem = Instantiate(GameHandler.instance.pfWindow_Crafter_RouteItem);
+			routeItem.SetParent(container, false);
+			routeItem.localPosition = new Vector3(0, -20 * i, 0);
+			// Outgoing routes point one way in orange, incoming ones the other in blue; the label
+			// names the building at the other end.
+			bool outgoing = workerRoute.from == building;
+			routeItem.Find("Arrow").localEulerAngles = new Vector3(0, 0, outgoing ? 90 : -90);
+			routeItem.Find("Arrow").GetComponent<Image>().color = outgoing ? new Color(211f / 255f, 141f / 255f, 33f / 255f) : new Color(47f / 255f, 101f / 255f, 1f);
+			routeItem.Find("Building").GetComponent<Text>().text = outgoing ? workerRoute.to.Name : workerRoute.from.Name;
+			// Five slots, grey when the route doesn't use them.
+			for (int j = 0; j < 5; j++) {
+				Image goodsImage = routeItem.Find("Goods" + (j + 1)).GetComponent<Image>();
+				goodsImage.sprite = j < workerRoute.goodsList.Count ? workerRoute.goodsList[j].GetSprite() : null;
+				goodsImage.color = j < workerRoute.goodsList.Count ? new Color(1, 1, 1, 1) : new Color(.4f, .4f, .4f, 1);
+			}
+			routeItem.Find("Workers").GetComponent<Text>().text = "" + workerRoute.GetWorkerCount();
+			routeItem.Find("WorkerIcon").GetComponent<Image>().sprite = workerRoute.GetWorkerIcon();
+			// Removing the last worker deletes the route, so the button then shows the close icon.
+			if (workerRoute.GetWorkerCount() == 1) { routeItem.Find("DelWorkerBtn").GetComponent<Image>().sprite = SpriteHolder.i.closeBtn; }
+			routeItem.Find("AddWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				workerRoute.AddWorker();
+			};
+			routeItem.Find("DelWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				workerRoute.DelWorker(true);
+				if (workerRoute.GetWorkerCount() == 1) { routeItem.Find("DelWorkerBtn").GetComponent<Image>().sprite = SpriteHolder.i.closeBtn; }
+				if (workerRoute.GetWorkerCount() <= 0) { Tooltip_UI.HideTip(); }
+			};
+			routeItem.Find("UpgradeBtn").gameObject.SetActive(workerRoute.CanUpgradeIgnoreCosts());
+			routeItem.Find("UpgradeBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				if (workerRoute.TryUpgrade()) { Tooltip_Cost.HideTip(); }
+			};
+			Tooltip_Cost.AddTip(routeItem.Find("UpgradeBtn"), workerRoute.GetUpgradeCost(), title: "Upgrade Route");
+			Tooltip_Cost.AddTip(routeItem.Find("AddWorkerBtn"), (Structs.Cost)workerRoute.GetSingleWorkerCost(), title: "Add Worker");
+			Tooltip_UI.AddTip(routeItem.Find("DelWorkerBtn"), workerRoute.GetWorkerCount() > 1 ? "Remove Worker" : "Delete route");
+			routeItem.Find("EditGoodsBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				Window_NewRoute.Show(workerRoute);
+			};
+			routeItem.Find("CenterBuilding").GetComponent<Button_UI>().ClickFunc = delegate () {
+				GameHandler.MoveCamera((outgoing ? workerRoute.to : workerRoute.from).GetCenterWorldPosition(), 40f);
+			};
+		}
+		// Rows are 20 high; the scrollbar appears from the fifth route on.
+		container.GetComponent<RectTransform>().sizeDelta = new Vector3(295, 20 * routes.Count);
+		transform.Find("Scrollbar").gameObject.SetActive(routes.Count > 4);
+
+		// Tier is stored zero-based and shown one-based.
+		transform.Find("GoodsType").GetComponent<Text>().text = recipe.NameReadable + ", Tier " + (building.tier + 1);
+		Transform blueprints = transform.Find("Blueprints");
+		blueprints.Find("NewBlueprintBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			Window_BlueprintMaker.Show(recipe);
+		};
+		blueprints.Find("DefaultBlueprintBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			// Saved as a clone, so the recipe's default stays untouched.
+			if (Crafting.HasDefaultBlueprint(recipe)) { Crafting.GetDefaultBlueprint_Clone(recipe).Save_File(); }
+			else { blueprints.Find("DefaultBlueprintBtn").gameObject.SetActive(false); }
+		};
+		if (Assistant.IsEnabled() && !Assistant.CanShowDefaultBlueprintButton(recipe)) { blueprints.Find("DefaultBlueprintBtn").gameObject.SetActive(false); }
+		container = blueprints.Find("Container");
+		foreach (Transform child in container) { Destroy(child.gameObject); }
+		List<Crafting.Blueprint> blueprintList = Crafting.GetAllBlueprints(recipe);
+		for (int i = 0; i < blueprintList.Count; i++) {
+			Crafting.Blueprint blueprint = blueprintList[i];
+			Transform blueprintTrans = Instantiate(GameHandler.instance.pfWindow_Crafter_BlueprintItem);
+			blueprintTrans.SetParent(container, false);
+			blueprintTrans.localPosition = new Vector3(0, -18 * i, 0);
+			// Numbered so each row can be told apart by name.
+			blueprintTrans.name = "Blueprint" + (i + 1);
+			blueprintTrans.Find("Button").GetComponent<Button_UI>().ClickFunc = delegate () {
+				building.SetBlueprint(blueprint);
+			};
+			blueprintTrans.Find("Speed").GetComponent<Text>().text = Crafting.GetBlueprintSpeedNumber_Rounded(blueprint).ToString();
+			blueprintTrans.Find("Selected").gameObject.SetActive(blueprint == building.GetBlueprint());
+			blueprintTrans.Find("Text").GetComponent<Text>().text = blueprint.Name;
+			blueprintTrans.Find("EditBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				Window_BlueprintMaker.Edit(blueprint);
+			};
+			blueprintTrans.Find("DeleteBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+				Question_Dialog.Show("Delete Blueprint?", delegate () {
+					// Checked on confirming: a blueprint some crafter runs stays.
+					foreach (Building_Crafter crafter in Building_Crafter.instanceList) {
+						if (crafter.GetBlueprint() == blueprint) {
+							Tooltip_UI_Warning.ShowWarning("Blueprint is in use by a Building, cannot delete!", 1.5f);
+							return;
+						}
+					}
+					Crafting.DeleteBlueprint(blueprint);
+				});
+			};
+		}
+
+		ShowSpeed(speedContainer, building.GetCraftingSpeed());
+		Tooltip_UI.AddTip(transform.Find("SpeedBtn"), "Outputs per Day");
+		transform.Find("UpgradeBtn").gameObject.SetActive(building.CanUpgradeIgnoreCosts());
+		transform.Find("UpgradeBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			if (building.TryUpgrade()) { Tooltip_Cost.HideTip(); }
+		};
+		Tooltip_Cost.AddTip(transform.Find("UpgradeBtn"), building.GetUpgradeCost());
+
+		bool sleeping = building.IsSleeping();
+		transform.Find("SleepBtn").Find("Text").GetComponent<Text>().text = sleeping ? "RESUME" : "SLEEP";
+		transform.Find("SleepBtn").Find("SleepIcon").gameObject.SetActive(sleeping);
+		transform.Find("SleepBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			if (sleeping) {
+				// Waking can fail, so the cost tip goes only once the building is awake.
+				building.TryWake();
+				if (!building.IsSleeping()) { Tooltip_Cost.HideTip(); }
+			}
+			else {
+				building.Sleep();
+				Tooltip_UI.HideTip();
+			}
+			Refresh();
+		};
+		if (sleeping) {
+			sleepFuncUpdater.ResumeFunc();
+			// Resuming takes the building's workers back.
+			Tooltip_Cost.AddTip(transform.Find("SleepBtn"), new Structs.Cost(0, building.GetWorkerCost(), new Goods[0]));
+		}
+		else {
+			sleepFuncUpdater.PauseFunc();
+			Tooltip_UI.AddTip(transform.Find("SleepBtn"), "Frees up Workers and lowers expenses");
+		}
+		UICanvas.RefreshMousePointer();
+	}
+
+	/// <summary>
+	/// One row per recipe item, showing its stored count out of its maximum.
+	/// </summary>
+	private void ShowGoods(Transform container, List<Crafting.Recipe.Item> items) {
+		foreach (Transform child in container) { Destroy(child.gameObject); }
+		for (int i = 0; i < items.Count; i++) {
+			GoodsType goodsType = items[i].goods.type;
+			Transform itemTrans = Instantiate(GameHandler.instance.pfWindow_Crafter_GoodsItem);
+			itemTrans.SetParent(container, false);
+			itemTrans.localPosition = new Vector3(0, -40 * i, 0);
+			Tooltip_UI.AddTip(itemTrans.Find("Sprite").gameObject.AddComponent<Button_UI>(), goodsType.NameReadable);
+			itemTrans.Find("Sprite").GetComponent<Image>().sprite = Goods.GetSprite(goodsType);
+			Text goodsCount = itemTrans.Find("Count").GetComponent<Text>();
+			updateStorage += delegate () {
+				goodsCount.text = building.GetStorageCount(goodsType) + "/" + building.GetStorageMax(goodsType);
+			};
+		}
+	}
+
+	/// <summary>
+	/// Speed rows run right to left, 40 apart; none while speed is null. Window_BlueprintMaker
+	/// shows its blueprint's speed through this too.
+	/// </summary>
+	public static void ShowSpeed(Transform speedContainer, Crafting.BlueprintSpeed speed) {
+		foreach (Transform child in speedContainer) { Destroy(child.gameObject); }
+		if (speed == null) return;
+		for (int i = 0; i < speed.goodsType.Length; i++) {
+			RectTransform itemTrans = (RectTransform)Instantiate(GameHandler.instance.pfWindow_Crafter_SpeedItem);
+			itemTrans.SetParent(speedContainer, false);
+			itemTrans.anchoredPosition = new Vector2(-40 * i, 0);
+			itemTrans.Find("Sprite").GetComponent<Image>().sprite = Goods.GetSprite(speed.goodsType[i]);
+			itemTrans.Find("Count").GetComponent<Text>().text = speed.speed[i].ToString();
+		}
+	}
+
+	public void SendToTop() { Window_Handler.SendToTop(transform); }
+
+	/// <summary>
+	/// A building has at most one window; showing it again refreshes and raises it.
+	/// </summary>
+	public static void Show(Building_Crafter building) {
+		if (instanceDic.TryGetValue(building, out Window_Crafter instance)) { instance.Refresh(); }
+		else {
+			instance = Instantiate(pfWindow_Crafter).gameObject.GetComponent<Window_Crafter>();
+			instanceDic[building] = instance;
+			instance.MyAwake(building);
+		}
+		instance.SendToTop();
+	}
+
+	private void Hide_Instance() {
+		instanceDic.Remove(building);
+		Event_Speaker.Remove_Listener(Event_Callback, "Window_Crafter");
+		FunctionUpdater.DestroyFunc(sleepFuncUpdater);
+		Destroy(gameObject);
+	}
+
+	public void Refresh() { Show_Instance(building); }
+}

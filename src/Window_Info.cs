@@ -1,0 +1,87 @@
+using UnityEngine;
+using UnityEngine.UI;
+using myNameSpace;
+
+/// <summary>
+/// Supply and demand of every storage goods type, averaged over the last five days.
+/// </summary>
+public class Window_Info : MonoBehaviour {
+
+    private static Window_Info instance;
+
+    private GoodsType[] goodsTypes;
+    private Transform[] rows;
+
+    private void Awake() {
+        instance = this;
+        UICanvas.Center(transform);
+        transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = () => {
+            Window_Handler.SendToTop(transform);
+        };
+        transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
+        transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = () => {
+            transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
+            Hide_Instance();
+        };
+        Event_Speaker.Add_Listener(Event_Callback, "Window_Info");
+        Hide_Instance();
+    }
+
+    public void Event_Callback(Event_Trigger trigger, object obj) {
+        if (!gameObject.activeSelf) {
+            return;
+        }
+        switch (trigger) {
+            // Today's counts are part of the average, so it moves during the day too.
+            case Event_Trigger.Time_Tick_10:
+            case Event_Trigger.New_Day_Late:
+                UpdateValues();
+                break;
+        }
+    }
+
+    private void Show_Instance() {
+        gameObject.SetActive(true);
+        Transform container = transform.Find("Container").Find("Container");
+        foreach (Transform child in container) { Destroy(child.gameObject); }
+        goodsTypes = Goods.GetAllGoodTypes_Storage();
+        rows = new Transform[goodsTypes.Length];
+        for (int i = 0; i < goodsTypes.Length; i++) {
+            Transform row = Instantiate(GameHandler.instance.pfWindow_Info_SupplyDemandItem);
+            row.SetParent(container, false);
+            row.localPosition = new Vector3(0, -30 * i, 0);
+            row.Find("Sprite").GetComponent<Image>().sprite = Goods.GetSprite(goodsTypes[i]);
+            row.Find("Name").GetComponent<Text>().text = goodsTypes[i].NameReadable;
+            rows[i] = row;
+        }
+        RectTransform containerRect = container.GetComponent<RectTransform>();
+        containerRect.sizeDelta = new Vector2(containerRect.sizeDelta.x, 30 * goodsTypes.Length);
+        UpdateValues();
+    }
+
+    private void UpdateValues() {
+        // Both bars share one scale, the largest supply or demand of any goods type.
+        int max = 0;
+        for (int i = 0; i < goodsTypes.Length; i++) {
+            max = Mathf.Max(max, Mathf.Max(GameState.GetGlobalSupply(goodsTypes[i]), GameState.GetGlobalDemand(goodsTypes[i])));
+        }
+        for (int i = 0; i < goodsTypes.Length; i++) {
+            int supply = GameState.GetGlobalSupply(goodsTypes[i]);
+            int demand = GameState.GetGlobalDemand(goodsTypes[i]);
+            rows[i].Find("Supply").GetComponent<Text>().text = "" + supply;
+            rows[i].Find("Demand").GetComponent<Text>().text = "" + demand;
+            Window_Charts.SetBar(rows[i].Find("SupplyBar"), supply, max);
+            Window_Charts.SetBar(rows[i].Find("DemandBar"), demand, max);
+        }
+    }
+
+    public static void Show() {
+        instance.Show_Instance();
+    }
+    public static void SendToTop() {
+        Window_Handler.SendToTop(instance.transform);
+    }
+    private void Hide_Instance() {
+        gameObject.SetActive(false);
+    }
+}
