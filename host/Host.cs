@@ -33,6 +33,7 @@ public static class Host {
             case "tile":
                 Vector3 world = new Vector3(int.Parse(args[1]) * 10f, int.Parse(args[2]) * 10f);
                 Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+                EngineLoop.Hover(null);
                 Input.PressMouseButton(args.Length > 3 ? int.Parse(args[3]) : 0);
                 RunFrames(2);
                 return "";

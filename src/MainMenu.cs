@@ -181,6 +181,7 @@ public class MainMenu : MonoBehaviour {
 
     private void AddItem(Transform container, int index, string name, string description, Sprite sprite, MyUtils.DelVoid clickFunc) {
         Transform item = Instantiate(pfMainMenu_Item);
+        item.name = "Item" + index;
         item.SetParent(container, false);
         item.localPosition = new Vector3(0, index * -60f);
         item.Find("Name").GetComponent<Text>().text = name;

@@ -216,11 +216,13 @@ namespace UnityEngine
             Mouse(go, "OnMouseUpAsButton");
         }
 
+        // A null go: the mouse is over no UI or sprite.
         public static void Hover(GameObject go)
         {
             if (hovered == go) return;
             Unhover(hovered);
             hovered = go;
+            if (go == null) return;
             PointerEventData data = Pointer();
             for (Transform t = go.transform; t != null; t = t.parent)
                 Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(data));

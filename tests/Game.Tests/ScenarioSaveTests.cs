@@ -41,7 +41,7 @@ public class ScenarioSaveTests {
         Boot();
         string scenarios = Application.dataPath + "/Resources/Scenarios/";
         File.Copy(scenarios + "dRobotSupplier.txt", scenarios + "dBuildingBasics.txt", true);
-        NewGame("dBuildingBasics");
+        NewGame(0);
         Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20);
         Assert.Contains("Welcome! Build a Crafter.", Messages());
         Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
@@ -57,10 +57,8 @@ public class ScenarioSaveTests {
 
     [Fact]
     public void ASandboxGameStartsOnItsGeneratedIslands() {
-        Boot();
-        string name = Scenario_Info.NewSandboxScenario("Test Sandbox", 3, 1, 1, 1, 1, 1, 1, 1, 1);
-        NewGame(name);
-        Assert.Equal(name, Scenario.name);
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Assert.StartsWith("uSandbox_", Scenario.name);
         Assert.Equal(4, MapManager.GetMap().Count);
         Assert.Same(Building_Main.instance, Building.instanceList.Find(b => b.type == Building.Type.Main));
         Run("frames 300");
@@ -68,11 +66,11 @@ public class ScenarioSaveTests {
 
     [Fact]
     public void TheEditorOpensANewScenarioInEditorMode() {
-        Start(() => Scenario_Info.NewScenario("Test Isle"));
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         Run("frames 60");
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.True(GameHandler.isInEditorMode);
-        Assert.StartsWith("uTestIsle_", Scenario_Info.sMapInfo.scenarioName);
+        Assert.StartsWith("uNewScenario_", Scenario_Info.sMapInfo.scenarioName);
     }
 
     [Fact]

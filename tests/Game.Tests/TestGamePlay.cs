@@ -9,21 +9,17 @@ public static partial class TestGame {
 
     static StringWriter errors;
 
-    // What the main menu's "new game" does.
-    public static void NewGame(string scenario = "dRobotSupplier") {
-        Start(delegate {
-            GameHandler.scenarioName = scenario;
-            GameHandler.load = false;
-            GameHandler.mode = GameHandler.Mode.Normal;
-            Loader.Load("GameScene");
-        });
+    // The main menu's Play, then a row of its list: built-in scenarios by name, then the user's;
+    // row 0 is the default new game.
+    public static void NewGame(int row = 0) {
+        Start("click Canvas/PlayBtn", "click Canvas/Play/Container/Item" + row + "/Button");
     }
 
-    // Boots, makes the main menu's call and runs until the game scene is up.
-    public static void Start(Action menuCall) {
+    // Boots, runs the main menu's commands and runs until the game scene is up.
+    public static void Start(params string[] menuCommands) {
         Boot();
         Console.SetError(errors = new StringWriter());
-        menuCall();
+        Run(menuCommands);
         Run("frames 4");
     }
 
@@ -40,10 +36,12 @@ public static partial class TestGame {
         for (int i = 0; i < xy.Length; i += 2) Run("tile " + (origin.x + xy[i]) + " " + (origin.y + xy[i + 1]));
     }
 
-    // Clicks a button of the build menu on the left: Button_UI calls its ClickFunc on a click.
+    // Clicks a button of the build menu on the left, opening its submenu first ("SubHousing/...").
     public static void Button(string name) {
-        Host.Find("GameHandler/UI/Canvas/Buttons_Left/" + name).GetComponent<Button_UI>().ClickFunc();
-        Run("frames 1");
+        string left = "GameHandler/UI/Canvas/Buttons_Left/";
+        string sub = name.Split('/')[0];
+        if (sub.StartsWith("Sub") && !Host.Find(left + sub).activeSelf) Run("click " + left + "SideDown/" + sub.Substring(3));
+        Run("click " + left + name);
     }
 
     public static Building B(string name) {
