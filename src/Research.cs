@@ -20,6 +20,11 @@ public static class Research {
 
 		public bool completed;
 
+		// Window_Lab writes the research into its text as it is.
+		public override string ToString() {
+			return NameReadable;
+		}
+
 		public Single(string Name, string NameReadable, GoodsType goodsType, int blueprintAmount, int researcherCount, bool unlockDefault) {
 			this.Name = Name;
 			this.NameReadable = NameReadable;

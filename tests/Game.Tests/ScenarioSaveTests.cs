@@ -41,18 +41,22 @@ public class ScenarioSaveTests {
         Boot();
         string scenarios = Application.dataPath + "/Resources/Scenarios/";
         File.Copy(scenarios + "dRobotSupplier.txt", scenarios + "dBuildingBasics.txt", true);
-        NewGame(0);
-        Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20);
-        Assert.Contains("Welcome! Build a Crafter.", Messages());
-        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
-        Assert.Null(B("Worker House 1"));
-        Button("SubHarvesters/dWood"); Tiles(23, 20); Run("tile 0 0 1", "frames 300");
-        Assert.Contains("Drag a Worker Route", Messages());
-        DragRoute(23, 20, 4, 2);
-        Assert.Contains("Your Workers carry the goods", Messages());
-        Assert.True(RunUntil(() => Messages().Contains("Build a Worker House"), 1800));
-        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
-        Assert.NotNull(B("Worker House 1"));
+        try {
+            NewGame(0);
+            Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20);
+            Assert.Contains("Welcome! Build a Crafter.", Messages());
+            Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+            Assert.Null(B("Worker House 1"));
+            Button("SubHarvesters/dWood"); Tiles(23, 20); Run("tile 0 0 1", "frames 300");
+            Assert.Contains("Drag a Worker Route", Messages());
+            DragRoute(23, 20, 4, 2);
+            Assert.Contains("Your Workers carry the goods", Messages());
+            Assert.True(RunUntil(() => Messages().Contains("Build a Worker House"), 1800));
+            Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+            Assert.NotNull(B("Worker House 1"));
+        } finally {
+            File.Delete(scenarios + "dBuildingBasics.txt");
+        }
     }
 
     [Fact]
