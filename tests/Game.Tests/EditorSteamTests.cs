@@ -1,0 +1,308 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static TestGame;
+
+// The scenario editor, the level editor's painter, and the Steam features, which the stand-in
+// refuses: each Steam test shows the refusal and what the game does with it.
+public class EditorSteamTests {
+
+    const string EditorUI = "GameHandler/UI/EditorCanvas/";
+    const string Map = EditorUI + "Editor_ScenarioMap";
+    const string Menu = "GameHandler/UI/Canvas/Window_Menu/";
+
+    static string Text(string path) {
+        return Host.Find(path).GetComponent<Text>().text;
+    }
+
+    // Types into an input field (made blank by Find where the code has not reached it yet).
+    static void Enter(string path, string text) {
+        int slash = path.LastIndexOf('/');
+        Host.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1)).GetComponent<InputField>().text = text;
+    }
+
+    // Editor rows all bear their prefab's name, so no path tells them apart: this clicks the
+    // button of the row whose text starts so, as "click" would.
+    static void ClickRow(string window, string rowText, string button) {
+        foreach (Transform row in Host.Find(window + "/Container/Container").transform) {
+            if (row.Find("Text").GetComponent<Text>().text.StartsWith(rowText)) {
+                EngineLoop.Click(row.Find(button).gameObject);
+                Run("frames 1");
+                return;
+            }
+        }
+        Assert.Fail("no row " + rowText);
+    }
+
+    // The path of the main menu row named so, in the given panel.
+    static string MenuRow(string panel, string name) {
+        foreach (Transform item in Host.Find("Canvas/" + panel + "/Container").transform) {
+            if (item.Find("Name").GetComponent<Text>().text == name) return "Canvas/" + panel + "/Container/" + item.name;
+        }
+        return null;
+    }
+
+    // The level editor is switched on in the inspector (LevelEditorHandler.editorEnabled): the
+    // game scene is built with it on, before its objects wake, and opened as a new scenario.
+    static void StartLevelEditor() {
+        Start("click Canvas/EditorBtn");
+        MethodInfo build = typeof(Scenes).GetMethod("BuildGameScene", BindingFlags.NonPublic | BindingFlags.Static);
+        SceneManager.RegisterScene("GameScene", () => {
+            build.Invoke(null, null);
+            Host.Find("LevelEditorHandler").GetComponent<LevelEditorHandler>().editorEnabled = true;
+        });
+        Run("click Canvas/Editor/NewBtn", "frames 4");
+    }
+
+    static StringWriter CaptureLog() {
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        return log;
+    }
+
+    // A scenario folder under Scenarios/, holding the built-in scenario under another readable name.
+    static void WriteScenarioFolder(string folder, string nameReadable) {
+        string text = Save_Load_Handler.GetUnCompressedString(File.ReadAllText(Application.dataPath + "/Resources/Scenarios/dRobotSupplier.txt"));
+        Directory.CreateDirectory(GameHandler.SCENARIOS_LOC + folder);
+        File.WriteAllText(GameHandler.SCENARIOS_LOC + folder + "/info.scn", Save_Load_Handler.GetCompressedString(text.Replace("Robot Supplier", nameReadable)));
+    }
+
+    [Fact]
+    public void TheEditorPanelsRowOpensACopyOfTheBuiltInScenarioUnderTheTypedName() {
+        Start("click Canvas/EditorBtn");
+        Enter("Canvas/Editor/NameInput", "Isle Copy");
+        Run("click Canvas/Editor/Container/Item0/Button", "frames 4");
+        Assert.True(GameHandler.isInEditorMode);
+        Assert.StartsWith("uIsleCopy_", Scenario_Info.sMapInfo.scenarioName);
+        Assert.Equal("Isle Copy", Scenario_Info.sMapInfo.scenarioNameReadable);
+        // The built-in's own data: its two contracts (the editor's blank template has none).
+        Assert.Equal(new[] { "dWood", "dVegetables" }, Scenario_Info.sContracts.contracts.ConvertAll(c => c.goods.type.Name));
+        Assert.Equal("Build a colony, research and craft.", Scenario_Info.sMapInfo.scenarioDescription);
+    }
+
+    [Fact]
+    public void ClickingTheDeliveryAndConstructionSpritesEditsTheirStartingGoods() {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        Run("click pfEditor_Delivery(Clone)/Sprite");
+        string row = EditorUI + "Editor_BuildingGoods/Container/Container/pfEditor_BuildingGoods_Item(Clone)/";
+        Assert.Equal("gWood", Host.Find(row + "Sprite").GetComponent<Image>().sprite.name);
+        Run("click " + row + "Add10Btn", "click " + row + "AddBtn");
+        Assert.Equal(11, Scenario_Info.sMapBuildings.deliveryStorageGoods.GetAmount(G("dWood")));
+        Assert.Equal("11", Text(row + "Text"));
+        Run("click pfEditor_Construction(Clone)/Sprite");
+        row = EditorUI + "Editor_ConstructionGoods/Container/Container/pfEditor_ConstructionGoods_Item(Clone)/";
+        Run("click " + row + "Rem10Btn");
+        Assert.Equal(50, Scenario_Info.sMapBuildings.constructionGoods.GetAmount(G("dWood")));
+    }
+
+    [Fact]
+    public void EditorMouseModesShowTheirHintAndMoveBuildingsAddIslandsAndRoutes() {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        string top = EditorUI + "Editor_TopMessage";
+        // Move building: the hint, then the next tile click places Main there (island 0 at 100,100).
+        Run("click pfEditor_Main(Clone)/MoveBtn");
+        Assert.Equal("Click to move building", Text(top + "/Text"));
+        Run("tile 105 106");
+        Assert.Equal(new Pathfinding.Pos(5, 6), Scenario_Info.sMapBuildings.mainPos);
+        Assert.False(Host.Find(top).activeSelf);
+        // New island: two corners.
+        ClickRow(Map, "Add Island", "AddBtn");
+        Assert.Equal("Click to set new Island Lower Left corner", Text(top + "/Text"));
+        Run("tile 150 100");
+        Assert.Equal("Click to set new Island Upper Right corner", Text(top + "/Text"));
+        Run("tile 160 112");
+        MapManager.MapSingle island = MapManager.GetMap()[1];
+        Assert.Equal(new[] { 150, 100, 10, 12 }, new[] { island.x, island.y, island.width, island.height });
+        Assert.Contains("Island 2: 10x12 at 150,100", Host.Run("show " + Map));
+        // New route: from the delivery storage to the port.
+        Run("click " + Map + "/RoutesBtn", "click " + EditorUI + "Editor_Routes/NewRouteBtn");
+        Assert.Equal("Click to select 'From' building", Text(top + "/Text"));
+        Run("click pfEditor_Delivery(Clone)/Sprite");
+        Assert.Equal("Click to select 'To' building", Text(top + "/Text"));
+        Run("click pfEditor_Port(Clone)/Sprite");
+        Scenario_Info.S_Routes.Single route = Assert.Single(Scenario_Info.sRoutes.routeList);
+        Assert.Equal("Delivery Storage > Port, Island 1", route.GetFromString() + " > " + route.GetToString());
+        Assert.True(Host.Find(EditorUI + "Editor_Routes").activeSelf);
+        Assert.False(Host.Find(EditorUI + "Editor_BuildingGoods").activeSelf);
+    }
+
+    [Fact]
+    public void TheScenarioMapsTabsAddAnObjectiveAndRaiseABuildingCost() {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        Run("click " + Map + "/Tabs/ObjectivesBtn");
+        Assert.Equal("OBJECTIVES", Text(Map + "/Title"));
+        ClickRow(Map, "Add Objective", "AddBtn");
+        Assert.Equal(new[] { "Complete the research Tier 2", "New Objective" }, Scenario_Info.sObjectives.objectiveList.ConvertAll(o => o.objectiveText));
+        Assert.Contains("2. New Objective [None]", Host.Run("show " + Map));
+        Run("click " + Map + "/Tabs/CostsBtn");
+        Scenario_Info.BuildingCost lab = Scenario_Info.costs.GetBuildingCosts()[0];
+        int gold = lab.buildCost.gold;
+        ClickRow(Map, "Lab:", "Add10Btn");
+        Assert.Equal(gold + 100, lab.buildCost.gold);
+    }
+
+    [Fact]
+    public void SaveAndSaveAsWriteScenarioFilesTheMainMenuListsForPlay() {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        string name = Scenario_Info.sMapInfo.scenarioName;
+        Run("key Escape", "click " + Menu + "SaveBtn");
+        Assert.Equal("Saved New Scenario", Text(Menu + "SaveText"));
+        string[] info = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfo(name));
+        Assert.Equal(new[] { name, "New Scenario" }, new[] { info[0], info[1] });
+        Enter(Menu + "NameInput", "Other Isle");
+        Run("click " + Menu + "SaveAsBtn");
+        string other = Scenario_Info.sMapInfo.scenarioName;
+        Assert.StartsWith("uOtherIsle_", other);
+        Assert.Equal("Other Isle", Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfo(other))[1]);
+        // The panel's own save button writes the current name again.
+        File.Delete(GameHandler.SCENARIOS_LOC + other + "/info.scn");
+        Run("click " + Map + "/SaveBtn");
+        Assert.True(File.Exists(GameHandler.SCENARIOS_LOC + other + "/info.scn"));
+        Run("click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/PlayBtn");
+        Assert.NotNull(MenuRow("Play", "New Scenario"));
+        Assert.NotNull(MenuRow("Play", "Other Isle"));
+        Directory.Delete(GameHandler.SCENARIOS_LOC + name, true);
+        Directory.Delete(GameHandler.SCENARIOS_LOC + other, true);
+    }
+
+    [Fact]
+    public void TheLevelEditorPaintsLandAndFertilityWithItsBrushAndSavesTheLevel() {
+        StartLevelEditor();
+        string buttons = EditorUI + "UIEditorButtons/";
+        Assert.True(Host.Find(EditorUI + "UIEditorButtons").activeSelf);
+        // Island 0's origin is 100,100.
+        Run("click " + buttons + "Land_1", "tile 105 105");
+        bool[,] land = MapManager.GetLandMap(0);
+        Assert.True(land[5, 5]);
+        Assert.False(land[6, 5]);
+        Run("click " + buttons + "Wood", "click " + buttons + "Fertility_3", "click " + buttons + "Brush_2", "tile 110 110");
+        int[,] wood = MapManager.GetFertilityMap(0, G("dWood"));
+        Assert.Equal(new[] { 3, 3, 3, 3 }, new[] { wood[9, 9], wood[11, 11], wood[9, 11], wood[11, 9] });
+        Assert.NotEqual(3, wood[12, 10]);
+        Run("click " + buttons + "SaveBtn");
+        Assert.Equal(MapManager.GetMap()[0].Save() + "#", File.ReadAllText(Application.dataPath + "/Resources/Levels/" + Scenario.name + ".txt"));
+    }
+
+    [Fact]
+    public void TheEditMapPanelSavesTheIslandUnderTheCameraAsASandboxTemplate() {
+        StartLevelEditor();
+        Assert.Equal("Island 1: 32x26, Port 26,2 Down", Text(EditorUI + "Editor_EditMap/Text"));
+        string file = Application.dataPath + "/Resources/SandboxIslands/_1.txt";
+        Run("click " + EditorUI + "Editor_EditMap/SaveSandboxBtn");
+        MapManager.MapSingle template = new MapManager.MapSingle(File.ReadAllText(file));
+        File.Delete(file);
+        Assert.Equal(new[] { 32, 26 }, new[] { template.width, template.height });
+    }
+
+    [Fact]
+    public void WithoutSteamStatsCountOnlyHereAndEachAchievementIsUnlockedAgain() {
+        StringWriter log = CaptureLog();
+        NewGame();
+        int days = Steamworks_Stats.stat_days;
+        int date = Clock.date;
+        Assert.True(RunUntil(() => Clock.date > date, 2000));
+        Assert.Equal(days + 1, Steamworks_Stats.stat_days);
+        // Steam never says an achievement is held, so the game unlocks it on every editor visit.
+        Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
+        Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
+        Assert.Equal(2, log.ToString().Split("Steam Achievement: openScenarioEditor").Length - 1);
+        Assert.Equal(days + 1, Steamworks_Stats.stat_days);
+    }
+
+    [Fact]
+    public void WinningARankedScenarioShowsTheScoreAndFindsNoLeaderboardToUploadTo() {
+        StringWriter log = CaptureLog();
+        NewGame();
+        Run("frames 30");
+        // The lab's call once Tier 2, the scenario's only objective, is researched.
+        Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
+        Run("frames 2");
+        Assert.True(Host.Find("GameHandler/UI/Canvas/Window_YouWin").activeSelf);
+        Assert.Equal("Days: " + Clock.date, Text("GameHandler/UI/Canvas/Window_YouWin/DaysText"));
+        Assert.Contains("Robot Supplier Days leaderboard not set!", log.ToString());
+        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log.ToString());
+        Assert.False(Steamworks_Stats.lead_RobotSupplierDays_set);
+    }
+
+    [Fact]
+    public void WithoutSteamAStaleWorkshopCopyIsNeitherSyncedNorRemovedAndStaysPlayable() {
+        Boot();
+        WriteScenarioFolder("_424242", "Workshop Isle");
+        try {
+            Start("click Canvas/PlayBtn");
+            Assert.True(Directory.Exists(GameHandler.SCENARIOS_LOC + "_424242"));
+            Assert.DoesNotContain("_424242", Workshop.GetUserPacks());
+            Run("click " + MenuRow("Play", "Workshop Isle") + "/Button", "frames 4");
+            Assert.Equal("_424242", Scenario.name);
+        } finally {
+            Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
+        }
+    }
+
+    [Fact]
+    public void UploadingAWorkshopPackWithoutSteamReportsTheFailure() {
+        Boot();
+        WriteScenarioFolder("uMyPack", "My Pack");
+        try {
+            Start("click Canvas/WorkshopBtn");
+            Run("click " + MenuRow("Workshop", "My Pack") + "/Button");
+            Assert.Equal("Upload failed", Text("Canvas/Workshop/StatusText"));
+            Assert.False(Directory.Exists(GameHandler.SCENARIOS_LOC + "_0"));
+        } finally {
+            Directory.Delete(GameHandler.SCENARIOS_LOC + "uMyPack", true);
+        }
+    }
+
+    [Fact]
+    public void ADownloadedWorkshopItemShowsAsDownloadedAndSubscribingToANewOneThrows() {
+        Boot();
+        WriteScenarioFolder("_424242", "Workshop Isle");
+        try {
+            Start("click Canvas/WorkshopBtn");
+            Enter("Canvas/Workshop/IdInput", "424242");
+            Run("click Canvas/Workshop/SubscribeBtn", "click Canvas/Workshop/PageBtn");
+            Assert.Equal("Downloaded", Text("Canvas/Workshop/StatusText"));
+            // Steam lists no subscriptions, so a new id is subscribed to; the call result for the
+            // answer is made only once Steam has started, so the click throws (a fault left as
+            // it is) and the status stays.
+            Enter("Canvas/Workshop/IdInput", "777");
+            TextWriter harnessErrors = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
+            Host.Run("click Canvas/Workshop/SubscribeBtn");
+            Console.SetError(harnessErrors);
+            Assert.Contains("NullReferenceException", errors.ToString());
+            Assert.Equal("Downloaded", Text("Canvas/Workshop/StatusText"));
+        } finally {
+            Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
+        }
+    }
+
+    [Fact]
+    public void OptionsAreKeptHereWhenTheCloudRefusesThem() {
+        StringWriter log = CaptureLog();
+        Start("click Canvas/OptionsBtn", "click Canvas/Window_Options/AudioBtn/Button", "click Canvas/Window_Options/Menu_Audio/Master_Right");
+        Run("click Canvas/Window_Options/ApplyBtn/Button");
+        Assert.Contains("Cloud Save: Failed", log.ToString());
+        Assert.Equal(6, PlayerPrefs.GetInt("MasterVolume", 0));
+        Assert.False(Host.Find("Canvas/Window_Options").activeSelf);
+    }
+
+    [Fact]
+    public void SteamOverlaysOpenNothingAndAPersonaNameIsUnknown() {
+        Start("click Canvas/StoreBtn", "click Canvas/ReviewBtn", "click Canvas/ForumsBtn");
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        // No window of the game asks for a persona name yet; scenario authors would.
+        MethodInfo persona = typeof(Workshop).Assembly.GetType("SteamManager").GetMethod("GetPersonaFromId");
+        string named = null;
+        Action<string> answer = name => named += name + ";";
+        Delegate answerDelegate = Delegate.CreateDelegate(persona.GetParameters()[1].ParameterType, answer.Target, answer.Method);
+        persona.Invoke(null, new object[] { "76561197960287930", answerDelegate });
+        persona.Invoke(null, new object[] { "76561190000000000", answerDelegate });
+        Assert.Equal("unknown;Placeholder Games;", named);
+    }
+}
