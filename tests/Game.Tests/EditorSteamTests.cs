@@ -131,6 +131,29 @@ public class EditorSteamTests {
     }
 
     [Fact]
+    public void EditorModesRefuseSmallOrInsideOutIslandsAndRoutesFromTheConstruction() {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        string warning = "GameHandler/UI/Canvas/Tooltip_UI_Warning/Text";
+        ClickRow(Map, "Add Island", "AddBtn");
+        Run("tile 150 100", "tile 155 120");
+        Assert.Equal("Island too small!", Text(warning));
+        ClickRow(Map, "Add Island", "AddBtn");
+        Run("tile 170 120", "tile 150 100");
+        Assert.StartsWith("Width or Height is negative!", Text(warning));
+        Assert.Single(MapManager.GetMap());
+        // The scale handle: the new far corner must also leave more than 5 tiles a side.
+        Run("click pfEditor_IslandScaleBtn(Clone)/Button", "tile 104 130");
+        Assert.Equal("Island too small!", Text(warning));
+        Assert.Equal(new[] { 32, 26 }, new[] { MapManager.GetMap()[0].width, MapManager.GetMap()[0].height });
+        // The construction has no outputs: the mode asks for a 'From' building again.
+        Run("click " + Map + "/RoutesBtn", "click " + EditorUI + "Editor_Routes/NewRouteBtn", "click pfEditor_Construction(Clone)/Sprite");
+        Assert.Equal("Construction does not have outputs!", Text(warning));
+        Assert.Equal("Click to select 'From' building", Text(EditorUI + "Editor_TopMessage/Text"));
+        Assert.Empty(Scenario_Info.sRoutes.routeList);
+        Assert.False(Host.Find(EditorUI + "Editor_ConstructionGoods").activeSelf);
+    }
+
+    [Fact]
     public void TheScenarioMapsTabsAddAnObjectiveAndRaiseABuildingCost() {
         Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         Run("click " + Map + "/Tabs/ObjectivesBtn");
