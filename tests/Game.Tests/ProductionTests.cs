@@ -67,6 +67,30 @@ public class ProductionTests {
         Assert.Equal(new[] { "Default Wood", "Mine" }, Names(wood.GetRecipe()));
     }
 
+    [Fact]
+    public void TheBlueprintEditorKeepsStartsOnTheRecipeUndoesAtMostFourWorkersAndNamesApart() {
+        NewGame();
+        BuildColony();
+        Crafting.Recipe wood = B("Wood 1").GetRecipe();
+        Run("click pfCrafter2(Clone)", "click " + Crafter + "Blueprints/NewBlueprintBtn");
+        Assert.False(Host.Find(Maker + "Program").activeSelf);
+        Run("click " + Maker + "AddCrafterBtn", "click " + Maker + "Program/StartLBtn", "click " + Maker + "Program/StartDBtn");
+        Assert.Equal("0,0", TextAt(Maker + "Crafters/Green/Pos"));
+        Run("click " + Maker + "Program/StartRBtn", "click " + Maker + "Program/StartUBtn");
+        Assert.Equal("1,1", TextAt(Maker + "Crafters/Green/Pos"));
+        Run("click " + Maker + "Program/Actions/GA", "click " + Maker + "Program/Actions/MR", "click " + Maker + "Program/UndoBtn");
+        Assert.Equal("Gather", TextAt(Maker + "Crafters/Green/Actions"));
+        for (int i = 0; i < 3; i++) Run("click " + Maker + "AddCrafterBtn");
+        Assert.True(Host.Find(Maker + "Crafters/Red").activeSelf);
+        Assert.False(Host.Find(Maker + "AddCrafterBtn").activeSelf);
+        Run("click " + Maker + "Crafters/Red/DeleteBtn", "click " + Maker + "Crafters/Yellow/DeleteBtn", "click " + Maker + "Crafters/Blue/DeleteBtn");
+        // A name already used for the recipe gets a number.
+        Host.Find(Maker + "NameInput").GetComponent<InputField>().text = "Default Wood";
+        Run("click " + Maker + "SaveBtn");
+        Assert.Equal(new[] { "Default Wood", "Default Wood 2" }, Names(wood));
+        Assert.Equal("dWood#BP#1,1#UCB#GA#UCB#None#BP#Default Wood 2", Crafting.GetAllBlueprints(wood)[1].Save());
+    }
+
     static string[] Names(Crafting.Recipe recipe) {
         return Crafting.GetAllBlueprints(recipe).ConvertAll(bp => bp.Name).ToArray();
     }
