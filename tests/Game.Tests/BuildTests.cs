@@ -1,0 +1,104 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+using static TestGame;
+
+// The build modes (jobs.md §3 D) driven from the left build menu, with the aids shown while placing:
+// the ghost, the cost bar, the cost tooltip and the build area.
+public class BuildTests {
+
+    const string Canvas = "GameHandler/UI/Canvas/";
+
+    [Fact]
+    public void AResearcherHouseShowsItsGhostCostAndAreaThenBuildsThreeByThreeForTenWood() {
+        NewGame();
+        Button("SubHousing/Researcher");
+        Assert.True(Host.Find(Canvas + "Buttons_Left/SubHousing/Researcher/Selected").activeSelf);
+        Assert.Equal(new Vector3(3, 3, 1), Ghost().Find("Area").localScale);
+        Assert.Equal("10", Text(Canvas + "CostBar/Goods1/Text"));
+        Assert.Equal("Wood x10", Text(Canvas + "Tooltip_CostBuilding/Text"));
+        Assert.Equal(Green, AreaCell(17, 21));
+        Assert.Equal(Red, AreaCell(B("Main").x, B("Main").y));
+        Tiles(17, 21);
+        Building_House house = (Building_House)B("Researcher House 1");
+        Assert.Equal(4, house.workerCountMax);
+        Assert.Same(house, MapManager.GetBuildingAt(19, 23, 0));
+        Assert.Equal(50, Wood());
+        // The mode stays on for the next house, the area now red under this one.
+        Assert.Equal(Red, AreaCell(19, 23));
+    }
+
+    [Fact]
+    public void ARedVialCrafterFromTheResearchMenuIsThreeByThreeAndTakesAWorkerAndFiveWood() {
+        NewGame();
+        Button("SubResearch/RedVial");
+        Assert.True(Host.Find(Canvas + "Buttons_Left/SubResearch/RedVial/Selected").activeSelf);
+        Assert.Equal(new Vector3(3, 3, 1), Ghost().Find("Area").localScale);
+        Assert.Equal("gRedVial", Ghost().Find("Icon").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("1", Text(Canvas + "CostBar/Workers/Text"));
+        Assert.Equal("5", Text(Canvas + "CostBar/Goods1/Text"));
+        Tiles(17, 21);
+        Building_Crafter crafter = (Building_Crafter)MapManager.GetBuildingAt(19, 23, 0);
+        Assert.Equal("dRed Vial", crafter.GetRecipe().Name);
+        Assert.Null(MapManager.GetBuildingAt(20, 23, 0));
+        Assert.Equal(55, Wood());
+        Assert.Equal(9, GameState.GetWorkersAvailable().workerCount);
+    }
+
+    [Fact]
+    public void ARightClickEndsTheBuildModeHidingEveryAidAndTheNextClickBuildsNothing() {
+        NewGame();
+        Run("key E"); Tiles(2, 19);
+        Assert.NotEmpty(RoadGhost());
+        RightClick(6, 19);
+        Assert.True(GameHandler.IsBuildModeIdle());
+        Assert.Empty(RoadGhost());
+        Button("SubHousing/Marketplace");
+        Assert.True(Ghost().gameObject.activeSelf && Host.Find(Canvas + "CostBar").activeSelf && Host.Find(Canvas + "Tooltip_CostBuilding").activeSelf);
+        RightClick(8, 20);
+        Assert.True(GameHandler.IsBuildModeIdle());
+        Assert.False(Ghost().gameObject.activeSelf);
+        Assert.False(Host.Find(Canvas + "CostBar").activeSelf);
+        Assert.False(Host.Find(Canvas + "Tooltip_CostBuilding").activeSelf);
+        Assert.Equal(-1, AreaCell(8, 20));
+        Assert.False(Host.Find(Canvas + "Buttons_Left/SubHousing").activeSelf);
+        Assert.False(Host.Find(Canvas + "Buttons_Left/SubHousing/Marketplace/Selected").activeSelf);
+        // Only a right click with no mode opens the mouse build menu.
+        Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        Tiles(8, 20);
+        Assert.Null(B("Marketplace 1"));
+        Assert.Equal(60, Wood());
+    }
+
+    static void RightClick(int x, int y) {
+        Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
+        Run("tile " + (origin.x + x) + " " + (origin.y + y) + " 1");
+    }
+
+    static GameObject[] RoadGhost() {
+        return System.Array.FindAll(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == "pfRoadGhost(Clone)");
+    }
+
+    static int Wood() {
+        return Building_Construction.instance.GetStorageCount(G("dWood"));
+    }
+
+    static Transform Ghost() {
+        return Host.Find("Building_Ghost").transform;
+    }
+
+    static string Text(string path) {
+        return Host.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    const int Clear = 0, Green = 1, Red = 2;
+
+    // The build area's colour at an island-0 cell: the atlas column of its quad.
+    static int AreaCell(int x, int y) {
+        GameObject area = Host.Find("Overlay_Building_Area_Manager/Overlay_Building_Area_0");
+        if (!area.activeSelf) return -1;
+        Mesh mesh = area.GetComponent<MeshFilter>().mesh;
+        int height = MapManager.GetMap()[0].GetMapHeight();
+        return Mathf.RoundToInt(mesh.uv[4 * (x * height + y)].x * 3);
+    }
+}
