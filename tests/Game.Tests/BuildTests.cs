@@ -46,6 +46,64 @@ public class BuildTests {
     }
 
     [Fact]
+    public void AScenarioWithAWasteRecipeShowsTheWasteDisposalButtonWhichBuildsAFourByFourSink() {
+        NewGame();
+        Assert.False(Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal").activeSelf);
+        // A scenario whose author added the waste recipe (the editor names new recipes "New
+        // Recipe", so it is renamed here), saved as a user scenario.
+        Crafting.Recipe waste = Crafting.Recipe.Load(Crafting.GetRecipe("dRed Vial").Save());
+        waste.Name = "dWaste";
+        waste.NameReadable = "Waste";
+        Crafting.NewRecipe(waste);
+        Scenario_Info.sMapInfo.scenarioNameReadable = "Waste Test";
+        Scenario_Info.SaveAs("uWasteTest");
+        try {
+            Start("click Canvas/PlayBtn");
+            Run("click Canvas/Play/Container/Item" + PlayRow("Waste Test") + "/Button", "frames 4");
+        } finally {
+            Directory.Delete(GameHandler.SCENARIOS_LOC + "uWasteTest", true);
+        }
+        Assert.Equal("uWasteTest", Scenario.name);
+        Run("click " + Canvas + "Buttons_Left/SideDown/WasteDisposal");
+        Assert.True(Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal/Selected").activeSelf);
+        Assert.Equal(new Vector3(4, 4, 1), Ghost().Find("Area").localScale);
+        Assert.Equal("1", Text(Canvas + "CostBar/Workers/Text"));
+        Assert.Equal("10", Text(Canvas + "CostBar/Goods1/Text"));
+        Tiles(17, 21);
+        Building_WasteDisposal sink = Assert.IsType<Building_WasteDisposal>(MapManager.GetBuildingAt(20, 24, 0));
+        Assert.Equal("Waste Disposal 1", sink.Name);
+        Assert.Equal("dWaste", sink.GetRecipe().Name);
+        Assert.Equal(50, Wood());
+        Assert.Equal(9, GameState.GetWorkersAvailable().workerCount);
+    }
+
+    [Fact]
+    public void TheConstructionModeHasNoButtonOrClickOfItsOwnSoOnlyAStaleStorageClickStillBuilds() {
+        NewGame();
+        // No button or key sets this mode; only the public SetBuildMode reaches it.
+        GameHandler.SetBuildMode(GameHandler.BuildMode.Construction);
+        Run("frames 1");
+        Assert.False(GameHandler.IsBuildModeIdle());
+        Assert.True(Ghost().gameObject.activeSelf);
+        Tiles(14, 2);
+        Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
+        // Entered from Storage, the storage click handler stays armed and builds once.
+        Run("key F");
+        GameHandler.SetBuildMode(GameHandler.BuildMode.Construction);
+        Tiles(14, 2, 20, 2);
+        Assert.IsType<Building_Storage>(MapManager.GetBuildingAt(14, 2, 0));
+        Assert.Null(MapManager.GetBuildingAt(20, 2, 0));
+        Assert.Equal(55, Wood());
+    }
+
+    // The main menu's Play list row that shows a scenario's readable name.
+    static int PlayRow(string name) {
+        for (int row = 0; ; row++) {
+            if (Text("Canvas/Play/Container/Item" + row + "/Name") == name) return row;
+        }
+    }
+
+    [Fact]
     public void ARightClickEndsTheBuildModeHidingEveryAidAndTheNextClickBuildsNothing() {
         NewGame();
         Run("key E"); Tiles(2, 19);
