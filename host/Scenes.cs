@@ -99,7 +99,8 @@ public static class Scenes {
     static void NewCamera() {
         GameObject cameraObject = new GameObject("Main Camera");
         cameraObject.tag = "MainCamera";
-        cameraObject.AddComponent<Camera>();
+        // The scene camera's zoom: the island in view, within the game's 40..300.
+        cameraObject.AddComponent<Camera>().orthographicSize = 150;
     }
 
     // A screen-space canvas: its centre at the screen's centre, in pixels.

@@ -12,6 +12,10 @@ public class BuildTests {
     [Fact]
     public void AResearcherHouseShowsItsGhostCostAndAreaThenBuildsThreeByThreeForTenWood() {
         NewGame();
+        // Engineers and experts are not available yet: their buttons are hidden and Y does nothing.
+        Assert.False(Host.Find(Canvas + "Buttons_Left/SubHousing/Engineer").activeSelf);
+        Run("key Y");
+        Assert.True(GameHandler.IsBuildModeIdle());
         Button("SubHousing/Researcher");
         Assert.True(Host.Find(Canvas + "Buttons_Left/SubHousing/Researcher/Selected").activeSelf);
         Assert.Equal(new Vector3(3, 3, 1), Ghost().Find("Area").localScale);
@@ -96,13 +100,6 @@ public class BuildTests {
         Assert.Equal(55, Wood());
     }
 
-    // The main menu's Play list row that shows a scenario's readable name.
-    static int PlayRow(string name) {
-        for (int row = 0; ; row++) {
-            if (Text("Canvas/Play/Container/Item" + row + "/Name") == name) return row;
-        }
-    }
-
     [Fact]
     public void ARightClickEndsTheBuildModeHidingEveryAidAndTheNextClickBuildsNothing() {
         NewGame();
@@ -126,6 +123,72 @@ public class BuildTests {
         Tiles(8, 20);
         Assert.Null(B("Marketplace 1"));
         Assert.Equal(60, Wood());
+    }
+
+    // The rules the placements rest on.
+
+    [Fact]
+    public void PlacementIsRefusedOnTakenGroundWhereNothingGrowsAndWithoutTheWoodAndNothingIsSpent() {
+        NewGame();
+        Building main = B("Main");
+        Run("key F"); Tiles(main.x, main.y);
+        Assert.Equal(new Color(1f, 0f, 0f, .4f), Ghost().Find("Area").GetComponent<SpriteRenderer>().color);
+        Assert.Single(Building_Storage.instanceList);
+        Button("SubHarvesters/dWood");
+        // A harvester's area leaves free land clear, over the fertility, and taken land red.
+        Assert.Equal(Clear, AreaCell(14, 2));
+        Assert.Equal(Red, AreaCell(main.x, main.y));
+        Tiles(14, 2);
+        Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
+        Assert.Equal("Fertility: 0", Ghost().Find("Fertility/Text").GetComponent<BitmapFontLabel>().text);
+        Assert.Equal("No fertility here!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+        Assert.Equal(60, Wood());
+        // Wood used up elsewhere: the cost bar turns red and the house is refused.
+        Building_Construction.instance.GrabGoods(new Goods(G("dWood"), 58));
+        Button("SubHousing/Researcher");
+        Assert.Equal(new Color(0f, 1f, 0f, .4f), Ghost().Find("Area").GetComponent<SpriteRenderer>().color);
+        Assert.Equal(1f, Host.Find(Canvas + "CostBar/Goods1/Text").GetComponent<UnityEngine.UI.Text>().color.r);
+        Assert.Equal(.25f, Host.Find(Canvas + "CostBar/Goods1/Text").GetComponent<UnityEngine.UI.Text>().color.g);
+        Tiles(14, 2);
+        Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
+        Assert.StartsWith("Not enough resources in Construction!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+        Assert.Equal(2, Wood());
+    }
+
+    [Fact]
+    public void EachLabNeedsTwoMoreResearchersThanTheLastSoFourResearchersAllowTwoLabs() {
+        NewGame();
+        BuildLab();
+        Assert.IsType<Building_Lab>(B("Lab 1"));
+        Button("SubResearch/Lab");
+        Assert.Equal("3", Text(Canvas + "CostBar/Researchers/Text"));
+        Tiles(13, 2);
+        Assert.IsType<Building_Lab>(B("Lab 2"));
+        Assert.Equal("5", Text(Canvas + "CostBar/Researchers/Text"));
+        Tiles(19, 2);
+        Assert.Null(B("Lab 3"));
+        Assert.Equal("Not enough Workers!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+    }
+
+    [Fact]
+    public void DemolishingGivesTheWoodBackButMainAndTheDeliveryRoadsStand() {
+        NewGame();
+        Building main = B("Main"), road = B("Road 1");
+        Run("key F"); Tiles(14, 2);
+        Assert.Equal(55, Wood());
+        Run("key B"); Tiles(15, 3, main.x, main.y, road.x, road.y);
+        Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
+        Assert.Equal(60, Wood());
+        Assert.Same(main, MapManager.GetBuildingAt(main.x, main.y, 0));
+        Assert.Same(road, MapManager.GetBuildingAt(road.x, road.y, 0));
+        Assert.Equal("Cannot demolish Delivery Roads!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+    }
+
+    // The main menu's Play list row that shows a scenario's readable name.
+    static int PlayRow(string name) {
+        for (int row = 0; ; row++) {
+            if (Text("Canvas/Play/Container/Item" + row + "/Name") == name) return row;
+        }
     }
 
     static void RightClick(int x, int y) {
