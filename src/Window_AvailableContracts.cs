@@ -53,6 +53,7 @@ public class Window_AvailableContracts : MonoBehaviour {
         for (int i = 0; i < availableList.Count; i++) {
             Contract.ContractInfo contractInfo = availableList[i];
             Transform item = Instantiate(pfWindow_AvailableContracts_AvailableItem);
+            item.name = "Item" + i;
             item.SetParent(container, false);
             item.localPosition = new Vector3(0, -25 * i, 0);
             SetGoods(item, contractInfo.GetGoodsType(), contractInfo.GetGoldPerGoodInflated(), Contractor.GetSprite(contractInfo.contractorName));
@@ -70,6 +71,7 @@ public class Window_AvailableContracts : MonoBehaviour {
         for (int i = 0; i < Contract.instanceList.Count; i++) {
             Contract contract = Contract.instanceList[i];
             Transform item = Instantiate(pfWindow_AvailableContracts_ActiveItem);
+            item.name = "Item" + i;
             item.SetParent(container, false);
             item.localPosition = new Vector3(0, -25 * i, 0);
             SetGoods(item, contract.GetGoodsType(), contract.GetGoldPerGoodInflated(), contract.contractor.GetSprite());
