@@ -219,6 +219,30 @@ public class ContractTests {
         Assert.Equal("" + GameStats.GetAverageReputation(), TextAt(charts + "/AvgReputation"));
     }
 
+    [Fact]
+    public void GrabsStopAtFiveContractsAndAmountsAtTheDeliveryLimit() {
+        PlayEdited(() => {
+            // Four more offers, paying less than vegetables.
+            Scenario_Info.S_Contracts contracts = Scenario_Info.sContracts;
+            foreach (GoodsType type in GoodsType.GetAllGoodTypes_Storage().Where(type => type != G("dWood") && type != G("dVegetables")).Take(4)) {
+                contracts.contracts.Add(new Contract.ContractInfo(contracts.GetUniqueId(), type, 5));
+            }
+        });
+        Run("key C", "click " + Offers + "Item1/GrabBtn", "click " + Offers + "Item2/GrabBtn");
+        Contract wood = Contract.instanceList[0];
+        // 15 goods a day at the delivery's first tier, shared by the held contracts.
+        for (int i = 0; i < 9; i++) Run("click " + Held + "Item0/AddAmountBtn");
+        Assert.Equal(13, wood.GetGoods().amt);
+        Assert.Equal(15, Contract.instanceList.Sum(c => c.GetGoods().amt));
+        // At the limit a grab takes a good from the largest contract.
+        Run("click " + Offers + "Item3/GrabBtn", "click " + Offers + "Item4/GrabBtn");
+        Assert.Equal(5, Contract.instanceList.Count);
+        Assert.Equal(11, wood.GetGoods().amt);
+        Run("click " + Offers + "Item5/GrabBtn");
+        Assert.Equal(5, Contract.instanceList.Count);
+        Assert.Contains("No free Contract slots!", Host.Run("show GameHandler/UI/Canvas/Tooltip_UI_Warning"));
+    }
+
     static string[] Rows(string container) {
         return Host.Find(container).transform.Cast<Transform>().Select(row => row.Find("Day").GetComponent<Text>().text + ": " + row.Find("Value").GetComponent<Text>().text).ToArray();
     }
