@@ -53,7 +53,7 @@ public class StartTests {
         Run("click Canvas/Workshop/CloseBtn");
         Assert.False(Host.Find("Canvas/Workshop").activeSelf);
         // The built-in scenario is listed under Play with its readable name.
-        Assert.False(string.IsNullOrEmpty(Host.Find("Canvas/Play/Container/Item0/Name").GetComponent<Text>().text));
+        Assert.Equal("Robot Supplier", Host.Find("Canvas/Play/Container/Item0/Name").GetComponent<Text>().text);
 
         Run("click Canvas/PlayBtn", "click Canvas/OptionsBtn");
         Assert.False(Host.Find("Canvas/Play").activeSelf);
@@ -169,5 +169,254 @@ public class StartTests {
             Run("frames 1");
         }
         return done();
+    }
+
+    [Fact]
+    public void TheCameraPansEdgeScrollsZoomsCentresAndTracksTheIslandItIsOver() {
+        // A sandbox, for islands to move between.
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Transform camera = Camera.main.transform;
+        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+        Vector3 start = camera.position;
+        Run("key W", "key A");
+        Assert.True(camera.position.y > start.y && camera.position.x < start.x);
+        // The mouse at the right edge scrolls right.
+        start = camera.position;
+        Input.mousePosition = new Vector3(Screen.width - 1, Screen.height / 2);
+        Run("frames 2");
+        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+        Assert.True(camera.position.x > start.x);
+        Assert.Equal(start.y, camera.position.y);
+
+        // Zoom steps of 40, with the keys and the wheel, the closest being 40.
+        float size = Camera.main.orthographicSize;
+        Run("key KeypadMinus", "frames 30");
+        Assert.Equal(size + 40, Camera.main.orthographicSize);
+        Input.SetAxis("Mouse ScrollWheel", 1f);
+        Run("frames 1");
+        Input.SetAxis("Mouse ScrollWheel", 0f);
+        Run("frames 30");
+        Assert.Equal(40, Camera.main.orthographicSize);
+
+        // A window's "centre" call moves the view to another island, which becomes the active one.
+        Assert.Equal(0, GameState.activeIslandId);
+        GameHandler.MoveCamera(MapManager.GetCenterPos(1));
+        Assert.True(RunUntil(() => GameState.activeIslandId == 1, 300));
+        // The centre key brings it back to Main.
+        Run("key Space");
+        Assert.True(RunUntil(() => Vector3.Distance(camera.position, Building_Main.instance.GetCenterWorldPosition() + new Vector3(0, 0, -10)) < 2, 300));
+        Assert.True(RunUntil(() => GameState.activeIslandId == 0, 30));
+    }
+
+    [Fact]
+    public void RightClickOpensTheBuildMenuAtTheMouseItsRowsSetTheModeAndRightClickCancelsIt() {
+        NewGame();
+        Run("tile 0 0 1");
+        Assert.True(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        // The rows are the build buttons the left menu shows; the locked Engineer house is left out.
+        GameObject road = MenuRow("Road");
+        Assert.Null(MenuRow("Engineer"));
+        EngineLoop.Click(road.transform.Find("Button").gameObject);
+        Run("frames 1");
+        Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        Assert.Equal(GameHandler.BuildMode.Road, Mode());
+        // With a mode on, a right click only ends it.
+        Run("tile 0 0 1");
+        Assert.Equal(GameHandler.BuildMode.None, Mode());
+        Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        // A right click toggles the menu; a left click in the world hides it.
+        Run("tile 0 0 1", "tile 0 0 1");
+        Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        Run("tile 0 0 1");
+        Assert.True(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+        Run("tile 0 0");
+        Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
+    }
+
+    static GameObject MenuRow(string name) {
+        foreach (Transform row in Host.Find(Canvas + "Window_MouseBuildMenu/Container").transform) {
+            if (row.Find("Name").GetComponent<Text>().text == name) return row.gameObject;
+        }
+        return null;
+    }
+
+    static GameHandler.BuildMode Mode() {
+        GameHandler.GetActiveBuildMode(out GameHandler.BuildMode mode, out Crafting.Recipe recipe, out Building_House.Type houseType);
+        return mode;
+    }
+
+    static Building_House.Type HouseType() {
+        GameHandler.GetActiveBuildMode(out GameHandler.BuildMode mode, out Crafting.Recipe recipe, out Building_House.Type houseType);
+        return houseType;
+    }
+
+    [Fact]
+    public void TheRotateKeyAndTheMiddleButtonTurnTheBuildingBeingPlaced() {
+        NewGame();
+        try {
+            Button("SubHousing/Marketplace");
+            Run("key R");
+            Tiles(8, 14);
+            Assert.Equal(Building.Layout.Left, B("Marketplace 1").layout);
+            Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
+            Run("tile " + origin.x + " " + origin.y + " 2", "tile " + origin.x + " " + origin.y + " 3");
+            Tiles(8, 10);
+            Assert.Equal(Building.Layout.Right, B("Marketplace 2").layout);
+            // Roads don't turn.
+            Run("key E", "key R", "tile 0 0 1");
+            Button("SubHousing/Marketplace");
+            Tiles(14, 4);
+            Assert.Equal(Building.Layout.Right, B("Marketplace 3").layout);
+        } finally {
+            // The layout is kept for the process, as the next game starts with it.
+            GameHandler.SetRotation(Building.Layout.Down);
+        }
+    }
+
+    [Fact]
+    public void ShortcutKeysPressTheShownSideMenuButtons() {
+        NewGame();
+        (string key, GameHandler.BuildMode mode)[] modes = { ("F", GameHandler.BuildMode.Storage), ("E", GameHandler.BuildMode.Road),
+            ("Q", GameHandler.BuildMode.NewRouteDrag), ("B", GameHandler.BuildMode.Demolish), ("T", GameHandler.BuildMode.House) };
+        foreach (var m in modes) {
+            Run("key " + m.key);
+            Assert.Equal(m.mode, Mode());
+        }
+        Run("key G");
+        Assert.Equal(Building_House.Type.Researcher, HouseType());
+        // The Engineer and Expert houses are locked: their buttons are hidden and their keys do nothing.
+        Run("key Y", "key H");
+        Assert.Equal(Building_House.Type.Researcher, HouseType());
+        foreach (string key in new[] { "V", "C", "X" }) Run("key " + key);
+        foreach (string window in new[] { "Window_Main", "Window_AvailableContracts", "Window_RouteList" }) Assert.True(Host.Find(Canvas + window).activeSelf);
+    }
+
+    [Fact]
+    public void TheMenuKeyOpensTheMenuThatSavesOpensTheOptionsControlsTheMusicAndGoesBackToTheMainMenu() {
+        NewGame();
+        string menu = Canvas + "Window_Menu/";
+        Run("key Escape");
+        Assert.True(Host.Find(Canvas + "Window_Menu").activeSelf);
+        string saves = Application.dataPath + "/Saves/";
+        Directory.CreateDirectory(saves);
+        string[] before = Directory.GetFiles(saves);
+        Run("click " + menu + "SaveBtn");
+        string save = Assert.Single(Directory.GetFiles(saves), file => Array.IndexOf(before, file) < 0);
+        File.Delete(save);
+        Assert.EndsWith("_Day_1.sav", save);
+        Assert.StartsWith("Saved at ", Host.Find(menu + "SaveText").GetComponent<Text>().text);
+
+        Run("click " + menu + "OptionsBtn");
+        Assert.False(Host.Find(Canvas + "Window_Menu").activeSelf);
+        Assert.True(Host.Find(Canvas + "Window_Options").activeSelf);
+        Run("click " + Canvas + "Window_Options/ApplyBtn/Button");
+        Assert.False(Host.Find(Canvas + "Window_Options").activeSelf);
+        Assert.True(Host.Find(Canvas + "Window_Menu").activeSelf);
+
+        // The music buttons act at once (the stand-in's clips are empty, so a new one starts each frame).
+        AudioSource music = Host.Find("Music_Player").GetComponent<AudioSource>();
+        AudioClip clip = music.clip;
+        EngineLoop.Click(Host.Find(menu + "SkipSongBtn"));
+        Assert.NotSame(clip, music.clip);
+        EngineLoop.Click(Host.Find(menu + "PauseMusicBtn"));
+        Assert.False(music.isPlaying);
+        EngineLoop.Click(Host.Find(menu + "ResumeMusicBtn"));
+        Assert.True(music.isPlaying);
+
+        Run("key Escape");
+        Assert.False(Host.Find(Canvas + "Window_Menu").activeSelf);
+        Run("key Escape", "click " + menu + "MainMenuBtn", "frames 4");
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheCloseKeyClosesEveryOpenWindow() {
+        NewGame();
+        Run("key V", "key C", "key X", "key Escape");
+        string[] windows = { "Window_Main", "Window_AvailableContracts", "Window_RouteList", "Window_Menu" };
+        foreach (string window in windows) Assert.True(Host.Find(Canvas + window).activeSelf);
+        Run("key Z");
+        foreach (string window in windows) Assert.False(Host.Find(Canvas + window).activeSelf);
+    }
+
+    [Fact]
+    public void TheSleepKeyPutsTheFrontCrafterWindowsBuildingToSleepAndWakesIt() {
+        NewGame();
+        Button("SubHarvesters/dWood");
+        Tiles(23, 20);
+        Run("tile 0 0 1", "click pfCrafter2(Clone)");
+        Building wood = B("Wood 1");
+        Transform window = Host.Find(Canvas + "pfWindow_Crafter(Clone)").transform;
+        Assert.Equal("SLEEP", window.Find("SleepBtn/Text").GetComponent<Text>().text);
+        Run("key L");
+        Assert.True(wood.IsSleeping());
+        Assert.Equal("RESUME", window.Find("SleepBtn/Text").GetComponent<Text>().text);
+        Run("key L");
+        Assert.False(wood.IsSleeping());
+    }
+
+    [Fact]
+    public void AUIButtonsClickRunsItsClickFunc() {
+        NewGame();
+        Assert.False(Host.Find(Canvas + "Window_Charts").activeSelf);
+        Run("click " + Canvas + "Buttons_Right/SideDown/Charts");
+        Assert.True(Host.Find(Canvas + "Window_Charts").activeSelf);
+    }
+
+    [Fact]
+    public void AWorldSpriteIgnoresAClickWhileThePointerIsOverTheUI() {
+        NewGame();
+        GameObject main = Host.Find("pfMain(Clone)");
+        // Over the UI: Unity still sends the sprite its mouse messages, through the panel in front.
+        EngineLoop.Hover(Host.Find(Canvas + "Buttons_Right/SideDown/Info"));
+        Assert.True(main.TryGetComponent(out Button_Sprite sprite));
+        typeof(Button_Sprite).GetMethod("OnMouseUpAsButton", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sprite, null);
+        Run("frames 1");
+        Assert.False(Host.Find(Canvas + "Window_Main").activeSelf);
+        Run("click pfMain(Clone)");
+        Assert.True(Host.Find(Canvas + "Window_Main").activeSelf);
+    }
+
+    [Fact]
+    public void ATooltipShowsItsTextWhileTheMouseIsOverItsButton() {
+        NewGame();
+        GameObject tooltip = Host.Find(Canvas + "Tooltip_UI");
+        GameObject button = Host.Find(Canvas + "Buttons_Right/SideDown/Contracts");
+        Assert.False(tooltip.activeSelf);
+        EngineLoop.Hover(button);
+        Run("frames 1");
+        Assert.True(tooltip.activeSelf);
+        Assert.Equal("Contracts [C]", tooltip.transform.Find("Text").GetComponent<Text>().text);
+        EngineLoop.Unhover(button);
+        Run("frames 1");
+        Assert.False(tooltip.activeSelf);
+    }
+
+    [Fact]
+    public void TheCameraStaysOnTheMapAndWithinTheZoomLimits() {
+        NewGame();
+        // The mouse in the bottom-left corner scrolls until the map's edge.
+        Input.mousePosition = Vector3.zero;
+        Run("frames 400");
+        Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
+        for (int i = 0; i < 8; i++) Run("key KeypadMinus");
+        Run("frames 60");
+        Assert.Equal(300, Camera.main.orthographicSize);
+    }
+
+    [Fact]
+    public void ShortcutKeysAreOffWhileANameIsTyped() {
+        NewGame();
+        Button("SubHarvesters/dWood");
+        Tiles(23, 20);
+        Run("tile 0 0 1", "click pfCrafter2(Clone)", "click " + Canvas + "pfWindow_Crafter(Clone)/Blueprints/NewBlueprintBtn");
+        string maker = Canvas + "Window_BlueprintMaker/";
+        Assert.True(Host.Find(Canvas + "Window_BlueprintMaker").activeSelf);
+        Run("click " + maker + "NameInput", "key E", "key Escape");
+        Assert.Equal(GameHandler.BuildMode.None, Mode());
+        Assert.False(Host.Find(Canvas + "Window_Menu").activeSelf);
+        // Clicking elsewhere leaves the field, and the keys work again.
+        Run("click " + maker + "Title", "key E");
+        Assert.Equal(GameHandler.BuildMode.Road, Mode());
     }
 }
