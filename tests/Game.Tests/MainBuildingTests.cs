@@ -137,6 +137,55 @@ public class MainBuildingTests {
         Assert.Same(port, MapManager.GetPort(2));
     }
 
+    [Fact]
+    public void TheMainWindowCancelsAQueuedRecipeAndSleepsAndCancelsTheRunningOne() {
+        NewGame();
+        Building port = B("Port 1");
+        port.AddGoods(new Goods(G("dWood"), 8));
+        Run("key V");
+        Run("click " + Main + "Recipes/Airship/CraftBtn", "click " + Main + "Recipes/Token1/CraftBtn");
+        Run("click " + Main + "Queue/Container/pfWindow_Main_QueueItem(Clone)/CancelBtn");
+        Assert.Null(Building_Main.GetQueuedRecipeAt(0));
+        Assert.Equal(0, Count(Host.Run("show " + Main + "Queue/Container"), "QueueItem"));
+        Building_Main.CrafterSingle slot = Building_Main.instance.GetCrafterSingle(0);
+        Run("click " + Main + "SleepBtn");
+        Assert.True(slot.IsSleeping());
+        Assert.Contains("\"RESUME\"", Host.Run("show " + Main + "SleepBtn/Text"));
+        // Asleep, the slot sends no airship: only the one already out fetches its wood.
+        int wood = port.GetStorageCount(G("dWood")) - slot.airships.Count;
+        Run("frames 600");
+        Assert.Equal(wood, port.GetStorageCount(G("dWood")));
+        Assert.Empty(slot.airships);
+        Run("click " + Main + "CancelBtn");
+        Assert.Null(slot.recipe);
+        Assert.False(slot.IsSleeping());
+        Assert.Contains("\"EMPTY\"", Host.Run("show " + Main + "Slots/Slot1/Name"));
+        Assert.False(Host.Find(Main + "CancelBtn").activeSelf);
+        Run("frames 1500");
+        Assert.Empty(AirshipStorage.instanceList);
+    }
+
+    [Fact]
+    public void TheShipWindowRefusesAnUpgradeWithoutATokenAPickOtherThanAPortAndARouteWithoutGoods() {
+        Sandbox();
+        Building_Main.AddToken(1, 1);
+        ClickSprite("pfColonizeBtn(Clone)", MapManager.GetCenterPos(2));
+        ShipTrading ship = Assert.Single(ShipTrading.instanceList);
+        Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
+        Run("click pfShipTrading(Clone)", "click " + Ship + "UpgradeBtn");
+        Assert.Equal(0, ship.tier);
+        Run("click " + Ship + "RouteInspector/FromBtn", "click pfStorage(Clone)");
+        Assert.Contains("\"SELECT\"", Host.Run("show " + Ship + "RouteInspector/FromBtn"));
+        Assert.Contains("Ships only travel between Ports", Host.Run("show GameHandler/UI/Canvas/Tooltip_UI_Warning"));
+        Run("click " + Ship + "RouteInspector/FromBtn");
+        ClickSprite("pfPort(Clone)", Building_Port.instanceList[0].GetCenterWorldPosition());
+        Run("click " + Ship + "RouteInspector/ToBtn");
+        ClickSprite("pfPort(Clone)", Building_Port.instanceList[1].GetCenterWorldPosition());
+        Run("click " + Ship + "SetRouteBtn");
+        Assert.False(ship.HasRoute());
+        Assert.Contains("Select 'From', 'To' and Goods", Host.Run("show GameHandler/UI/Canvas/Tooltip_UI_Warning"));
+    }
+
     // A sandbox game on four islands.
     static void Sandbox() {
         Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
