@@ -107,7 +107,8 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public float length { get { return 0f; } }
+        // The files are blank placeholders for music and sounds: each counts as a minute long.
+        public float length { get { return 60f; } }
     }
 
     public sealed class AudioSource : Behaviour
@@ -121,7 +122,11 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        // Stand-in-only: the clip and volume of the last PlayOneShot.
+        public AudioClip oneShotClip;
+        public float oneShotVolume;
+
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotClip = clip; oneShotVolume = volumeScale; }
         public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
     }
