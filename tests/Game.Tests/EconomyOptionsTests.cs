@@ -96,4 +96,135 @@ public class EconomyOptionsTests {
         Assert.Equal(Clock.Speed.Normal, Clock.speed);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    // The options are a process's statics: each test that changes them starts and ends with a new
+    // process's (the next boot reads them again).
+    static void FreshOptions() {
+        Options.isInit = false;
+    }
+
+    [Fact]
+    public void TheMainMenusOptionsWindowScalesTheUiSetsTheMusicVolumeAndKeepsAConfirmedVideoMode() {
+        FreshOptions();
+        try {
+            Start("click Canvas/OptionsBtn");
+            string window = "Canvas/Window_Options";
+            Assert.True(Host.Find(window).activeSelf);
+            Assert.True(Host.Find(window + "/Menu_Video").activeSelf);
+            Run("click " + window + "/Menu_Video/UIScaling_Right");
+            Assert.Equal(1, Options.UIScaling);
+            Assert.Equal("1", Text(window + "/Menu_Video/UIScaling"));
+            Assert.Equal(0.6f, Host.Find("Canvas").transform.localScale.x, 3);
+            Run("click " + window + "/AudioBtn/Button");
+            Assert.True(Host.Find(window + "/Menu_Audio").activeSelf);
+            Run("click " + window + "/Menu_Audio/Music_Right");
+            Assert.Equal("6", Text(window + "/Menu_Audio/Music"));
+            Assert.Equal(0.6f, Host.Find("Music_Player").GetComponent<AudioSource>().volume, 3);
+            // Fullscreen is a video change: the big button applies it and asks.
+            Run("click " + window + "/VideoBtn/Button");
+            Assert.True(Options.Fullscreen);
+            Run("click " + window + "/Menu_Video/Fullscreen");
+            Assert.False(Options.Fullscreen);
+            Run("click " + window + "/ApplyBtn/Button");
+            Assert.False(Screen.fullScreen);
+            Assert.True(Host.Find("Canvas/Question_Dialog").activeSelf);
+            Assert.Equal("Keep resolution settings?", Text("Canvas/Question_Dialog/Text"));
+            Run("click Canvas/Question_Dialog/YesBtn", "frames 4");
+            Assert.Equal(0, PlayerPrefs.GetInt("Fullscreen", 1));
+            Assert.Equal(1, PlayerPrefs.GetInt("UIScaling", 0));
+            Assert.Equal(6, PlayerPrefs.GetInt("MusicVolume", 0));
+            // The main menu is loaded again, its options window closed.
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.False(Host.Find(window).activeSelf);
+        } finally {
+            FreshOptions();
+        }
+    }
+
+    [Fact]
+    public void ARebindingFromTheGameMenuDrivesTheGameAtOnceAndIsReadAtTheNextStartWhileSteamRefusesTheCloud() {
+        FreshOptions();
+        TextWriter stdout = System.Console.Out;
+        try {
+            NewGame();
+            string window = UI + "Window_Options";
+            Run("key Escape", "click " + UI + "Window_Menu/OptionsBtn");
+            Assert.True(Host.Find(window).activeSelf);
+            Assert.False(Host.Find(UI + "Window_Menu").activeSelf);
+            Run("click " + window + "/ControlsBtn/Button");
+            string row = window + "/Menu_Controls/Container/Container/SpeedPause/Btn";
+            Run("click " + row + "/Button");
+            Assert.True(Host.Find(window + "/ClickBlocker").activeSelf);
+            Run("key P");
+            Assert.Equal(KeyCode.P, Options.K_SpeedPause);
+            Assert.Equal("P", Text(row + "/Text"));
+            Assert.False(Host.Find(window + "/ClickBlocker").activeSelf);
+            // Back saves the options and returns to the game menu; Steam refuses the cloud copy.
+            StringWriter log = new StringWriter();
+            System.Console.SetOut(log);
+            Run("click " + window + "/ApplyBtn/Button");
+            Assert.Contains("Cloud Save: Failed", log.ToString());
+            Assert.Equal("P", PlayerPrefs.GetString("K_SpeedPause", ""));
+            Assert.False(Host.Find(window).activeSelf);
+            Assert.True(Host.Find(UI + "Window_Menu").activeSelf);
+            Run("key Escape", "key BackQuote");
+            Assert.False(Clock.IsPaused());
+            Run("key P");
+            Assert.True(Clock.IsPaused());
+            // The next start (Dont_Destroy_Creator's Options.init) reads the saved binding; Steam,
+            // refused, never starts the cloud restore, and one asked for finds no file and keeps it.
+            Options.isInit = false;
+            Options.K_SpeedPause = KeyCode.BackQuote;
+            Options.init();
+            Assert.Equal(KeyCode.P, Options.K_SpeedPause);
+            Options.Cloud_Load();
+            Assert.Contains("Cloud Load: Failed", log.ToString());
+            Assert.Equal(KeyCode.P, Options.K_SpeedPause);
+        } finally {
+            System.Console.SetOut(stdout);
+            FreshOptions();
+        }
+    }
+
+    [Fact]
+    public void TheGameMenuSkipsPausesAndResumesTheMusic() {
+        NewGame();
+        AudioSource music = Host.Find("Music_Player").GetComponent<AudioSource>();
+        Assert.Equal("progress", music.clip.name);
+        Run("key Escape", "click " + UI + "Window_Menu/SkipSongBtn");
+        Assert.Equal("sunshine", music.clip.name);
+        Assert.True(music.isPlaying);
+        // Paused longer than the song: it waits, and goes on where it was.
+        Run("click " + UI + "Window_Menu/PauseMusicBtn", "frames 2000");
+        Assert.False(music.isPlaying);
+        Assert.Equal("sunshine", music.clip.name);
+        Run("click " + UI + "Window_Menu/ResumeMusicBtn");
+        Assert.True(music.isPlaying);
+        Assert.Equal("sunshine", music.clip.name);
+        Assert.True(RunUntil(() => music.clip.name == "lifesFantastic", 1900));
+        Assert.True(music.isPlaying);
+    }
+
+    [Fact]
+    public void SoundsAreSilentWhileTheSceneStartsThenPlayAtTheSoundVolumeOption() {
+        FreshOptions();
+        try {
+            NewGame();
+            AudioSource sounds = Host.Find("Sound_Manager").GetComponent<AudioSource>();
+            // The clock's start set the speed twice, silently.
+            Assert.Null(sounds.oneShotClip);
+            Run("key Alpha3");
+            Assert.Equal("TimeSwoosh", sounds.oneShotClip.name);
+            Assert.Equal(1f, sounds.oneShotVolume);
+            Run("key Escape", "click " + UI + "Window_Menu/OptionsBtn", "click " + UI + "Window_Options/AudioBtn/Button");
+            for (int i = 0; i < 4; i++) Run("click " + UI + "Window_Options/Menu_Audio/Sound_Left");
+            Assert.Equal("6", Text(UI + "Window_Options/Menu_Audio/Sound"));
+            Run("click " + UI + "Window_Options/ApplyBtn/Button", "key Escape");
+            Run("key F"); Tiles(14, 2); Run("tile 0 0 1");
+            Assert.Equal("Building", sounds.oneShotClip.name);
+            Assert.Equal(0.6f, sounds.oneShotVolume, 3);
+        } finally {
+            FreshOptions();
+        }
+    }
 }
