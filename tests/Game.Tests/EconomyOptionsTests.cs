@@ -104,7 +104,7 @@ public class EconomyOptionsTests {
     }
 
     [Fact]
-    public void TheMainMenusOptionsWindowScalesTheUiSetsTheMusicVolumeAndKeepsAConfirmedVideoMode() {
+    public void TheMainMenusOptionsWindowScalesTheUiSetsVSyncAndTheMusicVolumeAndKeepsAConfirmedResolution() {
         FreshOptions();
         try {
             Start("click Canvas/OptionsBtn");
@@ -115,22 +115,26 @@ public class EconomyOptionsTests {
             Assert.Equal(1, Options.UIScaling);
             Assert.Equal("1", Text(window + "/Menu_Video/UIScaling"));
             Assert.Equal(0.6f, Host.Find("Canvas").transform.localScale.x, 3);
+            Run("click " + window + "/Menu_Video/VSync");
+            Assert.True(Host.Find(window + "/Menu_Video/VSync/Check").activeSelf);
+            Assert.Equal(1, QualitySettings.vSyncCount);
             Run("click " + window + "/AudioBtn/Button");
             Assert.True(Host.Find(window + "/Menu_Audio").activeSelf);
+            Assert.False(Host.Find(window + "/Menu_Video").activeSelf);
             Run("click " + window + "/Menu_Audio/Music_Right");
             Assert.Equal("6", Text(window + "/Menu_Audio/Music"));
             Assert.Equal(0.6f, Host.Find("Music_Player").GetComponent<AudioSource>().volume, 3);
-            // Fullscreen is a video change: the big button applies it and asks.
-            Run("click " + window + "/VideoBtn/Button");
-            Assert.True(Options.Fullscreen);
-            Run("click " + window + "/Menu_Video/Fullscreen");
-            Assert.False(Options.Fullscreen);
+            // A resolution is a video change: the big button applies it and asks.
+            Run("click " + window + "/VideoBtn/Button", "click " + window + "/Menu_Video/Resolution_Right");
+            Assert.Equal("1920x1080", Text(window + "/Menu_Video/Resolution"));
+            Assert.Equal(1280, Screen.width);
             Run("click " + window + "/ApplyBtn/Button");
-            Assert.False(Screen.fullScreen);
+            Assert.Equal(1920, Screen.width);
             Assert.True(Host.Find("Canvas/Question_Dialog").activeSelf);
             Assert.Equal("Keep resolution settings?", Text("Canvas/Question_Dialog/Text"));
             Run("click Canvas/Question_Dialog/YesBtn", "frames 4");
-            Assert.Equal(0, PlayerPrefs.GetInt("Fullscreen", 1));
+            Assert.Equal(1920, PlayerPrefs.GetInt("ResolutionWidth", 0));
+            Assert.Equal(1, PlayerPrefs.GetInt("VSyncCount", 0));
             Assert.Equal(1, PlayerPrefs.GetInt("UIScaling", 0));
             Assert.Equal(6, PlayerPrefs.GetInt("MusicVolume", 0));
             // The main menu is loaded again, its options window closed.
@@ -223,6 +227,54 @@ public class EconomyOptionsTests {
             Run("key F"); Tiles(14, 2); Run("tile 0 0 1");
             Assert.Equal("Building", sounds.oneShotClip.name);
             Assert.Equal(0.6f, sounds.oneShotVolume, 3);
+        } finally {
+            FreshOptions();
+        }
+    }
+
+    [Fact]
+    public void AStoryPopupsPauseRefusesTheSpeedKeysUntilItIsClosedThenTheSpeedComesBack() {
+        NewGame();
+        Run("key Alpha3");
+        // A scenario popup that pauses (Scenario_Info's call).
+        Window_Popup.Show("Title", "Text", 400, 300, true, 0f);
+        Assert.True(Clock.IsPaused());
+        Run("key BackQuote", "key Alpha1", "key Alpha3");
+        Assert.True(Clock.IsPaused());
+        Assert.Equal(0f, Time.timeScale);
+        Run("click " + UI + "Window_Popup/CloseBtn");
+        Assert.Equal(Clock.Speed.Ultra, Clock.speed);
+        Assert.Equal(5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AnUnconfirmedResolutionRevertsOnNoOrAfterTenSecondsAndARebindOntoAUsedKeySwapsThem() {
+        FreshOptions();
+        try {
+            Start("click Canvas/OptionsBtn");
+            string window = "Canvas/Window_Options";
+            Run("click " + window + "/Menu_Video/Resolution_Right", "click " + window + "/ApplyBtn/Button");
+            Assert.Equal(1920, Screen.width);
+            Run("click Canvas/Question_Dialog/NoBtn");
+            Assert.Equal(1280, Screen.width);
+            Assert.Equal(1280, Options.ResolutionWidth);
+            Assert.Equal("1280x720", Text(window + "/Menu_Video/Resolution"));
+            // Unanswered, the dialog goes and the resolution comes back after 10 s.
+            Run("click " + window + "/Menu_Video/Resolution_Right", "click " + window + "/ApplyBtn/Button", "frames 290");
+            Assert.Equal(1920, Screen.width);
+            Run("frames 20");
+            Assert.Equal(1280, Screen.width);
+            Assert.False(Host.Find("Canvas/Question_Dialog").activeSelf);
+            // The pause key onto the road's key: the road takes the pause's old key. Shift is read
+            // apart from the other keys.
+            Run("click " + window + "/ControlsBtn/Button");
+            string rows = window + "/Menu_Controls/Container/Container/";
+            Run("click " + rows + "SpeedPause/Btn/Button", "key E");
+            Assert.Equal(KeyCode.E, Options.K_SpeedPause);
+            Assert.Equal(KeyCode.BackQuote, Options.K_Road);
+            Assert.Equal("BackQuote", Text(rows + "K_Road/Btn/Text"));
+            Run("click " + rows + "K_Road/Btn/Button", "key LeftShift");
+            Assert.Equal(KeyCode.LeftShift, Options.K_Road);
         } finally {
             FreshOptions();
         }
