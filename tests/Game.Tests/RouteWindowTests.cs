@@ -97,4 +97,134 @@ public class RouteWindowTests {
         Assert.Empty(WorkerRoute.instanceList);
         Assert.Null(Host.Find(row));
     }
+
+    [Fact]
+    public void TheColonizeButtonShowsTheMissingTokenAndOnceItIsThereBuildsAPortAndSendsAShip() {
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        string colonize = "pfColonizeBtn(Clone)/Sprite";
+        // The pointer over the button shows the cost on the left, the token missing in red.
+        EngineLoop.Hover(Host.Find(colonize));
+        string token = Canvas + "LeftBar/LeftCostBar/Token2";
+        Assert.Equal("Token2 (640,360)\n  Text (640,360) \"1\"\n", Host.Run("show " + token));
+        Assert.Equal(new Color(1f, .25f, .25f), Host.Find(token + "/Text").GetComponent<UnityEngine.UI.Text>().color);
+        Run("click " + colonize);
+        Assert.False(MapManager.IsIslandColonized(1));
+        Assert.False(Host.Find(Canvas + "LeftBar/LeftCostBar").activeSelf);
+        // A blue token crafted at Main (J43).
+        Building_Main.AddToken(2, 1);
+        Run("click " + colonize);
+        Assert.True(MapManager.IsIslandColonized(1));
+        Assert.Equal(0, Building_Main.token2);
+        Assert.Same(Building_Port.instanceList[1], MapManager.GetMap()[1].GetPort());
+        Assert.Single(ShipTrading.instanceList);
+    }
+
+    // Tier 2 researched (the lab's call, J42) and green tokens crafted (Main's, J43): what the
+    // first upgrades ask.
+    static void Tier2AndTokens(int tokens) {
+        Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), true);
+        Building_Main.AddToken(1, tokens);
+    }
+
+    [Fact]
+    public void UpgradingTheDeliveryInItsWindowSpendsATokenAndHiresTransporters() {
+        NewGame();
+        Tier2AndTokens(1);
+        int transporters = UnitDeliveryTransporter.instanceList.Count;
+        Run("click pfDelivery(Clone)", "click " + Canvas + "pfWindow_Delivery(Clone)/UpgradeBtn");
+        Assert.Equal(1, B("Delivery").tier);
+        Assert.Equal(0, Building_Main.token1);
+        Assert.Equal(transporters + 2, UnitDeliveryTransporter.instanceList.Count);
+        Assert.Contains("\"Tier 2\"", Host.Run("show " + Canvas + "pfWindow_Delivery(Clone)/Tier"));
+    }
+
+    [Fact]
+    public void ThePortWindowRowsShowTheRaisedCapsAfterItsUpgrade() {
+        NewGame();
+        Tier2AndTokens(1);
+        string window = Canvas + "pfWindow_Port(Clone)";
+        Run("click pfPort(Clone)");
+        Assert.Contains("\"0/50\"", Host.Run("show " + window + "/GoodsContainer/Goods1/Count"));
+        Run("click " + window + "/UpgradeBtn", "frames 15");
+        Assert.Equal(70, B("Port 1").GetStorageMax(G("dWood")));
+        Assert.Contains("\"0/70\"", Host.Run("show " + window + "/GoodsContainer/Goods1/Count"));
+    }
+
+    [Fact]
+    public void TheConstructionWindowShowsItsAirshipsBusyWhileTheyBuildAndClosesWithItsButton() {
+        NewGame();
+        string window = Canvas + "pfWindow_Construction(Clone)";
+        Run("click pfConstruction(Clone)");
+        Assert.Contains("\"Idle\"", Host.Run("show " + window + "/AirshipContainer/Airship1"));
+        Run("key F"); Tiles(14, 2); Run("tile 0 0 1", "frames 30");
+        Assert.Contains("\"Busy\"", Host.Run("show " + window + "/AirshipContainer/Airship1"));
+        Run("click " + window + "/CloseBtn", "frames 1");
+        Assert.Null(Host.Find(window));
+        Assert.Empty(Window_Construction.instanceDic);
+    }
+
+    [Fact]
+    public void UpgradingAHouseInItsWindowFillsItWithTwiceTheWorkers() {
+        NewGame();
+        BuildColony();
+        Tier2AndTokens(1);
+        int workers = GameState.GetWorkerCount().workerCount;
+        string window = Canvas + "pfWindow_House(Clone)";
+        Run("click pfHouse_Worker(Clone)");
+        Assert.Contains("\"10/10\"", Host.Run("show " + window + "/Workers"));
+        Run("click " + window + "/UpgradeBtn", "frames 15");
+        Building_House house = (Building_House)B("Worker House 1");
+        Assert.Equal(1, house.tier);
+        Assert.Equal(0, Building_Main.token1);
+        Assert.Equal(20, house.workerCount);
+        Assert.Equal(workers + 10, GameState.GetWorkerCount().workerCount);
+        Assert.Contains("\"20/20\"", Host.Run("show " + window + "/Workers"));
+    }
+
+    [Fact]
+    public void ASleepingMarketplaceFreesItsWorkerUntilItResumes() {
+        NewGame();
+        BuildColony();
+        int used = GameState.GetWorkersUsed().workerCount;
+        string sleep = Canvas + "pfWindow_Marketplace(Clone)/SleepBtn";
+        Run("click pfMarketplace_UD(Clone)", "click " + sleep);
+        Assert.True(B("Marketplace 1").IsSleeping());
+        Assert.Equal(used - 1, GameState.GetWorkersUsed().workerCount);
+        Assert.Contains("\"RESUME\"", Host.Run("show " + sleep + "/Text"));
+        Run("click " + sleep);
+        Assert.False(B("Marketplace 1").IsSleeping());
+        Assert.Equal(used, GameState.GetWorkersUsed().workerCount);
+    }
+
+    [Fact]
+    public void ASleepingCrafterStopsHarvestingAndShowsItUntilItResumes() {
+        NewGame();
+        BuildColony();
+        Building wood = B("Wood 1");
+        int used = GameState.GetWorkersUsed().workerCount;
+        string sleep = Canvas + "pfWindow_Crafter(Clone)/SleepBtn";
+        Run("click pfCrafter2(Clone)", "click " + sleep, "frames 15");
+        Assert.True(wood.IsSleeping());
+        Assert.Equal(used - 1, GameState.GetWorkersUsed().workerCount);
+        Assert.True(Host.Find("pfCrafter2(Clone)/SleepingIcon").activeSelf);
+        int harvested = wood.GetStorageCount(G("dWood"));
+        Run("frames 900");
+        Assert.Equal(harvested, wood.GetStorageCount(G("dWood")));
+        Run("click " + sleep);
+        Assert.False(wood.IsSleeping());
+        Assert.Equal(used, GameState.GetWorkersUsed().workerCount);
+        Assert.True(RunUntil(() => wood.GetStorageCount(G("dWood")) > harvested, 900));
+    }
+
+    [Fact]
+    public void TheLabWindowPicksTheResearchTheLabWorksOn() {
+        NewGame();
+        BuildLab();
+        Run("frames 600");
+        Run("click pfLab(Clone)", "click " + Canvas + "pfWindow_Lab(Clone)/PickResearchBtn");
+        Run("click " + Canvas + "Window_PickResearch/Container/Container/sTier2/Button");
+        Assert.Same(Research.GetResearchSingle("sTier2"), ((Building_Lab)B("Lab 1")).researchSingle);
+        Assert.False(Host.Find(Canvas + "Window_PickResearch").activeSelf);
+        Assert.DoesNotContain("\"-\"", Host.Run("show " + Canvas + "pfWindow_Lab(Clone)/GoodsType"));
+    }
 }
