@@ -227,4 +227,26 @@ public class RouteWindowTests {
         Assert.False(Host.Find(Canvas + "Window_PickResearch").activeSelf);
         Assert.DoesNotContain("\"-\"", Host.Run("show " + Canvas + "pfWindow_Lab(Clone)/GoodsType"));
     }
+
+    [Fact]
+    public void AStorageRouteToAWasteDisposalCarriesWasteAndItsWindowRowHiresWorkers() {
+        NewGame();
+        BuildColony();
+        // No shipped scenario lists the waste recipe, so its build button stays hidden; this
+        // stands for one that does: the recipe, and the button UIButtonsLeft.Init then shows.
+        Crafting.Recipe waste = new Crafting.Recipe("Waste", "gWaste", Crafting.Recipe.Type.Crafter);
+        waste.Name = "dWaste";
+        Crafting.NewRecipe(waste);
+        Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal").SetActive(true);
+        Button("SideDown/WasteDisposal"); Tiles(22, 14); Run("tile 0 0 1", "frames 600");
+        DragRoute(5, 3, 23, 15);
+        WorkerRoute route = Assert.Single(WorkerRoute.instanceList);
+        Assert.Same(B("Waste Disposal 1"), route.to);
+        Assert.Equal(new[] { GoodsType.Waste }, Goods(route));
+        Run("click pfCrafter4(Clone)");
+        string row = Canvas + "pfWindow_WasteDisposal(Clone)/RouteContainer/Container/pfWindow_WasteDisposal_RouteItem(Clone)/";
+        Assert.Contains("\"Delivery Storage\"", Host.Run("show " + row + "Building"));
+        Run("click " + row + "AddWorkerBtn");
+        Assert.Equal(2, route.GetWorkerCount());
+    }
 }
