@@ -9,7 +9,8 @@ public class RouteWindowTests {
 
     const string Canvas = "GameHandler/UI/Canvas/";
 
-    // Clicks the Sprite of the index-th goods item of a goods grid (its items share one name).
+    // Clicks the Sprite of the index-th goods item of a goods grid as "click" would: the items
+    // share one name, so no path tells them apart.
     static void ClickGoodsItem(string grid, int index) {
         EngineLoop.Click(Host.Find(grid).transform.Cast<Transform>().ElementAt(index).Find("Sprite").gameObject);
         Run("frames 1");
@@ -43,6 +44,7 @@ public class RouteWindowTests {
         Assert.True(Host.Find(window).activeSelf);
         ClickGoodsItem(window + "/GoodsContainer", 4);
         ClickGoodsItem(window + "/GoodsContainer", 0);
+        // A type already picked is not added twice.
         ClickGoodsItem(window + "/GoodsContainer", 4);
         Run("click " + window + "/Workers/AddWorkerBtn", "click " + window + "/ConfirmBtn");
         WorkerRoute route = Assert.Single(WorkerRoute.instanceList);
@@ -248,5 +250,43 @@ public class RouteWindowTests {
         Assert.Contains("\"Delivery Storage\"", Host.Run("show " + row + "Building"));
         Run("click " + row + "AddWorkerBtn");
         Assert.Equal(2, route.GetWorkerCount());
+    }
+
+    static string Warning() {
+        return Host.Run("show " + Canvas + "Tooltip_UI_Warning/Text");
+    }
+
+    [Fact]
+    public void ADragIsRefusedFromAHouseIntoTheDeliveryAndBetweenGoodsThatDoNotMatch() {
+        NewGame();
+        BuildColony();
+        Run("key Q"); Tiles(13, 22);
+        Assert.Contains("'From' building needs to have Output", Warning());
+        Tiles(23, 20, 10, 3);
+        Assert.Contains("Set up routes to Delivery Storage not directly to Delivery", Warning());
+        Tiles(9, 21);
+        Assert.Contains("'From' outputs don't match 'To' inputs", Warning());
+        Assert.True(GameHandler.IsBuildModeIdle());
+        Assert.Empty(WorkerRoute.instanceList);
+    }
+
+    [Fact]
+    public void WithEveryWorkerBusyARouteHiresNoMoreADragIsRefusedAndASleepingCrafterCannotWake() {
+        NewGame();
+        BuildColony();
+        string sleep = Canvas + "pfWindow_Crafter(Clone)/SleepBtn";
+        Run("click pfCrafter2(Clone)", "click " + sleep);
+        DragRoute(2, 21, 14, 2);
+        Run("key X");
+        string add = Canvas + "Window_RouteList/Container/Container/pfWindow_RouteList_Item(Clone)/AddWorkerBtn";
+        int free = GameState.GetWorkersAvailable().workerCount;
+        for (int i = 0; i <= free; i++) Run("click " + add);
+        Assert.Equal(1 + free, WorkerRoute.instanceList[0].GetWorkerCount());
+        Assert.Contains("Not enough Workers!", Warning());
+        DragRoute(23, 20, 14, 2);
+        Assert.Contains("Not enough workers!", Warning());
+        Assert.Single(WorkerRoute.instanceList);
+        Run("click " + sleep);
+        Assert.True(B("Wood 1").IsSleeping());
     }
 }
