@@ -188,7 +188,7 @@ public class StartTests {
         Assert.True(camera.position.x > start.x);
         Assert.Equal(start.y, camera.position.y);
 
-        // Zoom steps of 40, with the keys and the wheel, the closest being 40.
+        // Zoom steps of 40, with the keys and the wheel.
         float size = Camera.main.orthographicSize;
         Run("key KeypadMinus", "frames 30");
         Assert.Equal(size + 40, Camera.main.orthographicSize);
@@ -196,7 +196,7 @@ public class StartTests {
         Run("frames 1");
         Input.SetAxis("Mouse ScrollWheel", 0f);
         Run("frames 30");
-        Assert.Equal(40, Camera.main.orthographicSize);
+        Assert.Equal(size, Camera.main.orthographicSize);
 
         // A window's "centre" call moves the view to another island, which becomes the active one.
         Assert.Equal(0, GameState.activeIslandId);
