@@ -145,7 +145,7 @@ public class ContractTests {
         Assert.Contains("\"Vegetables\"", Host.Run("show " + Offers + "Item1"));
         Assert.True(Host.Find(popupWindow).activeSelf);
         Run("click " + popupWindow + "/CloseBtn");
-        SaveAndLoad("event");
+        SaveAndLoad();
         Assert.False(Host.Find(popupWindow).activeSelf);
         Assert.Equal(2, Contract.GetAvailableContracts().Count);
     }

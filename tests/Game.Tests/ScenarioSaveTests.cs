@@ -89,11 +89,20 @@ public class ScenarioSaveTests {
         Building_Main.QueueCrafting(Crafting.recipeList.Find(r => r.Name == "dToken Green"));
         Run("frames 30");
         string saved = State();
-        SaveAndLoad("test");
+        SaveAndLoad();
         Assert.Equal(saved, State());
         // The route's worker and Main's crafting carry on.
         int wood = B("Storage 2").GetStorageCount(G("dWood"));
         Assert.True(RunUntil(() => B("Storage 2").GetStorageCount(G("dWood")) > wood && Building_Main.token1 == 1, 2700));
+    }
+
+    [Fact]
+    public void TheFifthDayIsSavedOnItsOwn() {
+        NewGame();
+        string saves = Application.dataPath + "/Saves";
+        if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        Assert.True(RunUntil(() => Clock.date == 5, 5000));
+        Assert.Single(Directory.GetFiles(saves), file => file.EndsWith("_Day_5.sav"));
     }
 
     static string State() {

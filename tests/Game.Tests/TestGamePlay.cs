@@ -79,13 +79,12 @@ public static partial class TestGame {
         Run("key Q"); Tiles(fromTo); Run("tile 0 0 1");
     }
 
-    // Saves, then loads the save into a fresh game scene as the main menu's "load" does.
-    public static void SaveAndLoad(string name) {
-        SaveLoad.Save(name);
-        Save_Load_Handler.Load(name);
-        GameHandler.load = true;
-        Loader.Load("GameScene");
-        Run("frames 4");
-        GameHandler.load = false;
+    // Saves from the in-game menu, goes back to the main menu and loads that save, the only one.
+    public static void SaveAndLoad() {
+        string saves = Application.dataPath + "/Saves";
+        if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        string menu = "GameHandler/UI/Canvas/Window_Menu/";
+        Run("key Escape", "click " + menu + "SaveBtn", "click " + menu + "MainMenuBtn", "frames 4");
+        Run("click Canvas/LoadBtn", "click Canvas/Load/Container/Item0/Button", "frames 4");
     }
 }
