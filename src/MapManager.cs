@@ -1263,7 +1263,6 @@ public static class MapManager {
             // Show Fertility
             Fertility_Visual_Manager.Show(recipe.fertilityType);
             foreach (MapSingle mapSingle in map) {
-                mapSingle.HideBuildArea();
                 mapSingle.ShowBuildAreaOnlyRed();
             }
         } else {
