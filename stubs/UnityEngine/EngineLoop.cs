@@ -35,6 +35,7 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
+            MouseOnColliders();
             List<MonoBehaviour> all = Behaviours();
             foreach (MonoBehaviour b in all)
                 if (!b.started && Alive(b) && b.enabled_) { b.started = true; Send(b, "Start"); }
@@ -237,6 +238,35 @@ namespace UnityEngine
             for (Transform t = go.transform; t != null; t = t.parent)
                 Execute<IPointerExitHandler>(t.gameObject, h => h.OnPointerExit(data));
             Mouse(go, "OnMouseExit");
+        }
+
+        // The OnMouse messages Unity sends for the left button to the 2D collider under the mouse,
+        // whether or not the pointer is over UI.
+        static GameObject mouseDownOn;
+
+        static void MouseOnColliders()
+        {
+            if (Input.GetMouseButtonDown(0)) { mouseDownOn = ColliderAtMouse(); Mouse(mouseDownOn, "OnMouseDown"); }
+            if (!Input.GetMouseButtonUp(0) || mouseDownOn == null) return;
+            Mouse(mouseDownOn, "OnMouseUp");
+            if (ColliderAtMouse() == mouseDownOn) Mouse(mouseDownOn, "OnMouseUpAsButton");
+            mouseDownOn = null;
+        }
+
+        static GameObject ColliderAtMouse()
+        {
+            Camera camera = Camera.main;
+            if (camera == null) return null;
+            Vector3 world = camera.ScreenToWorldPoint(Input.mousePosition);
+            GameObject found = null;
+            foreach (GameObject go in Live())
+            {
+                BoxCollider2D box;
+                if (!go.activeInHierarchy || !go.transform.TryGetComponent(out box)) continue;
+                Vector3 centre = go.transform.position + (Vector3)box.offset;
+                if (Mathf.Abs(world.x - centre.x) <= box.size.x / 2f && Mathf.Abs(world.y - centre.y) <= box.size.y / 2f) found = go;
+            }
+            return found;
         }
 
         static PointerEventData Pointer()
