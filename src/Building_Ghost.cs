@@ -27,21 +27,13 @@ public class Building_Ghost : MonoBehaviour {
     }
 
     public static void Show(GameHandler.BuildMode buildMode, Building.Layout layout, Crafting.Recipe recipe) {
-        switch (buildMode) {
-            // Roads have their own ghost, and the other modes place no building.
-            default:
-                Hide();
-                return;
-            case GameHandler.BuildMode.Storage:
-            case GameHandler.BuildMode.Marketplace:
-            case GameHandler.BuildMode.House:
-            case GameHandler.BuildMode.Crafter:
-            case GameHandler.BuildMode.Construction:
-            case GameHandler.BuildMode.Lab:
-            case GameHandler.BuildMode.WasteDisposal:
-                instance.Show_Instance(GameHandler.BuildModeToBuildingType(buildMode), layout, recipe);
-                break;
+        Building.Type type = GameHandler.BuildModeToBuildingType(buildMode);
+        // Roads have their own ghost, and the modes that place no building map to Road too.
+        if (type == Building.Type.Road) {
+            Hide();
+            return;
         }
+        instance.Show_Instance(type, layout, recipe);
     }
 
     private void Show_Instance(Building.Type type, Building.Layout layout, Crafting.Recipe recipe) {
