@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -36,10 +35,6 @@ public class Tooltip_RecipeCost : MonoBehaviour {
 
     private static string GetGoodsLine(string label, Goods[] goodsList) {
         if (goodsList == null) return null;
-        List<string> names = new List<string>();
-        foreach (Goods goods in goodsList) {
-            names.Add("" + goods);
-        }
-        return label + string.Join(", ", names.ToArray());
+        return label + string.Join(", ", goodsList);
     }
 }
