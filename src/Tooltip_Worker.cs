@@ -19,11 +19,7 @@ public class Tooltip_Worker : MonoBehaviour {
     }
 
     public static void AddTip(Transform target, string title, List<GoodsType> needs, Structs.Cost cost) {
-        List<string> needNames = new List<string>();
-        foreach (GoodsType goodsType in needs) {
-            needNames.Add(goodsType.NameReadable);
-        }
-        string needsLine = needNames.Count > 0 ? "Needs: " + string.Join(", ", needNames.ToArray()) : null;
+        string needsLine = needs.Count > 0 ? "Needs: " + string.Join(", ", needs.ConvertAll(goodsType => goodsType.NameReadable)) : null;
         Tooltip_UI.AddHover(target, () => {
             Tooltip_UI.Show(instance.transform, Tooltip_UI.JoinLines(title, needsLine, Tooltip_Cost.GetCostString(cost)), Vector3.zero);
         }, () => instance.gameObject.SetActive(false));
