@@ -27,16 +27,7 @@ public class Window_Crafter : MonoBehaviour {
 	FunctionUpdater sleepFuncUpdater;
 
 	public void MyAwake(Building_Crafter building) {
-		transform.SetParent(UICanvas.uiCanvas.transform, false);
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			Hide_Instance();
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
+		Window_Storage.SetupWindow(transform, Hide_Instance);
 		speedContainer = transform.Find("Speed");
 		Event_Speaker.Add_Listener(Event_Callback, "Window_Crafter");
 

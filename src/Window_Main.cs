@@ -17,15 +17,7 @@ public class Window_Main : MonoBehaviour {
 
 	private void Awake() {
 		instance = this;
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			gameObject.SetActive(false);
-		};
+		Window_Storage.SetupSceneWindow(transform, () => gameObject.SetActive(false));
 		Event_Speaker.Add_Listener(Event_Callback, "Window_Main");   // Don't remove
 		gameObject.SetActive(false);
 	}

@@ -25,15 +25,7 @@ public class Window_NewRoute : MonoBehaviour {
 
 	private void Awake() {
 		instance = this;
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			Hide_Instance();
-		};
+		Window_Storage.SetupSceneWindow(transform, Hide_Instance);
 		transform.Find("Workers").Find("AddWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
 			workers++;
 			Refresh();

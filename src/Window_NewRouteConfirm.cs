@@ -25,16 +25,7 @@ public class Window_NewRouteConfirm : MonoBehaviour {
 	private List<Goods> goodsList;
 
 	private void MyAwake() {
-		transform.SetParent(UICanvas.uiCanvas.transform, false);
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			Hide_Instance();
-		};
+		Window_Storage.SetupWindow(transform, Hide_Instance);
 		transform.Find("CancelBtn").GetComponent<Button_UI>().ClickFunc = Hide_Instance;
 		transform.Find("ConfirmBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
 			// As GameHandler builds a route that needs no confirmation.

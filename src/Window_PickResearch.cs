@@ -10,14 +10,7 @@ public class Window_PickResearch : MonoBehaviour {
 
 	private void Awake() {
 		instance = this;
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = () => {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = () => {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			gameObject.SetActive(false);
-		};
+		Window_Storage.SetupSceneWindow(transform, () => gameObject.SetActive(false));
 		gameObject.SetActive(false);
 	}
 

@@ -32,16 +32,7 @@ public class Window_ShipTrading : MonoBehaviour {
 	private List<Goods> goodsList;
 
 	public void MyAwake(ShipTrading shipTrading) {
-		transform.SetParent(UICanvas.uiCanvas.transform, false);
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			Hide_Instance();
-		};
+		Window_Storage.SetupWindow(transform, Hide_Instance);
 
 		this.shipTrading = shipTrading;
 		Structs.RouteInfo r = shipTrading.GetRouteInfo();

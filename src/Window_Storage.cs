@@ -69,6 +69,13 @@ public class Window_Storage : MonoBehaviour {
 	/// </summary>
 	public static void SetupWindow(Transform window, MyUtils.DelVoid hide) {
 		window.SetParent(UICanvas.uiCanvas.transform, false);
+		SetupSceneWindow(window, hide);
+	}
+
+	/// <summary>
+	/// SetupWindow for a window placed in the scene, which stays where it is.
+	/// </summary>
+	public static void SetupSceneWindow(Transform window, MyUtils.DelVoid hide) {
 		UICanvas.Center(window);
 		window.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
 			Window_Handler.SendToTop(window);
