@@ -33,7 +33,7 @@ public class Window_Construction : MonoBehaviour {
 	private void Show_Instance(Building_Construction building) {
 		this.building = building;
 		updateRows = Window_Storage.ShowStorage(transform, GameHandler.instance.pfWindow_Construction_GoodsItem, building, Goods.GetAllConstructionTypes());
-		updateRows += Window_Storage.ShowRows(transform.Find("AirshipContainer"), GameHandler.instance.pfWindow_Construction_AirshipItem, Building_Construction.airshipList, "Airship", 1, (item, airship) => {
+		updateRows += Window_Storage.ShowRows(transform.Find("AirshipContainer"), GameHandler.instance.pfWindow_Construction_AirshipItem, Building_Construction.airshipList, "Airship", 1, 30, (item, airship) => {
 			Text state = item.Find("Text").GetComponent<Text>();
 			return delegate () { state.text = airship.IsIdle() ? "Idle" : "Busy"; };
 		});

@@ -82,62 +82,11 @@ public class Window_Crafter : MonoBehaviour {
 	private void Show_Instance(Building_Crafter building) {
 		this.building = building;
 		transform.Find("Title").GetComponent<Text>().text = "" + building.Name;
-		// The old delegates point at Count texts about to be destroyed.
-		updateStorage = null;
 		Crafting.Recipe recipe = building.GetRecipe();
-		ShowGoods(transform.Find("InputContainer"), recipe.input);
-		ShowGoods(transform.Find("OutputContainer"), recipe.output);
+		updateStorage = ShowGoods(transform.Find("InputContainer"), recipe.input);
+		updateStorage += ShowGoods(transform.Find("OutputContainer"), recipe.output);
 		updateStorage?.Invoke();
-
-		Transform container = transform.Find("RouteContainer").Find("Container");
-		foreach (Transform child in container) { Destroy(child.gameObject); }
-		List<WorkerRoute> routes = WorkerRoute.GetWorkerRoutesContainingSortInputOutput(building);
-		for (int i = 0; i < routes.Count; i++) {
-			WorkerRoute workerRoute = routes[i];
-			Transform routeItem = Instantiate(GameHandler.instance.pfWindow_Crafter_RouteItem);
-			routeItem.SetParent(container, false);
-			routeItem.localPosition = new Vector3(0, -20 * i, 0);
-			// Outgoing routes point one way in orange, incoming ones the other in blue; the label
-			// names the building at the other end.
-			bool outgoing = workerRoute.from == building;
-			routeItem.Find("Arrow").localEulerAngles = new Vector3(0, 0, outgoing ? 90 : -90);
-			routeItem.Find("Arrow").GetComponent<Image>().color = outgoing ? new Color(211f / 255f, 141f / 255f, 33f / 255f) : new Color(47f / 255f, 101f / 255f, 1f);
-			routeItem.Find("Building").GetComponent<Text>().text = outgoing ? workerRoute.to.Name : workerRoute.from.Name;
-			// Five slots, grey when the route doesn't use them.
-			for (int j = 0; j < 5; j++) {
-				Image goodsImage = routeItem.Find("Goods" + (j + 1)).GetComponent<Image>();
-				goodsImage.sprite = j < workerRoute.goodsList.Count ? workerRoute.goodsList[j].GetSprite() : null;
-				goodsImage.color = j < workerRoute.goodsList.Count ? new Color(1, 1, 1, 1) : new Color(.4f, .4f, .4f, 1);
-			}
-			routeItem.Find("Workers").GetComponent<Text>().text = "" + workerRoute.GetWorkerCount();
-			routeItem.Find("WorkerIcon").GetComponent<Image>().sprite = workerRoute.GetWorkerIcon();
-			// Removing the last worker deletes the route, so the button then shows the close icon.
-			if (workerRoute.GetWorkerCount() == 1) { routeItem.Find("DelWorkerBtn").GetComponent<Image>().sprite = SpriteHolder.i.closeBtn; }
-			routeItem.Find("AddWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-				workerRoute.AddWorker();
-			};
-			routeItem.Find("DelWorkerBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-				workerRoute.DelWorker(true);
-				if (workerRoute.GetWorkerCount() == 1) { routeItem.Find("DelWorkerBtn").GetComponent<Image>().sprite = SpriteHolder.i.closeBtn; }
-				if (workerRoute.GetWorkerCount() <= 0) { Tooltip_UI.HideTip(); }
-			};
-			routeItem.Find("UpgradeBtn").gameObject.SetActive(workerRoute.CanUpgradeIgnoreCosts());
-			routeItem.Find("UpgradeBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-				if (workerRoute.TryUpgrade()) { Tooltip_Cost.HideTip(); }
-			};
-			Tooltip_Cost.AddTip(routeItem.Find("UpgradeBtn"), workerRoute.GetUpgradeCost(), title: "Upgrade Route");
-			Tooltip_Cost.AddTip(routeItem.Find("AddWorkerBtn"), (Structs.Cost)workerRoute.GetSingleWorkerCost(), title: "Add Worker");
-			Tooltip_UI.AddTip(routeItem.Find("DelWorkerBtn"), workerRoute.GetWorkerCount() > 1 ? "Remove Worker" : "Delete route");
-			routeItem.Find("EditGoodsBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-				Window_NewRoute.Show(workerRoute);
-			};
-			routeItem.Find("CenterBuilding").GetComponent<Button_UI>().ClickFunc = delegate () {
-				GameHandler.MoveCamera((outgoing ? workerRoute.to : workerRoute.from).GetCenterWorldPosition(), 40f);
-			};
-		}
-		// Rows are 20 high; the scrollbar appears from the fifth route on.
-		container.GetComponent<RectTransform>().sizeDelta = new Vector3(295, 20 * routes.Count);
-		transform.Find("Scrollbar").gameObject.SetActive(routes.Count > 4);
+		Window_Storage.ShowRoutes(transform, building);
 
 		// Tier is stored zero-based and shown one-based.
 		transform.Find("GoodsType").GetComponent<Text>().text = recipe.NameReadable + ", Tier " + (building.tier + 1);
@@ -151,7 +100,7 @@ public class Window_Crafter : MonoBehaviour {
 			else { blueprints.Find("DefaultBlueprintBtn").gameObject.SetActive(false); }
 		};
 		if (Assistant.IsEnabled() && !Assistant.CanShowDefaultBlueprintButton(recipe)) { blueprints.Find("DefaultBlueprintBtn").gameObject.SetActive(false); }
-		container = blueprints.Find("Container");
+		Transform container = blueprints.Find("Container");
 		foreach (Transform child in container) { Destroy(child.gameObject); }
 		List<Crafting.Blueprint> blueprintList = Crafting.GetAllBlueprints(recipe);
 		for (int i = 0; i < blueprintList.Count; i++) {
@@ -186,56 +135,21 @@ public class Window_Crafter : MonoBehaviour {
 
 		ShowSpeed(speedContainer, building.GetCraftingSpeed());
 		Tooltip_UI.AddTip(transform.Find("SpeedBtn"), "Outputs per Day");
-		transform.Find("UpgradeBtn").gameObject.SetActive(building.CanUpgradeIgnoreCosts());
-		transform.Find("UpgradeBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			if (building.TryUpgrade()) { Tooltip_Cost.HideTip(); }
-		};
-		Tooltip_Cost.AddTip(transform.Find("UpgradeBtn"), building.GetUpgradeCost());
-
-		bool sleeping = building.IsSleeping();
-		transform.Find("SleepBtn").Find("Text").GetComponent<Text>().text = sleeping ? "RESUME" : "SLEEP";
-		transform.Find("SleepBtn").Find("SleepIcon").gameObject.SetActive(sleeping);
-		transform.Find("SleepBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			if (sleeping) {
-				// Waking can fail, so the cost tip goes only once the building is awake.
-				building.TryWake();
-				if (!building.IsSleeping()) { Tooltip_Cost.HideTip(); }
-			}
-			else {
-				building.Sleep();
-				Tooltip_UI.HideTip();
-			}
-			Refresh();
-		};
-		if (sleeping) {
-			sleepFuncUpdater.ResumeFunc();
-			// Resuming takes the building's workers back.
-			Tooltip_Cost.AddTip(transform.Find("SleepBtn"), new Structs.Cost(0, building.GetWorkerCost(), new Goods[0]));
-		}
-		else {
-			sleepFuncUpdater.PauseFunc();
-			Tooltip_UI.AddTip(transform.Find("SleepBtn"), "Frees up Workers and lowers expenses");
-		}
+		Window_Storage.ShowUpgradeAndSleep(transform, building, Refresh);
+		if (building.IsSleeping()) { sleepFuncUpdater.ResumeFunc(); }
+		else { sleepFuncUpdater.PauseFunc(); }
 		UICanvas.RefreshMousePointer();
 	}
 
 	/// <summary>
-	/// One row per recipe item, showing its stored count out of its maximum.
+	/// One row per recipe item, showing its stored count out of its maximum. The returned delegate
+	/// redraws the counts.
 	/// </summary>
-	private void ShowGoods(Transform container, List<Crafting.Recipe.Item> items) {
-		foreach (Transform child in container) { Destroy(child.gameObject); }
-		for (int i = 0; i < items.Count; i++) {
-			GoodsType goodsType = items[i].goods.type;
-			Transform itemTrans = Instantiate(GameHandler.instance.pfWindow_Crafter_GoodsItem);
-			itemTrans.SetParent(container, false);
-			itemTrans.localPosition = new Vector3(0, -40 * i, 0);
-			Tooltip_UI.AddTip(itemTrans.Find("Sprite").gameObject.AddComponent<Button_UI>(), goodsType.NameReadable);
-			itemTrans.Find("Sprite").GetComponent<Image>().sprite = Goods.GetSprite(goodsType);
-			Text goodsCount = itemTrans.Find("Count").GetComponent<Text>();
-			updateStorage += delegate () {
-				goodsCount.text = building.GetStorageCount(goodsType) + "/" + building.GetStorageMax(goodsType);
-			};
-		}
+	private MyUtils.DelVoid ShowGoods(Transform container, List<Crafting.Recipe.Item> items) {
+		return Window_Storage.ShowRows(container, GameHandler.instance.pfWindow_Crafter_GoodsItem, items, "Goods", 1, 40, (itemTrans, item) => {
+			GoodsType goodsType = item.goods.type;
+			return Window_Storage.ShowGoods(itemTrans, goodsType, () => building.GetStorageCount(goodsType) + "/" + building.GetStorageMax(goodsType));
+		});
 	}
 
 	/// <summary>

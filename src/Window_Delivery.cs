@@ -33,7 +33,7 @@ public class Window_Delivery : MonoBehaviour {
 
 	private void Show_Instance(Building_Delivery building) {
 		this.building = building;
-		updateRows = Window_Storage.ShowRows(transform.Find("GoodsContainer"), GameHandler.instance.pfWindow_Delivery_GoodsItem, Contract.activeContractList, "Contract", 5, (item, contract) =>
+		updateRows = Window_Storage.ShowRows(transform.Find("GoodsContainer"), GameHandler.instance.pfWindow_Delivery_GoodsItem, Contract.activeContractList, "Contract", 5, 30, (item, contract) =>
 			Window_Storage.ShowGoods(item, contract.GetGoodsType(), () => contract.GetGoodsGrabbed().amt + "/" + contract.GetGoods().amt));
 		updateRows?.Invoke();
 		Window_Storage.ShowBuilding(transform, building, Refresh);

@@ -36,7 +36,7 @@ public class Window_House : MonoBehaviour {
 		Text workers = transform.Find("Workers").GetComponent<Text>();
 		GameObject starving = transform.Find("Starving").gameObject;
 		updateRows = Window_Storage.ShowStorage(transform, GameHandler.instance.pfWindow_House_GoodsItem, building, building.GetNeedsGoodsType());
-		updateRows += Window_Storage.ShowRows(transform.Find("NeedsContainer"), GameHandler.instance.pfWindow_House_NeedsItem, building.needs, "Need", 1, (item, need) =>
+		updateRows += Window_Storage.ShowRows(transform.Find("NeedsContainer"), GameHandler.instance.pfWindow_House_NeedsItem, building.needs, "Need", 1, 30, (item, need) =>
 			Window_Storage.ShowGoods(item, need.need.goodsType, () => Mathf.RoundToInt(need.GetPercent() * 100) + "%"));
 		updateRows += delegate () {
 			workers.text = building.workerCount + "/" + building.workerCountMax;

@@ -118,6 +118,13 @@ public class Window_Storage : MonoBehaviour {
 	public static void ShowBuilding(Transform window, Building building, MyUtils.DelVoid refresh) {
 		window.Find("Title").GetComponent<Text>().text = "" + building.Name;
 		window.Find("Tier").GetComponent<Text>().text = "Tier " + building.GetTierString();
+		ShowUpgradeAndSleep(window, building, refresh);
+		ShowRoutes(window, building);
+		// The elements under the cursor may have been replaced.
+		UICanvas.RefreshMousePointer();
+	}
+
+	public static void ShowUpgradeAndSleep(Transform window, Building building, MyUtils.DelVoid refresh) {
 		Transform upgradeBtn = window.Find("UpgradeBtn");
 		upgradeBtn.gameObject.SetActive(building.CanUpgradeIgnoreCosts());
 		upgradeBtn.GetComponent<Button_UI>().ClickFunc = delegate () {
@@ -144,12 +151,17 @@ public class Window_Storage : MonoBehaviour {
 		// Resuming takes the building's workers back.
 		if (sleeping) { Tooltip_Cost.AddTip(sleepBtn, new Structs.Cost(0, building.GetWorkerCost(), new Goods[0])); }
 		else { Tooltip_UI.AddTip(sleepBtn, "Frees up Workers and lowers expenses"); }
+	}
 
+	/// <summary>
+	/// Rows are 20 high; the scrollbar appears from the fifth route on.
+	/// </summary>
+	public static void ShowRoutes(Transform window, Building building) {
 		List<WorkerRoute> routes = WorkerRoute.GetWorkerRoutesContainingSortInputOutput(building);
-		ShowRows(window.Find("RouteContainer").Find("Container"), GameHandler.instance.pfWindow_Crafter_RouteItem, routes, "Route", 1, (routeItem, workerRoute) => ShowRoute(routeItem, workerRoute, building));
+		Transform container = window.Find("RouteContainer").Find("Container");
+		ShowRows(container, GameHandler.instance.pfWindow_Crafter_RouteItem, routes, "Route", 1, 20, (routeItem, workerRoute) => ShowRoute(routeItem, workerRoute, building));
+		container.GetComponent<RectTransform>().sizeDelta = new Vector3(295, 20 * routes.Count);
 		window.Find("Scrollbar").gameObject.SetActive(routes.Count > 4);
-		// The elements under the cursor may have been replaced.
-		UICanvas.RefreshMousePointer();
 	}
 
 	/// <summary>
@@ -157,21 +169,21 @@ public class Window_Storage : MonoBehaviour {
 	/// maximum. The returned delegate redraws the counts.
 	/// </summary>
 	public static MyUtils.DelVoid ShowStorage(Transform window, Transform pfGoodsItem, Building building, IList<GoodsType> goodsTypes) {
-		return ShowRows(window.Find("GoodsContainer"), pfGoodsItem, goodsTypes, "Goods", 5, (item, goodsType) =>
+		return ShowRows(window.Find("GoodsContainer"), pfGoodsItem, goodsTypes, "Goods", 5, 30, (item, goodsType) =>
 			ShowGoods(item, goodsType, () => building.GetStorageCount(goodsType) + "/" + building.GetStorageMax(goodsType)));
 	}
 
 	/// <summary>
 	/// Replaces the container's rows with one pfItem per entry, perLine to a line 70 apart and lines
-	/// 30 apart, named name1, name2... fill sets a row up and returns what redraws it, or null.
+	/// lineHeight apart, named name1, name2... fill sets a row up and returns what redraws it, or null.
 	/// </summary>
-	public static MyUtils.DelVoid ShowRows<T>(Transform container, Transform pfItem, IList<T> list, string name, int perLine, Func<Transform, T, MyUtils.DelVoid> fill) {
+	public static MyUtils.DelVoid ShowRows<T>(Transform container, Transform pfItem, IList<T> list, string name, int perLine, int lineHeight, Func<Transform, T, MyUtils.DelVoid> fill) {
 		foreach (Transform child in container) { Destroy(child.gameObject); }
 		MyUtils.DelVoid update = null;
 		for (int i = 0; i < list.Count; i++) {
 			Transform item = Instantiate(pfItem);
 			item.SetParent(container, false);
-			item.localPosition = new Vector3(70 * (i % perLine), -30 * (i / perLine), 0);
+			item.localPosition = new Vector3(70 * (i % perLine), -lineHeight * (i / perLine), 0);
 			item.name = name + (i + 1);
 			update += fill(item, list[i]);
 		}
