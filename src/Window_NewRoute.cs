@@ -56,7 +56,7 @@ public class Window_NewRoute : MonoBehaviour {
 		this.to = to;
 		this.workerRoute = workerRoute;
 		// A copy, so the route and the caller's list only change on Confirm.
-		this.goodsList = CopyGoods(goodsList == null ? new List<Goods>() : goodsList);
+		this.goodsList = CopyGoods(goodsList);
 		workers = 1;
 		gameObject.SetActive(true);
 		Refresh();
@@ -167,11 +167,11 @@ public class Window_NewRoute : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// One unit of each, as routes carry them.
+	/// One unit of each, as routes carry them; empty for no list.
 	/// </summary>
 	public static List<Goods> CopyGoods(IEnumerable<Goods> goodsList) {
 		List<Goods> copy = new List<Goods>();
-		foreach (Goods goods in goodsList) copy.Add(new Goods(goods.type, 1));
+		if (goodsList != null) foreach (Goods goods in goodsList) copy.Add(new Goods(goods.type, 1));
 		return copy;
 	}
 

@@ -32,7 +32,7 @@ public class Window_NewRouteAirshipStorage : MonoBehaviour {
 		Structs.RouteInfo r = airship.GetRouteInfo();
 		from = r.from;
 		to = r.to;
-		goodsList = r.goodsList == null ? new List<Goods>() : Window_NewRoute.CopyGoods(r.goodsList.GetList());
+		goodsList = Window_NewRoute.CopyGoods(r.goodsList?.GetList());
 		gameObject.SetActive(true);
 		Refresh();
 		Window_Handler.SendToTop(transform);

@@ -38,7 +38,7 @@ public class Window_ShipTrading : MonoBehaviour {
 		Structs.RouteInfo r = shipTrading.GetRouteInfo();
 		from = (Building_Port)r.from;
 		to = (Building_Port)r.to;
-		goodsList = r.goodsList == null ? new List<Goods>() : Window_NewRoute.CopyGoods(r.goodsList.GetList());
+		goodsList = Window_NewRoute.CopyGoods(r.goodsList?.GetList());
 
 		// Paired with Remove_Listener in Hide_Instance.
 		Event_Speaker.Add_Listener(Event_Callback, "Window_ShipTrading");
