@@ -32,22 +32,13 @@ public class Window_ShipTrading : MonoBehaviour {
 	private List<Goods> goodsList;
 
 	public void MyAwake(ShipTrading shipTrading) {
-		transform.SetParent(UICanvas.uiCanvas.transform, false);
-		UICanvas.Center(transform);
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = delegate () {
-			Window_Handler.SendToTop(transform);
-		};
-		transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-		transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
-			transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-			Hide_Instance();
-		};
+		Window_Storage.SetupWindow(transform, Hide_Instance);
 
 		this.shipTrading = shipTrading;
 		Structs.RouteInfo r = shipTrading.GetRouteInfo();
 		from = (Building_Port)r.from;
 		to = (Building_Port)r.to;
-		goodsList = r.goodsList == null ? new List<Goods>() : Window_NewRoute.CopyGoods(r.goodsList.GetList());
+		goodsList = Window_NewRoute.CopyGoods(r.goodsList?.GetList());
 
 		// Paired with Remove_Listener in Hide_Instance.
 		Event_Speaker.Add_Listener(Event_Callback, "Window_ShipTrading");
