@@ -140,21 +140,16 @@ public class MainMenu : MonoBehaviour {
             });
         }
 
-        // Save_Load_Handler writes each save as Saves/<name>.sav.
         Transform loadContainer = ClearContainer("Load");
-        string savesFolder = Application.dataPath + "/Saves/";
-        if (Directory.Exists(savesFolder)) {
-            string[] saves = Directory.GetFiles(savesFolder, "*.sav");
-            Array.Sort(saves, StringComparer.Ordinal);
-            for (int i = 0; i < saves.Length; i++) {
-                string saveName = Path.GetFileNameWithoutExtension(saves[i]);
-                AddItem(loadContainer, i, saveName, string.Empty, null, () => {
-                    Save_Load_Handler.Load(saveName);
-                    GameHandler.mode = GameHandler.Mode.Normal;
-                    GameHandler.load = true;
-                    Loader.Load("GameScene");
-                });
-            }
+        string[] saveNames = Save_Load_Handler.GetSaveNames();
+        for (int i = 0; i < saveNames.Length; i++) {
+            string saveName = saveNames[i];
+            AddItem(loadContainer, i, saveName, string.Empty, null, () => {
+                Save_Load_Handler.Load(saveName);
+                GameHandler.mode = GameHandler.Mode.Normal;
+                GameHandler.load = true;
+                Loader.Load("GameScene");
+            });
         }
     }
 

@@ -30,12 +30,28 @@ public static class Save_Load_Handler {
         }
     }
 
+    private static string GetSavesFolder() {
+        return Application.dataPath + "/Saves/";
+    }
+
     private static string GetSavePath(string saveName) {
-        return Application.dataPath + "/Saves/" + saveName + ".sav";
+        return GetSavesFolder() + saveName + ".sav";
+    }
+
+    /// <summary>
+    /// The names Load takes, in file name order, for the main menu's Load list.
+    /// </summary>
+    public static string[] GetSaveNames() {
+        if (!Directory.Exists(GetSavesFolder())) {
+            return new string[0];
+        }
+        string[] saves = Directory.GetFiles(GetSavesFolder(), "*.sav");
+        Array.Sort(saves, StringComparer.Ordinal);
+        return Array.ConvertAll(saves, Path.GetFileNameWithoutExtension);
     }
 
     public static void Save(string saveName, string saveString) {
-        Directory.CreateDirectory(Application.dataPath + "/Saves/");
+        Directory.CreateDirectory(GetSavesFolder());
         File.WriteAllText(GetSavePath(saveName), GetCompressedString(saveString));
         lastSaveTime = DateTime.Now.ToString("HH:mm");
         Debug.Log("Saved Game: " + saveName);
