@@ -123,9 +123,12 @@ public class MainMenu : MonoBehaviour {
         }
         string[] folders = Directory.GetDirectories(GameHandler.SCENARIOS_LOC);
         Array.Sort(folders, StringComparer.Ordinal);
+        // The workshop list below names some of these folders again.
+        Dictionary<string, string> folderNamesReadable = new Dictionary<string, string>();
         foreach (string folder in folders) {
             string scenarioName = Path.GetFileName(folder);
             string[] info = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfo(scenarioName));
+            folderNamesReadable[scenarioName] = info[1];
             AddItem(playContainer, playIndex++, info[1], info[3], SpriteHolder.GetSprite(info[2], scenarioName), () => Play(scenarioName));
         }
 
@@ -133,7 +136,7 @@ public class MainMenu : MonoBehaviour {
         List<string> userPacks = Workshop.GetUserPacks();
         for (int i = 0; i < userPacks.Count; i++) {
             string folder = userPacks[i];
-            string nameReadable = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfo(folder))[1];
+            string nameReadable = folderNamesReadable[folder];
             AddItem(workshopContainer, i, nameReadable, Workshop.GetDescription(folder), null, () => {
                 SetWorkshopStatus("Uploading " + nameReadable + "...");
                 Workshop.Try_Upload_Workshop_Pack(folder, () => SetWorkshopStatus("Uploaded " + nameReadable), () => SetWorkshopStatus("Upload failed"));
