@@ -60,18 +60,20 @@ public class Window_Info : MonoBehaviour {
     }
 
     private void UpdateValues() {
+        int[] supply = new int[goodsTypes.Length];
+        int[] demand = new int[goodsTypes.Length];
         // Both bars share one scale, the largest supply or demand of any goods type.
         int max = 0;
         for (int i = 0; i < goodsTypes.Length; i++) {
-            max = Mathf.Max(max, Mathf.Max(GameState.GetGlobalSupply(goodsTypes[i]), GameState.GetGlobalDemand(goodsTypes[i])));
+            supply[i] = GameState.GetGlobalSupply(goodsTypes[i]);
+            demand[i] = GameState.GetGlobalDemand(goodsTypes[i]);
+            max = Mathf.Max(max, Mathf.Max(supply[i], demand[i]));
         }
         for (int i = 0; i < goodsTypes.Length; i++) {
-            int supply = GameState.GetGlobalSupply(goodsTypes[i]);
-            int demand = GameState.GetGlobalDemand(goodsTypes[i]);
-            rows[i].Find("Supply").GetComponent<Text>().text = "" + supply;
-            rows[i].Find("Demand").GetComponent<Text>().text = "" + demand;
-            Window_Charts.SetBar(rows[i].Find("SupplyBar"), supply, max);
-            Window_Charts.SetBar(rows[i].Find("DemandBar"), demand, max);
+            rows[i].Find("Supply").GetComponent<Text>().text = "" + supply[i];
+            rows[i].Find("Demand").GetComponent<Text>().text = "" + demand[i];
+            Window_Charts.SetBar(rows[i].Find("SupplyBar"), supply[i], max);
+            Window_Charts.SetBar(rows[i].Find("DemandBar"), demand[i], max);
         }
     }
 
