@@ -35,9 +35,8 @@ public class Editor_ScenarioMap : MonoBehaviour {
         instance = this;
         container = transform.Find("Container").Find("Container");
         foreach (Tab tabValue in Enum.GetValues(typeof(Tab))) {
-            Tab tabCopy = tabValue;
             transform.Find("Tabs").Find(tabValue + "Btn").GetComponent<Button_UI>().ClickFunc = () => {
-                tab = tabCopy;
+                tab = tabValue;
                 setEvent = null;
                 Refresh_Instance();
             };
@@ -112,22 +111,19 @@ public class Editor_ScenarioMap : MonoBehaviour {
 
     private void ShowMissions() {
         foreach (MissionHandler.SpecialMissionContractInfo mission in Scenario_Info.sMissions.missionContractList) {
-            MissionHandler.SpecialMissionContractInfo missionCopy = mission;
             Transform row = Row(GetMissionName(mission));
-            SetBtn(row, "UpBtn", () => { Scenario_Info.sMissions.MoveUp(missionCopy); Refresh_Instance(); });
-            SetBtn(row, "DownBtn", () => { Scenario_Info.sMissions.MoveDown(missionCopy); Refresh_Instance(); });
+            SetBtn(row, "UpBtn", () => { Scenario_Info.sMissions.MoveUp(mission); Refresh_Instance(); });
+            SetBtn(row, "DownBtn", () => { Scenario_Info.sMissions.MoveDown(mission); Refresh_Instance(); });
         }
     }
 
     private void ShowMessages() {
         Scenario_Info.S_Messages messages = Scenario_Info.sMessages;
         foreach (Scenario_Info.S_Messages.T_SideMessage message in messages.sideMessageList) {
-            Scenario_Info.S_Messages.T_SideMessage messageCopy = message;
-            EventRow("Side Message: " + message.text, message.scenarioEventSingleSave, save => messageCopy.scenarioEventSingleSave = save);
+            EventRow("Side Message: " + message.text, message.scenarioEventSingleSave, save => message.scenarioEventSingleSave = save);
         }
         foreach (Scenario_Info.S_Messages.T_Popup popup in messages.popupList) {
-            Scenario_Info.S_Messages.T_Popup popupCopy = popup;
-            EventRow("Popup: " + popup.text, popup.scenarioEventSingleSave, save => popupCopy.scenarioEventSingleSave = save);
+            EventRow("Popup: " + popup.text, popup.scenarioEventSingleSave, save => popup.scenarioEventSingleSave = save);
         }
         SetBtn(Row("Add Side Message"), "AddBtn", () => { messages.AddNewSideMessage("New Message"); Refresh_Instance(); });
         SetBtn(Row("Add Popup"), "AddBtn", () => { messages.AddNewPopup("New Popup"); Refresh_Instance(); });
@@ -182,27 +178,26 @@ public class Editor_ScenarioMap : MonoBehaviour {
 
     private void ShowRecipes() {
         foreach (Crafting.Recipe recipe in Crafting.recipeList) {
-            Crafting.Recipe recipeCopy = recipe;
             List<GoodsType> inputs = recipe.Editor_GetItemInput();
             List<GoodsType> outputs = recipe.Editor_GetItemOutput();
-            Transform row = EventRow(recipe.NameReadable + ": " + GetGoodsNames(inputs) + " > " + GetGoodsNames(outputs), recipe.eventSingleSave, save => recipeCopy.eventSingleSave = save);
+            Transform row = EventRow(recipe.NameReadable + ": " + GetGoodsNames(inputs) + " > " + GetGoodsNames(outputs), recipe.eventSingleSave, save => recipe.eventSingleSave = save);
             SetBtn(row, "AddInputBtn", () => PickGoods(Array.FindAll(Goods.GetAllGoodTypes(), goodsType => !inputs.Contains(goodsType)), goodsType => {
-                recipeCopy.Editor_AddInput(goodsType);
+                recipe.Editor_AddInput(goodsType);
                 Refresh_Instance();
             }));
             SetBtn(row, "RemInputBtn", () => PickGoods(inputs.ToArray(), goodsType => {
-                recipeCopy.Editor_RemoveInput(recipeCopy.input.Find(item => item.goods.type == goodsType));
+                recipe.Editor_RemoveInput(recipe.input.Find(item => item.goods.type == goodsType));
                 Refresh_Instance();
             }));
             SetBtn(row, "AddOutputBtn", () => PickGoods(Array.FindAll(Goods.GetAllGoodTypes(), goodsType => !outputs.Contains(goodsType)), goodsType => {
-                recipeCopy.Editor_AddOutput(goodsType);
+                recipe.Editor_AddOutput(goodsType);
                 Refresh_Instance();
             }));
             SetBtn(row, "RemOutputBtn", () => PickGoods(outputs.ToArray(), goodsType => {
-                recipeCopy.Editor_RemoveOutput(recipeCopy.output.Find(item => item.goods.type == goodsType));
+                recipe.Editor_RemoveOutput(recipe.output.Find(item => item.goods.type == goodsType));
                 Refresh_Instance();
             }));
-            SetBtn(row, "DeleteBtn", () => { Crafting.RemoveRecipe(recipeCopy); Refresh_Instance(); });
+            SetBtn(row, "DeleteBtn", () => { Crafting.RemoveRecipe(recipe); Refresh_Instance(); });
         }
         SetBtn(Row("Add Recipe"), "AddBtn", () => {
             // A null value makes a crafter; a fertility type makes its harvester.
@@ -240,13 +235,12 @@ public class Editor_ScenarioMap : MonoBehaviour {
         Row(Scenario_Event.GetDescription(eventType));
         if (eventSave != null) {
             foreach (Scenario_Event.Field field in eventSave.fields) {
-                Scenario_Event.Field fieldCopy = field;
                 Transform row = Row(field.Name + ": " + field.value);
                 Misc_PickOption.Option[] options = GetFieldOptions(field.type);
                 if (options == null) {
-                    SetStepBtns(row, step => { fieldCopy.value = (int.Parse(fieldCopy.value) + step).ToString(); Refresh_Instance(); });
+                    SetStepBtns(row, step => { field.value = (int.Parse(field.value) + step).ToString(); Refresh_Instance(); });
                 } else {
-                    SetBtn(row, "SelectBtn", () => Misc_PickOption.Show(options, option => { fieldCopy.value = (string)option.value; Refresh_Instance(); }, fieldCopy.Name));
+                    SetBtn(row, "SelectBtn", () => Misc_PickOption.Show(options, option => { field.value = (string)option.value; Refresh_Instance(); }, field.Name));
                 }
             }
         }
