@@ -19,8 +19,8 @@ public class BuildTests {
         Button("SubHousing/Researcher");
         Assert.True(Host.Find(Canvas + "Buttons_Left/SubHousing/Researcher/Selected").activeSelf);
         Assert.Equal(new Vector3(3, 3, 1), Ghost().Find("Area").localScale);
-        Assert.Equal("10", Text(Canvas + "CostBar/Goods1/Text"));
-        Assert.Equal("Wood x10", Text(Canvas + "Tooltip_CostBuilding/Text"));
+        Assert.Equal("10", TextAt(Canvas + "CostBar/Goods1/Text"));
+        Assert.Equal("Wood x10", TextAt(Canvas + "Tooltip_CostBuilding/Text"));
         Assert.Equal(Green, AreaCell(17, 21));
         Assert.Equal(Red, AreaCell(B("Main").x, B("Main").y));
         Tiles(17, 21);
@@ -39,8 +39,8 @@ public class BuildTests {
         Assert.True(Host.Find(Canvas + "Buttons_Left/SubResearch/RedVial/Selected").activeSelf);
         Assert.Equal(new Vector3(3, 3, 1), Ghost().Find("Area").localScale);
         Assert.Equal("gRedVial", Ghost().Find("Icon").GetComponent<SpriteRenderer>().sprite.name);
-        Assert.Equal("1", Text(Canvas + "CostBar/Workers/Text"));
-        Assert.Equal("5", Text(Canvas + "CostBar/Goods1/Text"));
+        Assert.Equal("1", TextAt(Canvas + "CostBar/Workers/Text"));
+        Assert.Equal("5", TextAt(Canvas + "CostBar/Goods1/Text"));
         Tiles(17, 21);
         Building_Crafter crafter = (Building_Crafter)MapManager.GetBuildingAt(19, 23, 0);
         Assert.Equal("dRed Vial", crafter.GetRecipe().Name);
@@ -63,7 +63,8 @@ public class BuildTests {
         Scenario_Info.SaveAs("uWasteTest");
         try {
             Start("click Canvas/PlayBtn");
-            Run("click Canvas/Play/Container/Item" + PlayRow("Waste Test") + "/Button", "frames 4");
+            Click(Row("Canvas/Play/Container", "Name", "Waste Test").Find("Button"));
+            Run("frames 4");
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "uWasteTest", true);
         }
@@ -71,8 +72,8 @@ public class BuildTests {
         Run("click " + Canvas + "Buttons_Left/SideDown/WasteDisposal");
         Assert.True(Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal/Selected").activeSelf);
         Assert.Equal(new Vector3(4, 4, 1), Ghost().Find("Area").localScale);
-        Assert.Equal("1", Text(Canvas + "CostBar/Workers/Text"));
-        Assert.Equal("10", Text(Canvas + "CostBar/Goods1/Text"));
+        Assert.Equal("1", TextAt(Canvas + "CostBar/Workers/Text"));
+        Assert.Equal("10", TextAt(Canvas + "CostBar/Goods1/Text"));
         Tiles(17, 21);
         Building_WasteDisposal sink = Assert.IsType<Building_WasteDisposal>(MapManager.GetBuildingAt(20, 24, 0));
         Assert.Equal("Waste Disposal 1", sink.Name);
@@ -104,13 +105,13 @@ public class BuildTests {
     public void ARightClickEndsTheBuildModeHidingEveryAidAndTheNextClickBuildsNothing() {
         NewGame();
         Run("key E"); Tiles(2, 19);
-        Assert.NotEmpty(RoadGhost());
-        RightClick(6, 19);
+        Assert.NotEmpty(Roots("pfRoadGhost(Clone)"));
+        Run(Tile(6, 19, 1));
         Assert.True(GameHandler.IsBuildModeIdle());
-        Assert.Empty(RoadGhost());
+        Assert.Empty(Roots("pfRoadGhost(Clone)"));
         Button("SubHousing/Marketplace");
         Assert.True(Ghost().gameObject.activeSelf && Host.Find(Canvas + "CostBar").activeSelf && Host.Find(Canvas + "Tooltip_CostBuilding").activeSelf);
-        RightClick(8, 20);
+        Run(Tile(8, 20, 1));
         Assert.True(GameHandler.IsBuildModeIdle());
         Assert.False(Ghost().gameObject.activeSelf);
         Assert.False(Host.Find(Canvas + "CostBar").activeSelf);
@@ -141,7 +142,7 @@ public class BuildTests {
         Tiles(14, 2);
         Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
         Assert.Equal("Fertility: 0", Ghost().Find("Fertility/Text").GetComponent<BitmapFontLabel>().text);
-        Assert.Equal("No fertility here!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+        Assert.Equal("No fertility here!", TextAt(Canvas + "Tooltip_UI_Warning/Text"));
         Assert.Equal(60, Wood());
         // Wood used up elsewhere: the cost bar turns red and the house is refused.
         Building_Construction.instance.GrabGoods(new Goods(G("dWood"), 58));
@@ -151,7 +152,7 @@ public class BuildTests {
         Assert.Equal(.25f, Host.Find(Canvas + "CostBar/Goods1/Text").GetComponent<UnityEngine.UI.Text>().color.g);
         Tiles(14, 2);
         Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
-        Assert.StartsWith("Not enough resources in Construction!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+        Assert.StartsWith("Not enough resources in Construction!", TextAt(Canvas + "Tooltip_UI_Warning/Text"));
         Assert.Equal(2, Wood());
     }
 
@@ -161,13 +162,13 @@ public class BuildTests {
         BuildLab();
         Assert.IsType<Building_Lab>(B("Lab 1"));
         Button("SubResearch/Lab");
-        Assert.Equal("3", Text(Canvas + "CostBar/Researchers/Text"));
+        Assert.Equal("3", TextAt(Canvas + "CostBar/Researchers/Text"));
         Tiles(13, 2);
         Assert.IsType<Building_Lab>(B("Lab 2"));
-        Assert.Equal("5", Text(Canvas + "CostBar/Researchers/Text"));
+        Assert.Equal("5", TextAt(Canvas + "CostBar/Researchers/Text"));
         Tiles(19, 2);
         Assert.Null(B("Lab 3"));
-        Assert.Equal("Not enough Workers!", Text(Canvas + "Tooltip_UI_Warning/Text"));
+        Assert.Equal("Not enough Workers!", TextAt(Canvas + "Tooltip_UI_Warning/Text"));
     }
 
     [Fact]
@@ -181,23 +182,7 @@ public class BuildTests {
         Assert.Equal(60, Wood());
         Assert.Same(main, MapManager.GetBuildingAt(main.x, main.y, 0));
         Assert.Same(road, MapManager.GetBuildingAt(road.x, road.y, 0));
-        Assert.Equal("Cannot demolish Delivery Roads!", Text(Canvas + "Tooltip_UI_Warning/Text"));
-    }
-
-    // The main menu's Play list row that shows a scenario's readable name.
-    static int PlayRow(string name) {
-        for (int row = 0; ; row++) {
-            if (Text("Canvas/Play/Container/Item" + row + "/Name") == name) return row;
-        }
-    }
-
-    static void RightClick(int x, int y) {
-        Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
-        Run("tile " + (origin.x + x) + " " + (origin.y + y) + " 1");
-    }
-
-    static GameObject[] RoadGhost() {
-        return System.Array.FindAll(UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == "pfRoadGhost(Clone)");
+        Assert.Equal("Cannot demolish Delivery Roads!", TextAt(Canvas + "Tooltip_UI_Warning/Text"));
     }
 
     static int Wood() {
@@ -206,10 +191,6 @@ public class BuildTests {
 
     static Transform Ghost() {
         return Host.Find("Building_Ghost").transform;
-    }
-
-    static string Text(string path) {
-        return Host.Find(path).GetComponent<UnityEngine.UI.Text>().text;
     }
 
     const int Clear = 0, Green = 1, Red = 2;

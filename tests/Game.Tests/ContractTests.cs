@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -102,16 +100,11 @@ public class ContractTests {
         string win = "GameHandler/UI/Canvas/Window_YouWin";
         Assert.Equal("Complete the research Tier 2", TextAt("GameHandler/UI/Canvas/Window_Objectives/Text"));
         Assert.False(Host.Find(win).activeSelf);
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try {
+        string log = Logged(() => {
             // The lab's call when its research is done (JobTests drives a lab to it).
             Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
             Run("frames 30");
-        } finally {
-            Console.SetOut(console);
-        }
+        });
         Assert.True(Objectives.AllObjectivesDone());
         Assert.False(Host.Find("GameHandler/UI/Canvas/Window_Objectives").activeSelf);
         Assert.Contains("Objective Complete: Complete the research Tier 2", Messages());
@@ -120,8 +113,8 @@ public class ContractTests {
         Assert.Equal("Days: 1", TextAt(win + "/DaysText"));
         Assert.Equal("Average Reputation: 0", TextAt(win + "/ReputationText"));
         // Steam never answers the look-up of the scenario's boards, so no score is sent.
-        Assert.Contains("Robot Supplier Days leaderboard not set!", log.ToString());
-        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log.ToString());
+        Assert.Contains("Robot Supplier Days leaderboard not set!", log);
+        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log);
         Assert.False(Steamworks_Stats.lead_RobotSupplierDays_set);
         Run("click " + win + "/ContinueBtn");
         Assert.False(Host.Find(win).activeSelf);
@@ -153,7 +146,7 @@ public class ContractTests {
     [Fact]
     public void AScriptedDayShowsItsSideMessageAndAPopupThatHoldsTheClockUntilClosed() {
         PlayEdited(() => {
-            Scenario_Event.SingleSave dayTwo = new Scenario_Event.SingleSave(Scenario_Event.Type.Day, new[] { new Scenario_Event.Field(Scenario_Event.Field.Type.Integer, "Day number", "2") });
+            Scenario_Event.SingleSave dayTwo = Day(2);
             Scenario_Info.S_Messages messages = Scenario_Info.sMessages;
             messages.AddNewSideMessage("Day two begins");
             messages.sideMessageList[0].scenarioEventSingleSave = dayTwo;
@@ -245,24 +238,5 @@ public class ContractTests {
 
     static string[] Rows(string container) {
         return Host.Find(container).transform.Cast<Transform>().Select(row => row.Find("Day").GetComponent<Text>().text + ": " + row.Find("Value").GetComponent<Text>().text).ToArray();
-    }
-
-    // Opens the default scenario in the editor, lets edit change it through Scenario_Info as the
-    // editor's panels do, saves it with the editor's Save button and plays it from the main menu,
-    // where it follows the built-in scenario.
-    static void PlayEdited(Action edit) {
-        Start("click Canvas/EditorBtn", "click Canvas/Editor/Container/Item0/Button");
-        edit();
-        Run("click GameHandler/UI/EditorCanvas/Editor_ScenarioMap/SaveBtn");
-        string folder = GameHandler.SCENARIOS_LOC + Scenario_Info.sMapInfo.scenarioName;
-        try {
-            NewGame(1);
-        } finally {
-            Directory.Delete(folder, true);
-        }
-    }
-
-    static string TextAt(string path) {
-        return Host.Find(path).GetComponent<Text>().text;
     }
 }

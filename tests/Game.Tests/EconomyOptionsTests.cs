@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
@@ -8,10 +6,6 @@ using static TestGame;
 public class EconomyOptionsTests {
 
     const string UI = "GameHandler/UI/Canvas/";
-
-    static string Text(string path) {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
 
     [Fact]
     public void EachDayTheNetIsSettledIntoTheTreasuryAndTheTopBarWarnsWhileItShrinks() {
@@ -21,7 +15,7 @@ public class EconomyOptionsTests {
         Assert.True(RunUntil(() => Clock.date == 2, 1000));
         Assert.Equal(5000 - maintenance, Money.GetAmount());
         Assert.Equal(-maintenance, Money.GetLastDayNet());
-        Assert.Equal((5000 - maintenance) + " / 5000", Text(UI + "TopBar/Money"));
+        Assert.Equal((5000 - maintenance) + " / 5000", TextAt(UI + "TopBar/Money"));
         Assert.True(Host.Find(UI + "TopBar/TreasuryDecreasingWarning").activeSelf);
         Assert.Contains("Negative Net: -" + maintenance, Messages());
         // The scenario's wood contract sells wood from the delivery storage (as a route would bring
@@ -29,7 +23,7 @@ public class EconomyOptionsTests {
         B("Delivery Storage").AddGoods(new Goods(G("dWood"), 30));
         Assert.True(RunUntil(() => Money.GetLastDayNet() > 0, 1000));
         Assert.Equal(5000, Money.GetAmount());
-        Assert.Equal("5000 / 5000", Text(UI + "TopBar/Money"));
+        Assert.Equal("5000 / 5000", TextAt(UI + "TopBar/Money"));
         Assert.False(Host.Find(UI + "TopBar/TreasuryDecreasingWarning").activeSelf);
         Assert.DoesNotContain("Negative Net", Messages());
     }
@@ -47,7 +41,7 @@ public class EconomyOptionsTests {
         Assert.Null(Host.Find(UI + "pfMoneyPopup_UI(Clone)"));
         // The only money event is the day's net, which rises as a popup over the treasury for 1.5 s.
         Assert.True(RunUntil(() => Host.Find(UI + "pfMoneyPopup_UI(Clone)") != null, 1000));
-        Assert.Equal(Money.GetLastDayNet().ToString(), Text(UI + "pfMoneyPopup_UI(Clone)/Text"));
+        Assert.Equal(Money.GetLastDayNet().ToString(), TextAt(UI + "pfMoneyPopup_UI(Clone)/Text"));
         float y = Host.Find(UI + "pfMoneyPopup_UI(Clone)").transform.localPosition.y;
         Run("frames 10");
         Assert.True(Host.Find(UI + "pfMoneyPopup_UI(Clone)").transform.localPosition.y > y);
@@ -65,11 +59,11 @@ public class EconomyOptionsTests {
         // Midday: the hour hand, one turn a day, points down; the minute hand up.
         Assert.Equal(180f, Host.Find(UI + "TopLeftBar/ClockHour").transform.localEulerAngles.z, 1);
         Assert.Equal(0f, Host.Find(UI + "TopLeftBar/ClockMinute").transform.localEulerAngles.z, 1);
-        Assert.Equal("1", Text(UI + "TopLeftBar/ClockText"));
+        Assert.Equal("1", TextAt(UI + "TopLeftBar/ClockText"));
         Assert.True(RunUntil(() => Clock.date == 2, 600));
         Run("frames 12");
-        Assert.Equal("2", Text(UI + "TopLeftBar/ClockText"));
-        Assert.StartsWith("2-00:", Text(UI + "TopBar/Time"));
+        Assert.Equal("2", TextAt(UI + "TopLeftBar/ClockText"));
+        Assert.StartsWith("2-00:", TextAt(UI + "TopBar/Time"));
     }
 
     [Fact]
@@ -113,7 +107,7 @@ public class EconomyOptionsTests {
             Assert.True(Host.Find(window + "/Menu_Video").activeSelf);
             Run("click " + window + "/Menu_Video/UIScaling_Right");
             Assert.Equal(1, Options.UIScaling);
-            Assert.Equal("1", Text(window + "/Menu_Video/UIScaling"));
+            Assert.Equal("1", TextAt(window + "/Menu_Video/UIScaling"));
             Assert.Equal(0.6f, Host.Find("Canvas").transform.localScale.x, 3);
             Run("click " + window + "/Menu_Video/VSync");
             Assert.True(Host.Find(window + "/Menu_Video/VSync/Check").activeSelf);
@@ -122,16 +116,16 @@ public class EconomyOptionsTests {
             Assert.True(Host.Find(window + "/Menu_Audio").activeSelf);
             Assert.False(Host.Find(window + "/Menu_Video").activeSelf);
             Run("click " + window + "/Menu_Audio/Music_Right");
-            Assert.Equal("6", Text(window + "/Menu_Audio/Music"));
+            Assert.Equal("6", TextAt(window + "/Menu_Audio/Music"));
             Assert.Equal(0.6f, Host.Find("Music_Player").GetComponent<AudioSource>().volume, 3);
             // A resolution is a video change: the big button applies it and asks.
             Run("click " + window + "/VideoBtn/Button", "click " + window + "/Menu_Video/Resolution_Right");
-            Assert.Equal("1920x1080", Text(window + "/Menu_Video/Resolution"));
+            Assert.Equal("1920x1080", TextAt(window + "/Menu_Video/Resolution"));
             Assert.Equal(1280, Screen.width);
             Run("click " + window + "/ApplyBtn/Button");
             Assert.Equal(1920, Screen.width);
             Assert.True(Host.Find("Canvas/Question_Dialog").activeSelf);
-            Assert.Equal("Keep resolution settings?", Text("Canvas/Question_Dialog/Text"));
+            Assert.Equal("Keep resolution settings?", TextAt("Canvas/Question_Dialog/Text"));
             Run("click Canvas/Question_Dialog/YesBtn", "frames 4");
             Assert.Equal(1920, PlayerPrefs.GetInt("ResolutionWidth", 0));
             Assert.Equal(1, PlayerPrefs.GetInt("VSyncCount", 0));
@@ -148,7 +142,6 @@ public class EconomyOptionsTests {
     [Fact]
     public void ARebindingFromTheGameMenuDrivesTheGameAtOnceAndIsReadAtTheNextStartWhileSteamRefusesTheCloud() {
         FreshOptions();
-        TextWriter stdout = System.Console.Out;
         try {
             NewGame();
             string window = UI + "Window_Options";
@@ -161,13 +154,10 @@ public class EconomyOptionsTests {
             Assert.True(Host.Find(window + "/ClickBlocker").activeSelf);
             Run("key P");
             Assert.Equal(KeyCode.P, Options.K_SpeedPause);
-            Assert.Equal("P", Text(row + "/Text"));
+            Assert.Equal("P", TextAt(row + "/Text"));
             Assert.False(Host.Find(window + "/ClickBlocker").activeSelf);
             // Back saves the options and returns to the game menu; Steam refuses the cloud copy.
-            StringWriter log = new StringWriter();
-            System.Console.SetOut(log);
-            Run("click " + window + "/ApplyBtn/Button");
-            Assert.Contains("Cloud Save: Failed", log.ToString());
+            Assert.Contains("Cloud Save: Failed", Logged(() => Run("click " + window + "/ApplyBtn/Button")));
             Assert.Equal("P", PlayerPrefs.GetString("K_SpeedPause", ""));
             Assert.False(Host.Find(window).activeSelf);
             Assert.True(Host.Find(UI + "Window_Menu").activeSelf);
@@ -181,11 +171,9 @@ public class EconomyOptionsTests {
             Options.K_SpeedPause = KeyCode.BackQuote;
             Options.init();
             Assert.Equal(KeyCode.P, Options.K_SpeedPause);
-            Options.Cloud_Load();
-            Assert.Contains("Cloud Load: Failed", log.ToString());
+            Assert.Contains("Cloud Load: Failed", Logged(Options.Cloud_Load));
             Assert.Equal(KeyCode.P, Options.K_SpeedPause);
         } finally {
-            System.Console.SetOut(stdout);
             FreshOptions();
         }
     }
@@ -222,7 +210,7 @@ public class EconomyOptionsTests {
             Assert.Equal(1f, sounds.oneShotVolume);
             Run("key Escape", "click " + UI + "Window_Menu/OptionsBtn", "click " + UI + "Window_Options/AudioBtn/Button");
             for (int i = 0; i < 4; i++) Run("click " + UI + "Window_Options/Menu_Audio/Sound_Left");
-            Assert.Equal("6", Text(UI + "Window_Options/Menu_Audio/Sound"));
+            Assert.Equal("6", TextAt(UI + "Window_Options/Menu_Audio/Sound"));
             Run("click " + UI + "Window_Options/ApplyBtn/Button", "key Escape");
             Run("key F"); Tiles(14, 2); Run("tile 0 0 1");
             Assert.Equal("Building", sounds.oneShotClip.name);
@@ -258,7 +246,7 @@ public class EconomyOptionsTests {
             Run("click Canvas/Question_Dialog/NoBtn");
             Assert.Equal(1280, Screen.width);
             Assert.Equal(1280, Options.ResolutionWidth);
-            Assert.Equal("1280x720", Text(window + "/Menu_Video/Resolution"));
+            Assert.Equal("1280x720", TextAt(window + "/Menu_Video/Resolution"));
             // Unanswered, the dialog goes and the resolution comes back after 10 s.
             Run("click " + window + "/Menu_Video/Resolution_Right", "click " + window + "/ApplyBtn/Button", "frames 290");
             Assert.Equal(1920, Screen.width);
@@ -272,7 +260,7 @@ public class EconomyOptionsTests {
             Run("click " + rows + "SpeedPause/Btn/Button", "key E");
             Assert.Equal(KeyCode.E, Options.K_SpeedPause);
             Assert.Equal(KeyCode.BackQuote, Options.K_Road);
-            Assert.Equal("BackQuote", Text(rows + "K_Road/Btn/Text"));
+            Assert.Equal("BackQuote", TextAt(rows + "K_Road/Btn/Text"));
             Run("click " + rows + "K_Road/Btn/Button", "key LeftShift");
             Assert.Equal(KeyCode.LeftShift, Options.K_Road);
         } finally {

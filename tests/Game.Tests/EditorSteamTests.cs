@@ -13,38 +13,8 @@ public class EditorSteamTests {
 
     const string EditorUI = "GameHandler/UI/EditorCanvas/";
     const string Map = EditorUI + "Editor_ScenarioMap";
+    const string MapRows = Map + "/Container/Container";
     const string Menu = "GameHandler/UI/Canvas/Window_Menu/";
-
-    static string Text(string path) {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
-
-    // Types into an input field (made blank by Find where the code has not reached it yet).
-    static void Enter(string path, string text) {
-        int slash = path.LastIndexOf('/');
-        Host.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1)).GetComponent<InputField>().text = text;
-    }
-
-    // Editor rows all bear their prefab's name, so no path tells them apart: this clicks the
-    // button of the row whose text starts so, as "click" would.
-    static void ClickRow(string window, string rowText, string button) {
-        foreach (Transform row in Host.Find(window + "/Container/Container").transform) {
-            if (row.Find("Text").GetComponent<Text>().text.StartsWith(rowText)) {
-                EngineLoop.Click(row.Find(button).gameObject);
-                Run("frames 1");
-                return;
-            }
-        }
-        Assert.Fail("no row " + rowText);
-    }
-
-    // The path of the main menu row named so, in the given panel.
-    static string MenuRow(string panel, string name) {
-        foreach (Transform item in Host.Find("Canvas/" + panel + "/Container").transform) {
-            if (item.Find("Name").GetComponent<Text>().text == name) return "Canvas/" + panel + "/Container/" + item.name;
-        }
-        return null;
-    }
 
     // The level editor is switched on in the inspector (LevelEditorHandler.editorEnabled): the
     // game scene is built with it on, before its objects wake, and opened as a new scenario.
@@ -56,12 +26,6 @@ public class EditorSteamTests {
             Host.Find("LevelEditorHandler").GetComponent<LevelEditorHandler>().editorEnabled = true;
         });
         Run("click Canvas/Editor/NewBtn", "frames 4");
-    }
-
-    static StringWriter CaptureLog() {
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        return log;
     }
 
     // A scenario folder under Scenarios/, holding the built-in scenario under another readable name.
@@ -92,7 +56,7 @@ public class EditorSteamTests {
         Assert.Equal("gWood", Host.Find(row + "Sprite").GetComponent<Image>().sprite.name);
         Run("click " + row + "Add10Btn", "click " + row + "AddBtn");
         Assert.Equal(11, Scenario_Info.sMapBuildings.deliveryStorageGoods.GetAmount(G("dWood")));
-        Assert.Equal("11", Text(row + "Text"));
+        Assert.Equal("11", TextAt(row + "Text"));
         Run("click pfEditor_Construction(Clone)/Sprite");
         row = EditorUI + "Editor_ConstructionGoods/Container/Container/pfEditor_ConstructionGoods_Item(Clone)/";
         Run("click " + row + "Rem10Btn");
@@ -105,24 +69,24 @@ public class EditorSteamTests {
         string top = EditorUI + "Editor_TopMessage";
         // Move building: the hint, then the next tile click places Main there (island 0 at 100,100).
         Run("click pfEditor_Main(Clone)/MoveBtn");
-        Assert.Equal("Click to move building", Text(top + "/Text"));
+        Assert.Equal("Click to move building", TextAt(top + "/Text"));
         Run("tile 105 106");
         Assert.Equal(new Pathfinding.Pos(5, 6), Scenario_Info.sMapBuildings.mainPos);
         Assert.False(Host.Find(top).activeSelf);
         // New island: two corners.
-        ClickRow(Map, "Add Island", "AddBtn");
-        Assert.Equal("Click to set new Island Lower Left corner", Text(top + "/Text"));
+        Click(Row(MapRows, "Text", "Add Island").Find("AddBtn"));
+        Assert.Equal("Click to set new Island Lower Left corner", TextAt(top + "/Text"));
         Run("tile 150 100");
-        Assert.Equal("Click to set new Island Upper Right corner", Text(top + "/Text"));
+        Assert.Equal("Click to set new Island Upper Right corner", TextAt(top + "/Text"));
         Run("tile 160 112");
         MapManager.MapSingle island = MapManager.GetMap()[1];
         Assert.Equal(new[] { 150, 100, 10, 12 }, new[] { island.x, island.y, island.width, island.height });
         Assert.Contains("Island 2: 10x12 at 150,100", Host.Run("show " + Map));
         // New route: from the delivery storage to the port.
         Run("click " + Map + "/RoutesBtn", "click " + EditorUI + "Editor_Routes/NewRouteBtn");
-        Assert.Equal("Click to select 'From' building", Text(top + "/Text"));
+        Assert.Equal("Click to select 'From' building", TextAt(top + "/Text"));
         Run("click pfEditor_Delivery(Clone)/Sprite");
-        Assert.Equal("Click to select 'To' building", Text(top + "/Text"));
+        Assert.Equal("Click to select 'To' building", TextAt(top + "/Text"));
         Run("click pfEditor_Port(Clone)/Sprite");
         Scenario_Info.S_Routes.Single route = Assert.Single(Scenario_Info.sRoutes.routeList);
         Assert.Equal("Delivery Storage > Port, Island 1", route.GetFromString() + " > " + route.GetToString());
@@ -134,21 +98,21 @@ public class EditorSteamTests {
     public void EditorModesRefuseSmallOrInsideOutIslandsAndRoutesFromTheConstruction() {
         Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         string warning = "GameHandler/UI/Canvas/Tooltip_UI_Warning/Text";
-        ClickRow(Map, "Add Island", "AddBtn");
+        Click(Row(MapRows, "Text", "Add Island").Find("AddBtn"));
         Run("tile 150 100", "tile 155 120");
-        Assert.Equal("Island too small!", Text(warning));
-        ClickRow(Map, "Add Island", "AddBtn");
+        Assert.Equal("Island too small!", TextAt(warning));
+        Click(Row(MapRows, "Text", "Add Island").Find("AddBtn"));
         Run("tile 170 120", "tile 150 100");
-        Assert.StartsWith("Width or Height is negative!", Text(warning));
+        Assert.StartsWith("Width or Height is negative!", TextAt(warning));
         Assert.Single(MapManager.GetMap());
         // The scale handle: the new far corner must also leave more than 5 tiles a side.
         Run("click pfEditor_IslandScaleBtn(Clone)/Button", "tile 104 130");
-        Assert.Equal("Island too small!", Text(warning));
+        Assert.Equal("Island too small!", TextAt(warning));
         Assert.Equal(new[] { 32, 26 }, new[] { MapManager.GetMap()[0].width, MapManager.GetMap()[0].height });
         // The construction has no outputs: the mode asks for a 'From' building again.
         Run("click " + Map + "/RoutesBtn", "click " + EditorUI + "Editor_Routes/NewRouteBtn", "click pfEditor_Construction(Clone)/Sprite");
-        Assert.Equal("Construction does not have outputs!", Text(warning));
-        Assert.Equal("Click to select 'From' building", Text(EditorUI + "Editor_TopMessage/Text"));
+        Assert.Equal("Construction does not have outputs!", TextAt(warning));
+        Assert.Equal("Click to select 'From' building", TextAt(EditorUI + "Editor_TopMessage/Text"));
         Assert.Empty(Scenario_Info.sRoutes.routeList);
         Assert.False(Host.Find(EditorUI + "Editor_ConstructionGoods").activeSelf);
     }
@@ -157,14 +121,14 @@ public class EditorSteamTests {
     public void TheScenarioMapsTabsAddAnObjectiveAndRaiseABuildingCost() {
         Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         Run("click " + Map + "/Tabs/ObjectivesBtn");
-        Assert.Equal("OBJECTIVES", Text(Map + "/Title"));
-        ClickRow(Map, "Add Objective", "AddBtn");
+        Assert.Equal("OBJECTIVES", TextAt(Map + "/Title"));
+        Click(Row(MapRows, "Text", "Add Objective").Find("AddBtn"));
         Assert.Equal(new[] { "Complete the research Tier 2", "New Objective" }, Scenario_Info.sObjectives.objectiveList.ConvertAll(o => o.objectiveText));
         Assert.Contains("2. New Objective [None]", Host.Run("show " + Map));
         Run("click " + Map + "/Tabs/CostsBtn");
         Scenario_Info.BuildingCost lab = Scenario_Info.costs.GetBuildingCosts()[0];
         int gold = lab.buildCost.gold;
-        ClickRow(Map, "Lab:", "Add10Btn");
+        Click(Row(MapRows, "Text", "Lab: " + lab.buildCost).Find("Add10Btn"));
         Assert.Equal(gold + 100, lab.buildCost.gold);
     }
 
@@ -173,7 +137,7 @@ public class EditorSteamTests {
         Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         string name = Scenario_Info.sMapInfo.scenarioName;
         Run("key Escape", "click " + Menu + "SaveBtn");
-        Assert.Equal("Saved New Scenario", Text(Menu + "SaveText"));
+        Assert.Equal("Saved New Scenario", TextAt(Menu + "SaveText"));
         string[] info = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfo(name));
         Assert.Equal(new[] { name, "New Scenario" }, new[] { info[0], info[1] });
         Enter(Menu + "NameInput", "Other Isle");
@@ -186,8 +150,8 @@ public class EditorSteamTests {
         Run("click " + Map + "/SaveBtn");
         Assert.True(File.Exists(GameHandler.SCENARIOS_LOC + other + "/info.scn"));
         Run("click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/PlayBtn");
-        Assert.NotNull(MenuRow("Play", "New Scenario"));
-        Assert.NotNull(MenuRow("Play", "Other Isle"));
+        Assert.NotNull(Row("Canvas/Play/Container", "Name", "New Scenario"));
+        Assert.NotNull(Row("Canvas/Play/Container", "Name", "Other Isle"));
         Directory.Delete(GameHandler.SCENARIOS_LOC + name, true);
         Directory.Delete(GameHandler.SCENARIOS_LOC + other, true);
     }
@@ -213,7 +177,7 @@ public class EditorSteamTests {
     [Fact]
     public void TheEditMapPanelSavesTheIslandUnderTheCameraAsASandboxTemplate() {
         StartLevelEditor();
-        Assert.Equal("Island 1: 32x26, Port 26,2 Down", Text(EditorUI + "Editor_EditMap/Text"));
+        Assert.Equal("Island 1: 32x26, Port 26,2 Down", TextAt(EditorUI + "Editor_EditMap/Text"));
         string file = Application.dataPath + "/Resources/SandboxIslands/_1.txt";
         Run("click " + EditorUI + "Editor_EditMap/SaveSandboxBtn");
         MapManager.MapSingle template = new MapManager.MapSingle(File.ReadAllText(file));
@@ -223,31 +187,33 @@ public class EditorSteamTests {
 
     [Fact]
     public void WithoutSteamStatsCountOnlyHereAndEachAchievementIsUnlockedAgain() {
-        StringWriter log = CaptureLog();
         NewGame();
         int days = Steamworks_Stats.stat_days;
         int date = Clock.date;
         Assert.True(RunUntil(() => Clock.date > date, 2000));
         Assert.Equal(days + 1, Steamworks_Stats.stat_days);
         // Steam never says an achievement is held, so the game unlocks it on every editor visit.
-        Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
-        Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
-        Assert.Equal(2, log.ToString().Split("Steam Achievement: openScenarioEditor").Length - 1);
+        string log = Logged(() => {
+            Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
+            Run("key Escape", "click " + Menu + "MainMenuBtn", "frames 4", "click Canvas/EditorBtn", "click Canvas/Editor/NewBtn", "frames 4");
+        });
+        Assert.Equal(2, log.Split("Steam Achievement: openScenarioEditor").Length - 1);
         Assert.Equal(days + 1, Steamworks_Stats.stat_days);
     }
 
     [Fact]
     public void WinningARankedScenarioShowsTheScoreAndFindsNoLeaderboardToUploadTo() {
-        StringWriter log = CaptureLog();
         NewGame();
         Run("frames 30");
-        // The lab's call once Tier 2, the scenario's only objective, is researched.
-        Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
-        Run("frames 2");
+        string log = Logged(() => {
+            // The lab's call once Tier 2, the scenario's only objective, is researched.
+            Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
+            Run("frames 2");
+        });
         Assert.True(Host.Find("GameHandler/UI/Canvas/Window_YouWin").activeSelf);
-        Assert.Equal("Days: " + Clock.date, Text("GameHandler/UI/Canvas/Window_YouWin/DaysText"));
-        Assert.Contains("Robot Supplier Days leaderboard not set!", log.ToString());
-        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log.ToString());
+        Assert.Equal("Days: " + Clock.date, TextAt("GameHandler/UI/Canvas/Window_YouWin/DaysText"));
+        Assert.Contains("Robot Supplier Days leaderboard not set!", log);
+        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log);
         Assert.False(Steamworks_Stats.lead_RobotSupplierDays_set);
     }
 
@@ -259,7 +225,8 @@ public class EditorSteamTests {
             Start("click Canvas/PlayBtn");
             Assert.True(Directory.Exists(GameHandler.SCENARIOS_LOC + "_424242"));
             Assert.DoesNotContain("_424242", Workshop.GetUserPacks());
-            Run("click " + MenuRow("Play", "Workshop Isle") + "/Button", "frames 4");
+            Click(Row("Canvas/Play/Container", "Name", "Workshop Isle").Find("Button"));
+            Run("frames 4");
             Assert.Equal("_424242", Scenario.name);
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
@@ -272,8 +239,8 @@ public class EditorSteamTests {
         WriteScenarioFolder("uMyPack", "My Pack");
         try {
             Start("click Canvas/WorkshopBtn");
-            Run("click " + MenuRow("Workshop", "My Pack") + "/Button");
-            Assert.Equal("Upload failed", Text("Canvas/Workshop/StatusText"));
+            Click(Row("Canvas/Workshop/Container", "Name", "My Pack").Find("Button"));
+            Assert.Equal("Upload failed", TextAt("Canvas/Workshop/StatusText"));
             Assert.False(Directory.Exists(GameHandler.SCENARIOS_LOC + "_0"));
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "uMyPack", true);
@@ -288,7 +255,7 @@ public class EditorSteamTests {
             Start("click Canvas/WorkshopBtn");
             Enter("Canvas/Workshop/IdInput", "424242");
             Run("click Canvas/Workshop/SubscribeBtn", "click Canvas/Workshop/PageBtn");
-            Assert.Equal("Downloaded", Text("Canvas/Workshop/StatusText"));
+            Assert.Equal("Downloaded", TextAt("Canvas/Workshop/StatusText"));
             // Steam lists no subscriptions, so a new id is subscribed to; the call result for the
             // answer is made only once Steam has started, so the click throws (a fault left as
             // it is) and the status stays.
@@ -299,7 +266,7 @@ public class EditorSteamTests {
             Host.Run("click Canvas/Workshop/SubscribeBtn");
             Console.SetError(harnessErrors);
             Assert.Contains("NullReferenceException", errors.ToString());
-            Assert.Equal("Downloaded", Text("Canvas/Workshop/StatusText"));
+            Assert.Equal("Downloaded", TextAt("Canvas/Workshop/StatusText"));
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
         }
@@ -307,10 +274,8 @@ public class EditorSteamTests {
 
     [Fact]
     public void OptionsAreKeptHereWhenTheCloudRefusesThem() {
-        StringWriter log = CaptureLog();
         Start("click Canvas/OptionsBtn", "click Canvas/Window_Options/AudioBtn/Button", "click Canvas/Window_Options/Menu_Audio/Master_Right");
-        Run("click Canvas/Window_Options/ApplyBtn/Button");
-        Assert.Contains("Cloud Save: Failed", log.ToString());
+        Assert.Contains("Cloud Save: Failed", Logged(() => Run("click Canvas/Window_Options/ApplyBtn/Button")));
         Assert.Equal(6, PlayerPrefs.GetInt("MasterVolume", 0));
         Assert.False(Host.Find("Canvas/Window_Options").activeSelf);
     }

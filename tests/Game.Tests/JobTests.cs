@@ -65,24 +65,20 @@ public class JobTests {
         BuildColony();
         Building wood = B("Wood 1");
         // A crafter shows its view once built.
-        int views = Views().Length;
+        int views = Roots("pfInnerCrafter(Clone)").Length;
         InnerCrafter_Handler.Hide(wood);
         Run("frames 2");
-        Assert.Equal(views - 1, Views().Length);
+        Assert.Equal(views - 1, Roots("pfInnerCrafter(Clone)").Length);
         Assert.Null(wood.GetBlueprintInstance().Time_Tick_Late);
         InnerCrafter_Handler.Show(wood);
         InnerCrafter_Handler.Show(wood);
         Run("frames 2");
-        Assert.Equal(views, Views().Length);
+        Assert.Equal(views, Roots("pfInnerCrafter(Clone)").Length);
         Assert.NotNull(wood.GetBlueprintInstance().Time_Tick_Late);
         // One quad a recipe cell; cell (0,0), where wood is gathered, shows atlas cell 4.
-        Mesh floor = Views()[views - 1].transform.Find("Tile_InnerCrafter").GetComponent<MeshFilter>().mesh;
+        Mesh floor = Roots("pfInnerCrafter(Clone)")[views - 1].transform.Find("Tile_InnerCrafter").GetComponent<MeshFilter>().mesh;
         Assert.Equal(4 * wood.GetRecipe().mapWidth * wood.GetRecipe().mapHeight, floor.vertices.Length);
         Assert.Equal(new Vector2(.5f, 1f), floor.uv[0]);
-    }
-
-    static GameObject[] Views() {
-        return System.Array.FindAll(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == "pfInnerCrafter(Clone)");
     }
 
     [Fact]

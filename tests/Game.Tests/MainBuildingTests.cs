@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static TestGame;
 
@@ -186,18 +185,12 @@ public class MainBuildingTests {
         Assert.Contains("Select 'From', 'To' and Goods", Host.Run("show GameHandler/UI/Canvas/Tooltip_UI_Warning"));
     }
 
-    // A sandbox game on four islands.
-    static void Sandbox() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
-    }
-
     // Clicks the world sprite of that name at pos, where several share the name (ports, colonize buttons).
     static void ClickSprite(string name, Vector3 pos) {
-        GameObject sprite = Array.Find(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == name && Vector3.Distance(go.transform.position, pos) < 1f);
+        GameObject sprite = Array.Find(Roots(name), go => Vector3.Distance(go.transform.position, pos) < 1f);
         Assert.NotNull(sprite);
         // A colonize button's collider is on its child Sprite.
-        EngineLoop.Click(name == "pfColonizeBtn(Clone)" ? sprite.transform.Find("Sprite").gameObject : sprite);
-        Run("frames 1");
+        Click(name == "pfColonizeBtn(Clone)" ? sprite.transform.Find("Sprite") : sprite.transform);
     }
 
     static int Count(string text, string part) {

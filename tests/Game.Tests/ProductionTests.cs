@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
@@ -41,7 +38,7 @@ public class ProductionTests {
         // New: one worker gathers, carries the wood right, drops it and walks back.
         Run("click " + Crafter + "Blueprints/NewBlueprintBtn", "click " + Maker + "AddCrafterBtn");
         foreach (string action in new[] { "GA", "_G", "MR", "_D", "ML" }) Run("click " + Maker + "Program/Actions/" + action);
-        Host.Find(Maker + "NameInput").GetComponent<InputField>().text = "Mine";
+        Enter(Maker + "NameInput", "Mine");
         Run("click " + Maker + "SaveBtn");
         Crafting.Blueprint mine = Crafting.GetAllBlueprints(wood.GetRecipe()).Find(bp => bp.Name == "Mine");
         Assert.Equal("dWood#BP#0,0#UCB#GA_GMR_DML#UCB#None#BP#Mine", mine.Save());
@@ -85,7 +82,7 @@ public class ProductionTests {
         Assert.False(Host.Find(Maker + "AddCrafterBtn").activeSelf);
         Run("click " + Maker + "Crafters/Red/DeleteBtn", "click " + Maker + "Crafters/Yellow/DeleteBtn", "click " + Maker + "Crafters/Blue/DeleteBtn");
         // A name already used for the recipe gets a number.
-        Host.Find(Maker + "NameInput").GetComponent<InputField>().text = "Default Wood";
+        Enter(Maker + "NameInput", "Default Wood");
         Run("click " + Maker + "SaveBtn");
         Assert.Equal(new[] { "Default Wood", "Default Wood 2" }, Names(wood));
         Assert.Equal("dWood#BP#1,1#UCB#GA#UCB#None#BP#Default Wood 2", Crafting.GetAllBlueprints(wood)[1].Save());
@@ -98,7 +95,7 @@ public class ProductionTests {
     [Fact]
     public void ARecipeLockedUntilDay2GetsItsBuildButtonThatDay() {
         Scenario_Event.SingleSave day2 = Day(2);
-        PlayEditedScenario(() => {
+        PlayEdited(() => {
             Crafting.GetRecipe("dVegetables").eventSingleSave = day2;
             Crafting.GetRecipe("dRed Vial").eventSingleSave = day2;
         });
@@ -161,7 +158,7 @@ public class ProductionTests {
 
     [Fact]
     public void EngineersUnlockWithTier2ResearchAndTheLabWithItsScenarioEvent() {
-        PlayEditedScenario(() => Scenario_Info.sMapInfo.labAvailableEvent = Day(2));
+        PlayEdited(() => Scenario_Info.sMapInfo.labAvailableEvent = Day(2));
         Assert.True(Host.Find(Left + "SubHousing/Researcher").activeSelf);
         Assert.False(Host.Find(Left + "SubHousing/Engineer").activeSelf);
         Assert.False(Host.Find(Left + "SubHousing/Expert").activeSelf);
@@ -199,31 +196,10 @@ public class ProductionTests {
         Assert.Equal(new[] { "sTier3", "sTier4" }, Rows());
     }
 
-    static string TextAt(string path) {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
-
     static string[] Rows() {
         List<string> rows = new List<string>();
         foreach (Transform row in Host.Find(Pick.TrimEnd('/')).transform) rows.Add(row.name);
         return rows.ToArray();
     }
 
-    static Scenario_Event.SingleSave Day(int day) {
-        return new Scenario_Event.SingleSave(Scenario_Event.Type.Day, new[] { new Scenario_Event.Field(Scenario_Event.Field.Type.Integer, "Day number", "" + day) });
-    }
-
-    // The default scenario, changed as the editor would change it, saved as the user scenario
-    // "aLocked" and played from the main menu (row 1, after the built-in one).
-    static void PlayEditedScenario(Action edit) {
-        NewGame();
-        edit();
-        Scenario_Info.SaveAs("aLocked");
-        try {
-            NewGame(1);
-            Assert.Equal("aLocked", Scenario.name);
-        } finally {
-            Directory.Delete(GameHandler.SCENARIOS_LOC + "aLocked", true);
-        }
-    }
 }

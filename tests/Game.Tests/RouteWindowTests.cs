@@ -12,8 +12,7 @@ public class RouteWindowTests {
     // Clicks the Sprite of the index-th goods item of a goods grid as "click" would: the items
     // share one name, so no path tells them apart.
     static void ClickGoodsItem(string grid, int index) {
-        EngineLoop.Click(Host.Find(grid).transform.Cast<Transform>().ElementAt(index).Find("Sprite").gameObject);
-        Run("frames 1");
+        Click(Host.Find(grid).transform.Cast<Transform>().ElementAt(index).Find("Sprite"));
     }
 
     static List<GoodsType> Goods(WorkerRoute route) {
@@ -102,7 +101,7 @@ public class RouteWindowTests {
 
     [Fact]
     public void TheColonizeButtonShowsTheMissingTokenAndOnceItIsThereBuildsAPortAndSendsAShip() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Sandbox();
         string colonize = "pfColonizeBtn(Clone)/Sprite";
         // The pointer over the button shows the cost on the left, the token missing in red.
         EngineLoop.Hover(Host.Find(colonize));

@@ -61,7 +61,7 @@ public class ScenarioSaveTests {
 
     [Fact]
     public void ASandboxGameStartsOnItsGeneratedIslands() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Sandbox();
         Assert.StartsWith("uSandbox_", Scenario.name);
         Assert.Equal(4, MapManager.GetMap().Count);
         Assert.Same(Building_Main.instance, Building.instanceList.Find(b => b.type == Building.Type.Main));

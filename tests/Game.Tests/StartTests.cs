@@ -37,7 +37,7 @@ public class StartTests {
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         // The game scene's creator copy removes itself; the kept objects are there once.
         foreach (string name in new[] { "Dont_Destroy_Creator", "Sound_Manager", "TimeManager_Updater", "Music_Player", "BitmapFont_20000" }) {
-            Assert.Single(Array.FindAll(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == name));
+            Assert.Single(Roots(name));
         }
         Assert.Same(Dont_Destroy_Creator.bitmapFont_20000, Host.Find("BitmapFont_20000"));
     }
@@ -85,15 +85,7 @@ public class StartTests {
         Run("click " + widget + "VisualGame_Small_2");
         Assert.Equal("SurvivorSquad", Featured());
         // Hovering the big image shows its overlay and stops the carousel; its click opens the page.
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try {
-            Run("click " + widget + "VisualGame");
-        } finally {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("Application.OpenURL http://www.title-two.example/index2.html?r=bt", log.ToString());
+        Assert.Contains("Application.OpenURL http://www.title-two.example/index2.html?r=bt", Logged(() => Run("click " + widget + "VisualGame")));
         Assert.True(Host.Find(widget + "VisualGame_Over").activeSelf);
         Run("frames 400");
         Assert.Equal("SurvivorSquad", Featured());
@@ -174,7 +166,7 @@ public class StartTests {
     [Fact]
     public void TheCameraPansEdgeScrollsZoomsCentresAndTracksTheIslandItIsOver() {
         // A sandbox, for islands to move between.
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Sandbox();
         Transform camera = Camera.main.transform;
         Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
         Vector3 start = camera.position;
@@ -214,10 +206,10 @@ public class StartTests {
         Run("tile 0 0 1");
         Assert.True(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
         // The rows are the build buttons the left menu shows; the locked Engineer house is left out.
-        GameObject road = MenuRow("Road");
-        Assert.Null(MenuRow("Engineer"));
-        EngineLoop.Click(road.transform.Find("Button").gameObject);
-        Run("frames 1");
+        string menu = Canvas + "Window_MouseBuildMenu/Container";
+        Transform road = Row(menu, "Name", "Road");
+        Assert.Null(Row(menu, "Name", "Engineer"));
+        Click(road.Find("Button"));
         Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
         Assert.Equal(GameHandler.BuildMode.Road, Mode());
         // With a mode on, a right click only ends it.
@@ -231,13 +223,6 @@ public class StartTests {
         Assert.True(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
         Run("tile 0 0");
         Assert.False(Host.Find(Canvas + "Window_MouseBuildMenu").activeSelf);
-    }
-
-    static GameObject MenuRow(string name) {
-        foreach (Transform row in Host.Find(Canvas + "Window_MouseBuildMenu/Container").transform) {
-            if (row.Find("Name").GetComponent<Text>().text == name) return row.gameObject;
-        }
-        return null;
     }
 
     static GameHandler.BuildMode Mode() {
@@ -258,8 +243,7 @@ public class StartTests {
             Run("key R");
             Tiles(8, 14);
             Assert.Equal(Building.Layout.Left, B("Marketplace 1").layout);
-            Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
-            Run("tile " + origin.x + " " + origin.y + " 2", "tile " + origin.x + " " + origin.y + " 3");
+            Run(Tile(0, 0, 2), Tile(0, 0, 3));
             Tiles(8, 10);
             Assert.Equal(Building.Layout.Right, B("Marketplace 2").layout);
             // Roads don't turn.

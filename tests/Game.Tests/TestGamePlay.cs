@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // Starts a game as the main menu does and plays it as a player would: typed commands, and the
@@ -13,6 +15,27 @@ public static partial class TestGame {
     // row 0 is the default new game.
     public static void NewGame(int row = 0) {
         Start("click Canvas/PlayBtn", "click Canvas/Play/Container/Item" + row + "/Button");
+    }
+
+    // A sandbox game on four islands.
+    public static void Sandbox() {
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+    }
+
+    // Opens the built-in scenario in the editor, lets edit change it through Scenario_Info as the
+    // editor's panels do, saves it with the editor's Save button and plays it from the main menu,
+    // where it follows the built-in scenario.
+    public static void PlayEdited(Action edit) {
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/Container/Item0/Button");
+        edit();
+        Run("click GameHandler/UI/EditorCanvas/Editor_ScenarioMap/SaveBtn");
+        string scenarioName = Scenario_Info.sMapInfo.scenarioName;
+        try {
+            NewGame(1);
+            Assert.Equal(scenarioName, Scenario.name);
+        } finally {
+            Directory.Delete(GameHandler.SCENARIOS_LOC + scenarioName, true);
+        }
     }
 
     // Boots, runs the main menu's commands and runs until the game scene is up.
@@ -32,8 +55,61 @@ public static partial class TestGame {
     // Clicks tiles of island 0, given as x, y pairs in island coordinates. ("tile 0 0 1", a right
     // click, ends a build mode.)
     public static void Tiles(params int[] xy) {
+        for (int i = 0; i < xy.Length; i += 2) Run(Tile(xy[i], xy[i + 1]));
+    }
+
+    // The command that clicks tile x, y of island 0 (island coordinates) with that mouse button.
+    public static string Tile(int x, int y, int button = 0) {
         Pathfinding.Pos origin = MapManager.GetMap()[0].GetOrigin();
-        for (int i = 0; i < xy.Length; i += 2) Run("tile " + (origin.x + xy[i]) + " " + (origin.y + xy[i + 1]));
+        return "tile " + (origin.x + x) + " " + (origin.y + y) + " " + button;
+    }
+
+    // Clicks an object as "click" would, for one no path tells apart (rows that bear their
+    // prefab's name, world sprites sharing a name).
+    public static void Click(Transform target) {
+        EngineLoop.Click(target.gameObject);
+        Run("frames 1");
+    }
+
+    // The row of a list whose label child reads text, or null.
+    public static Transform Row(string list, string label, string text) {
+        foreach (Transform row in Host.Find(list).transform) {
+            if (row.Find(label).GetComponent<Text>().text == text) return row;
+        }
+        return null;
+    }
+
+    // The scene's root objects of that name (the clones of a prefab).
+    public static GameObject[] Roots(string name) {
+        return Array.FindAll(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == name);
+    }
+
+    public static string TextAt(string path) {
+        return Host.Find(path).GetComponent<Text>().text;
+    }
+
+    // Types into an input field (made blank by Find where the code has not reached it yet).
+    public static void Enter(string path, string text) {
+        int slash = path.LastIndexOf('/');
+        Host.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1)).GetComponent<InputField>().text = text;
+    }
+
+    // Runs act and answers what the game logged meanwhile (Debug.Log writes to standard output).
+    public static string Logged(Action act) {
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try {
+            act();
+        } finally {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
+    }
+
+    // A scenario event that fires on that day.
+    public static Scenario_Event.SingleSave Day(int day) {
+        return new Scenario_Event.SingleSave(Scenario_Event.Type.Day, new[] { new Scenario_Event.Field(Scenario_Event.Field.Type.Integer, "Day number", "" + day) });
     }
 
     // Clicks a button of the build menu on the left, opening its submenu first ("SubHousing/...").
