@@ -14,15 +14,7 @@ public class Window_Info : MonoBehaviour {
 
     private void Awake() {
         instance = this;
-        UICanvas.Center(transform);
-        transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().MouseDownOnceFunc = () => {
-            Window_Handler.SendToTop(transform);
-        };
-        transform.Find("Title").Find("DragArea").GetComponent<Button_Drag>().myCanvas = UICanvas.uiCanvas;
-        transform.Find("CloseBtn").GetComponent<Button_UI>().ClickFunc = () => {
-            transform.Find("CloseBtn").GetComponent<Button_UI>().Manual_OnPointerExit();
-            Hide_Instance();
-        };
+        Window_Storage.SetupWindow(transform, Hide_Instance);
         Event_Speaker.Add_Listener(Event_Callback, "Window_Info");
         Hide_Instance();
     }
