@@ -158,7 +158,7 @@ public class BuildTests {
 
     [Fact]
     public void AHarvestersAreaShowsOnEveryIsland() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/CreateBtn");
+        Sandbox();
         Button("SubHarvesters/dWood");
         foreach (Transform area in Host.Find("Overlay_Building_Area_Manager").transform) Assert.True(area.gameObject.activeSelf);
         Assert.Equal(MapManager.GetMap().Count, Host.Find("Overlay_Building_Area_Manager").transform.childCount);
