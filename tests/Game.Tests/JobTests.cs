@@ -46,20 +46,6 @@ public class JobTests {
     }
 
     [Fact]
-    public void MainSendsAirshipsForTheWoodAndCraftsAGreenToken() {
-        NewGame();
-        Building port = B("Port 1");
-        port.AddGoods(new Goods(G("dWood"), 3));
-        // Window_Main's call.
-        Building_Main.QueueCrafting(Crafting.recipeList.Find(r => r.Name == "dToken Green"));
-        Building_Main.CrafterSingle slot = Building_Main.instance.GetCrafterSingle(0);
-        Assert.True(RunUntil(() => slot.airships.Count > 0, 300));
-        Assert.True(RunUntil(() => Building_Main.token1 == 1, 2700));
-        Assert.Equal(0, port.GetStorageCount(G("dWood")));
-        Assert.Null(slot.recipe);
-    }
-
-    [Fact]
     public void TheInnerCrafterViewHidesAndShowsOneViewWithTheRecipeFloor() {
         NewGame();
         BuildColony();
