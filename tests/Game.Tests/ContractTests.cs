@@ -112,7 +112,8 @@ public class ContractTests {
         Assert.True(Host.Find(win).activeSelf);
         Assert.Equal("Days: 1", TextAt(win + "/DaysText"));
         Assert.Equal("Average Reputation: 0", TextAt(win + "/ReputationText"));
-        // Steam never answers the look-up of the scenario's boards, so no score is sent.
+        // The leaderboards (J78): Steam never answers the look-up of the scenario's boards, so no
+        // score is sent.
         Assert.Contains("Robot Supplier Days leaderboard not set!", log);
         Assert.Contains("Robot Supplier Reputation leaderboard not set!", log);
         Assert.False(Steamworks_Stats.lead_RobotSupplierDays_set);

@@ -202,22 +202,6 @@ public class EditorSteamTests {
     }
 
     [Fact]
-    public void WinningARankedScenarioShowsTheScoreAndFindsNoLeaderboardToUploadTo() {
-        NewGame();
-        Run("frames 30");
-        string log = Logged(() => {
-            // The lab's call once Tier 2, the scenario's only objective, is researched.
-            Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), false);
-            Run("frames 2");
-        });
-        Assert.True(Host.Find("GameHandler/UI/Canvas/Window_YouWin").activeSelf);
-        Assert.Equal("Days: " + Clock.date, TextAt("GameHandler/UI/Canvas/Window_YouWin/DaysText"));
-        Assert.Contains("Robot Supplier Days leaderboard not set!", log);
-        Assert.Contains("Robot Supplier Reputation leaderboard not set!", log);
-        Assert.False(Steamworks_Stats.lead_RobotSupplierDays_set);
-    }
-
-    [Fact]
     public void WithoutSteamAStaleWorkshopCopyIsNeitherSyncedNorRemovedAndStaysPlayable() {
         Boot();
         WriteScenarioFolder("_424242", "Workshop Isle");
