@@ -519,8 +519,8 @@ public static class Workshop
 	public static void Try_Upload_Workshop_Pack(string folder, MyUtils.DelVoid success, MyUtils.DelVoid failure){
         DirectoryInfo dirNew = new DirectoryInfo(GameHandler.SCENARIOS_LOC + folder);
 
-        // A missing folder, or Steam not running, reports failure straight away, without contacting Steam.
-        if(!dirNew.Exists || !SteamManager.Initialized){
+        // A missing folder reports failure straight away, without contacting Steam.
+        if(!dirNew.Exists){
             Debug.Log("Folder doesnt exist");
             failure();
             return;

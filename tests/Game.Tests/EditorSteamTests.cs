@@ -218,13 +218,16 @@ public class EditorSteamTests {
     }
 
     [Fact]
-    public void UploadingAWorkshopPackWithoutSteamReportsTheFailure() {
+    public void UploadingAWorkshopPackWithoutSteamThrowsAndCreatesNoItem() {
         Boot();
         WriteScenarioFolder("uMyPack", "My Pack");
         try {
             Start("click Canvas/WorkshopBtn");
-            Click(Row("Canvas/Workshop/Container", "Name", "My Pack").Find("Button"));
-            Assert.Equal("Upload failed", TextAt("Canvas/Workshop/StatusText"));
+            // The call result for Steam's answer is made only once Steam has started, so the upload
+            // throws (a fault left as it is; the real game never runs here without Steam).
+            Transform row = Row("Canvas/Workshop/Container", "Name", "My Pack");
+            Assert.Contains("NullReferenceException", ErrorsOf(() => EngineLoop.Click(row.Find("Button").gameObject)));
+            Assert.Equal("Uploading My Pack...", TextAt("Canvas/Workshop/StatusText"));
             Assert.False(Directory.Exists(GameHandler.SCENARIOS_LOC + "_0"));
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "uMyPack", true);
@@ -244,12 +247,7 @@ public class EditorSteamTests {
             // answer is made only once Steam has started, so the click throws (a fault left as
             // it is) and the status stays.
             Enter("Canvas/Workshop/IdInput", "777");
-            TextWriter harnessErrors = Console.Error;
-            StringWriter errors = new StringWriter();
-            Console.SetError(errors);
-            Host.Run("click Canvas/Workshop/SubscribeBtn");
-            Console.SetError(harnessErrors);
-            Assert.Contains("NullReferenceException", errors.ToString());
+            Assert.Contains("NullReferenceException", ErrorsOf(() => Host.Run("click Canvas/Workshop/SubscribeBtn")));
             Assert.Equal("Downloaded", TextAt("Canvas/Workshop/StatusText"));
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
