@@ -4,7 +4,7 @@ using myNameSpace;
 
 /// <summary>
 /// Top panel: treasury, the day's net so far, the last day's and the five-day net, the time, and
-/// the warning that the treasury is shrinking.
+/// the warning that the treasury is shrinking, and the pause, play and fast buttons.
 /// </summary>
 public class TopBar : MonoBehaviour {
 
@@ -13,6 +13,17 @@ public class TopBar : MonoBehaviour {
     private void Awake() {
         instance = this;
         HideTreasuryDecreasingWarning();
+        transform.Find("PauseBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+            Clock.TryTogglePause();
+        };
+        transform.Find("PlayBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+            Clock.TimeKey(1);
+        };
+        transform.Find("FastBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+            Clock.TimeKey(2);
+        };
+        // Clock.Init broadcast the starting speed before this panel listened.
+        UpdateSpeedButtons();
         Event_Speaker.Add_Listener(Event_Callback, "TopBar");
     }
 
@@ -25,6 +36,9 @@ public class TopBar : MonoBehaviour {
                 if (GameHandler.isInEditorMode) return;
                 UpdateAll();
                 break;
+            case Event_Trigger.Clock_Speed_Changed:
+                UpdateSpeedButtons();
+                break;
         }
     }
 
@@ -35,6 +49,12 @@ public class TopBar : MonoBehaviour {
         transform.Find("LastDayNet").GetComponent<Text>().text = Money.GetLastDayNet().ToString("+0;-0;0");
         transform.Find("AvgNet").GetComponent<Text>().text = Money.GetLastAvgDaysNet().ToString("+0;-0;0");
         transform.Find("Time").GetComponent<Text>().text = Clock.GetTime();
+    }
+
+    private void UpdateSpeedButtons() {
+        transform.Find("PauseBtn").GetComponent<Image>().sprite = Clock.speed == Clock.Speed.Paused ? SpriteHolder.i.clock_PauseBtn_Selected : SpriteHolder.i.clock_PauseBtn;
+        transform.Find("PlayBtn").GetComponent<Image>().sprite = Clock.speed == Clock.Speed.Normal ? SpriteHolder.i.clock_PlayBtn_Selected : SpriteHolder.i.clock_PlayBtn;
+        transform.Find("FastBtn").GetComponent<Image>().sprite = Clock.speed == Clock.Speed.Fast ? SpriteHolder.i.clock_FastBtn_Selected : SpriteHolder.i.clock_FastBtn;
     }
 
     public static void ShowTreasuryDecreasingWarning() {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
@@ -67,8 +68,13 @@ public class EconomyOptionsTests {
     }
 
     [Fact]
-    public void SpeedKeysSetTheGameSpeedAndTheBackquoteKeyPausesAndResumesIt() {
+    public void SpeedKeysAndTheTopBarsButtonsSetTheGameSpeedAndTheBackquoteKeyPausesAndResumesIt() {
         NewGame();
+        Assert.Equal("PlayBtn", SpeedShown());
+        Run("click " + UI + "TopBar/FastBtn");
+        Assert.Equal(Clock.Speed.Fast, Clock.speed);
+        Assert.Equal(2f, Time.timeScale);
+        Assert.Equal("FastBtn", SpeedShown());
         Run("key Alpha3");
         Assert.Equal(Clock.Speed.Ultra, Clock.speed);
         int tick = Clock.tick;
@@ -78,6 +84,7 @@ public class EconomyOptionsTests {
         Assert.True(Clock.IsPaused());
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Host.Find(UI + "TopLeftBar/PausedText").activeSelf);
+        Assert.Equal("PauseBtn", SpeedShown());
         tick = Clock.tick;
         Run("frames 30");
         Assert.Equal(tick, Clock.tick);
@@ -86,9 +93,24 @@ public class EconomyOptionsTests {
         Assert.Equal(Clock.Speed.Ultra, Clock.speed);
         Assert.Equal(5f, Time.timeScale);
         Assert.False(Host.Find(UI + "TopLeftBar/PausedText").activeSelf);
+        Assert.Equal("", SpeedShown());
         Run("key Alpha1");
         Assert.Equal(Clock.Speed.Normal, Clock.speed);
         Assert.Equal(1f, Time.timeScale);
+        Run("click " + UI + "TopBar/PauseBtn");
+        Assert.True(Clock.IsPaused());
+        Run("click " + UI + "TopBar/PlayBtn");
+        Assert.Equal(Clock.Speed.Normal, Clock.speed);
+        Assert.Equal("PlayBtn", SpeedShown());
+    }
+
+    // The top bar's speed buttons that show their selected sprite.
+    static string SpeedShown() {
+        string shown = "";
+        foreach (string button in new[] { "PauseBtn", "PlayBtn", "FastBtn" }) {
+            if (Host.Find(UI + "TopBar/" + button).GetComponent<Image>().sprite.name.EndsWith("_Selected")) shown += button;
+        }
+        return shown;
     }
 
     // The options are a process's statics: each test that changes them starts and ends with a new
@@ -227,8 +249,9 @@ public class EconomyOptionsTests {
         // A scenario popup that pauses (Scenario_Info's call).
         Window_Popup.Show("Title", "Text", 400, 300, true, 0f);
         Assert.True(Clock.IsPaused());
-        Run("key BackQuote", "key Alpha1", "key Alpha3");
+        Run("key BackQuote", "key Alpha1", "key Alpha3", "click " + UI + "TopBar/PlayBtn");
         Assert.True(Clock.IsPaused());
+        Assert.Equal("PauseBtn", SpeedShown());
         Assert.Equal(0f, Time.timeScale);
         Run("click " + UI + "Window_Popup/CloseBtn");
         Assert.Equal(Clock.Speed.Ultra, Clock.speed);
