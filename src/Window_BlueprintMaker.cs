@@ -18,6 +18,8 @@ public class Window_BlueprintMaker : MonoBehaviour {
 	// Null while making a new blueprint.
 	private Crafting.Blueprint editBlueprint;
 	private int selected;
+	// Moves left, right, up and down, in the order of Move_L and Jetpack_L; y grows upward.
+	private static readonly Pathfinding.Pos[] steps = { new Pathfinding.Pos(-1, 0), new Pathfinding.Pos(1, 0), new Pathfinding.Pos(0, 1), new Pathfinding.Pos(0, -1) };
 
 	private void Awake() {
 		instance = this;
@@ -43,9 +45,8 @@ public class Window_BlueprintMaker : MonoBehaviour {
 			string codes = Codes(blueprint.workers[selected]);
 			SetCrafter(blueprint.workers[selected].startPos, codes.Substring(0, Math.Max(0, codes.Length - 2)), blueprint.workers[selected].tool);
 		};
-		// Moves the start; y grows upward, as in Move_U.
+		// Moves the start.
 		string[] directions = { "L", "R", "U", "D" };
-		Pathfinding.Pos[] steps = { new Pathfinding.Pos(-1, 0), new Pathfinding.Pos(1, 0), new Pathfinding.Pos(0, 1), new Pathfinding.Pos(0, -1) };
 		for (int i = 0; i < directions.Length; i++) {
 			Pathfinding.Pos step = steps[i];
 			transform.Find("Program").Find("Start" + directions[i] + "Btn").GetComponent<Button_UI>().ClickFunc = () => {
@@ -63,6 +64,7 @@ public class Window_BlueprintMaker : MonoBehaviour {
 			Refresh();
 		};
 		transform.Find("SaveBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			if (!IsClosed()) { Tooltip_UI_Warning.ShowWarning("Each Worker must end where it started!", 1.5f); return; }
 			blueprint.Name = transform.Find("NameInput").GetComponent<InputField>().text;
 			if (editBlueprint == null) { blueprint.Save_File(); }
 			else {
@@ -77,6 +79,7 @@ public class Window_BlueprintMaker : MonoBehaviour {
 		};
 		// Saves the working copy as a new blueprint and leaves the edited one as it was.
 		transform.Find("DuplicateBtn").GetComponent<Button_UI>().ClickFunc = () => {
+			if (!IsClosed()) { Tooltip_UI_Warning.ShowWarning("Each Worker must end where it started!", 1.5f); return; }
 			blueprint.Name = transform.Find("NameInput").GetComponent<InputField>().text;
 			Crafting.Blueprint.Duplicate(blueprint);
 			gameObject.SetActive(false);
@@ -133,12 +136,37 @@ public class Window_BlueprintMaker : MonoBehaviour {
 		// The program controls act on the selected crafter, so they need one.
 		transform.Find("Program").gameObject.SetActive(crafters.Count > 0);
 		transform.Find("AddCrafterBtn").gameObject.SetActive(crafters.Count < Enum.GetValues(typeof(Crafting.UnitCrafter.ColorCode)).Length);
-		Window_Crafter.ShowSpeed(transform.Find("Speed"), Crafting.GetBlueprintSpeed(blueprint));
+		// The speed runs the program round and round, so it needs each walk to come back.
+		Window_Crafter.ShowSpeed(transform.Find("Speed"), IsClosed() ? Crafting.GetBlueprintSpeed(blueprint) : null);
 	}
 
 	private void SetCrafter(Pathfinding.Pos startPos, string codes, Crafting.UnitCrafter.Tool tool) {
-		blueprint.workers[selected] = new Crafting.Blueprint.UnitCrafterBlueprint(startPos, Crafting.Blueprint.ParseActionList(codes), tool);
+		Crafting.Blueprint.UnitCrafterBlueprint crafter = new Crafting.Blueprint.UnitCrafterBlueprint(startPos, Crafting.Blueprint.ParseActionList(codes), tool);
+		if (WalkEnd(crafter) == null) { Tooltip_UI_Warning.ShowWarning("Workers cannot leave the Grid!", 1.5f); return; }
+		blueprint.workers[selected] = crafter;
 		Refresh();
+	}
+
+	private bool IsClosed() {
+		return blueprint.workers.TrueForAll(crafter => WalkEnd(crafter) == crafter.startPos);
+	}
+
+	/// <summary>
+	/// Where the crafter's program leaves it, or null if its walk leaves the recipe's grid. A jetpack
+	/// jumps two cells, or one at the edge, as UnitCrafter does.
+	/// </summary>
+	private Pathfinding.Pos? WalkEnd(Crafting.Blueprint.UnitCrafterBlueprint crafter) {
+		Pathfinding.Pos pos = crafter.startPos;
+		foreach (Crafting.Blueprint.Action action in crafter.actions) {
+			int move = action - Crafting.Blueprint.Action.Move_L, jump = action - Crafting.Blueprint.Action.Jetpack_L;
+			if (move >= 0 && move < 4) { pos += steps[move]; }
+			else if (jump >= 0 && jump < 4) {
+				if (recipe.IsInsideBounds(pos + steps[jump] + steps[jump])) { pos += steps[jump] + steps[jump]; }
+				else if (recipe.IsInsideBounds(pos + steps[jump])) { pos += steps[jump]; }
+			}
+			if (!recipe.IsInsideBounds(pos)) return null;
+		}
+		return pos;
 	}
 
 	/// <summary>

@@ -65,27 +65,37 @@ public class ProductionTests {
     }
 
     [Fact]
-    public void TheBlueprintEditorKeepsStartsOnTheRecipeUndoesAtMostFourWorkersAndNamesApart() {
+    public void TheBlueprintEditorKeepsWalksOnTheRecipeTimesAndSavesOnlyClosedOnesUndoesAtMostFourWorkersAndNamesApart() {
         NewGame();
         BuildColony();
-        Crafting.Recipe wood = B("Wood 1").GetRecipe();
-        Run("click pfCrafter2(Clone)", "click " + Crafter + "Blueprints/NewBlueprintBtn");
+        Button("SubResearch/RedVial"); Tiles(17, 21); Run("tile 0 0 1");
+        Crafting.Recipe vial = B("Red Vial 1").GetRecipe();
+        Run("click pfCrafter3(Clone)", "click " + Crafter + "Blueprints/NewBlueprintBtn");
         Assert.False(Host.Find(Maker + "Program").activeSelf);
         Run("click " + Maker + "AddCrafterBtn", "click " + Maker + "Program/StartLBtn", "click " + Maker + "Program/StartDBtn");
         Assert.Equal("0,0", TextAt(Maker + "Crafters/Green/Pos"));
+        // A move off the grid is refused; a walk that doesn't come back is neither timed nor saved.
+        Run("click " + Maker + "Program/Actions/ML");
+        Assert.Contains("leave the Grid", Host.Run("show " + Canvas + "Tooltip_UI_Warning"));
+        foreach (string action in new[] { "_G", "MR", "_D" }) Run("click " + Maker + "Program/Actions/" + action);
+        Assert.Equal(0, Host.Find(Maker + "Speed").transform.childCount);
+        Run("click " + Maker + "SaveBtn");
+        Assert.True(Host.Find(Canvas + "Window_BlueprintMaker").activeSelf);
+        Run("click " + Maker + "Program/Actions/ML");
+        Assert.Contains("sprite:gRedVial", Host.Run("show " + Maker + "Speed"));
         Run("click " + Maker + "Program/StartRBtn", "click " + Maker + "Program/StartUBtn");
         Assert.Equal("1,1", TextAt(Maker + "Crafters/Green/Pos"));
         Run("click " + Maker + "Program/Actions/GA", "click " + Maker + "Program/Actions/MR", "click " + Maker + "Program/UndoBtn");
-        Assert.Equal("Gather", TextAt(Maker + "Crafters/Green/Actions"));
+        Assert.Equal("Grab, Move Right, Drop, Move Left, Gather", TextAt(Maker + "Crafters/Green/Actions"));
         for (int i = 0; i < 3; i++) Run("click " + Maker + "AddCrafterBtn");
         Assert.True(Host.Find(Maker + "Crafters/Red").activeSelf);
         Assert.False(Host.Find(Maker + "AddCrafterBtn").activeSelf);
         Run("click " + Maker + "Crafters/Red/DeleteBtn", "click " + Maker + "Crafters/Yellow/DeleteBtn", "click " + Maker + "Crafters/Blue/DeleteBtn");
         // A name already used for the recipe gets a number.
-        Enter(Maker + "NameInput", "Default Wood");
+        Enter(Maker + "NameInput", "Default Red Vial");
         Run("click " + Maker + "SaveBtn");
-        Assert.Equal(new[] { "Default Wood", "Default Wood 2" }, Names(wood));
-        Assert.Equal("dWood#BP#1,1#UCB#GA#UCB#None#BP#Default Wood 2", Crafting.GetAllBlueprints(wood)[1].Save());
+        Assert.Equal(new[] { "Default Red Vial", "Default Red Vial 2" }, Names(vial));
+        Assert.Equal("dRed Vial#BP#1,1#UCB#_GMR_DMLGA#UCB#None#BP#Default Red Vial 2", Crafting.GetAllBlueprints(vial)[1].Save());
     }
 
     static string[] Names(Crafting.Recipe recipe) {
