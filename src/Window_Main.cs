@@ -5,7 +5,7 @@ using myNameSpace;
 /// <summary>
 /// Main building window: the six crafting slots, the crafting queue, and the airship, ship and
 /// token recipes with each token's auto-crafting target. A single object in the scene, hidden until
-/// Show. SleepBtn and CancelBtn act on the selected slot.
+/// Show. SleepBtn, CancelBtn and NewBlueprintBtn act on the selected slot.
 /// </summary>
 public class Window_Main : MonoBehaviour {
 
@@ -109,6 +109,11 @@ public class Window_Main : MonoBehaviour {
 		transform.Find("CancelBtn").gameObject.SetActive(selected.IsUsed());
 		transform.Find("CancelBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
 			Building_Main.CancelBlueprint(selected);
+		};
+		// A recipe without a blueprint waits in its slot for the first one made for it.
+		transform.Find("NewBlueprintBtn").gameObject.SetActive(selected.IsUsed() && selected.blueprint == null);
+		transform.Find("NewBlueprintBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
+			Window_BlueprintMaker.Show(selected.recipe);
 		};
 	}
 

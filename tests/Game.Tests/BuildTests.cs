@@ -53,22 +53,9 @@ public class BuildTests {
     public void AScenarioWithAWasteRecipeShowsTheWasteDisposalButtonWhichBuildsAFourByFourSink() {
         NewGame();
         Assert.False(Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal").activeSelf);
-        // A scenario whose author added the waste recipe (the editor names new recipes "New
-        // Recipe", so it is renamed here), saved as a user scenario.
-        Crafting.Recipe waste = Crafting.Recipe.Load(Crafting.GetRecipe("dRed Vial").Save());
-        waste.Name = "dWaste";
-        waste.NameReadable = "Waste";
-        Crafting.NewRecipe(waste);
-        Scenario_Info.sMapInfo.scenarioNameReadable = "Waste Test";
-        Scenario_Info.SaveAs("uWasteTest");
-        try {
-            Start("click Canvas/PlayBtn");
-            Click(Row("Canvas/Play/Container", "Name", "Waste Test").Find("Button"));
-            Run("frames 4");
-        } finally {
-            Directory.Delete(GameHandler.SCENARIOS_LOC + "uWasteTest", true);
-        }
-        Assert.Equal("uWasteTest", Scenario.name);
+        // The tutorial scenario holds the waste recipe.
+        NewGame("Tutorial");
+        Assert.Equal("dTutorial", Scenario.name);
         Run("click " + Canvas + "Buttons_Left/SideDown/WasteDisposal");
         Assert.True(Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal/Selected").activeSelf);
         Assert.Equal(new Vector3(4, 4, 1), Ghost().Find("Area").localScale);

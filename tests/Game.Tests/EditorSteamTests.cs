@@ -39,7 +39,7 @@ public class EditorSteamTests {
     public void TheEditorPanelsRowOpensACopyOfTheBuiltInScenarioUnderTheTypedName() {
         Start("click Canvas/EditorBtn");
         Enter("Canvas/Editor/NameInput", "Isle Copy");
-        Run("click Canvas/Editor/Container/Item0/Button", "frames 4");
+        Run("click Canvas/Editor/Container/Item3/Button", "frames 4");
         Assert.True(GameHandler.isInEditorMode);
         Assert.StartsWith("uIsleCopy_", Scenario_Info.sMapInfo.scenarioName);
         Assert.Equal("Isle Copy", Scenario_Info.sMapInfo.scenarioNameReadable);

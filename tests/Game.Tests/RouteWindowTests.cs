@@ -230,23 +230,21 @@ public class RouteWindowTests {
     }
 
     [Fact]
-    public void AStorageRouteToAWasteDisposalCarriesWasteAndItsWindowRowHiresWorkers() {
-        NewGame();
+    public void ACoalCraftersRouteToAWasteDisposalCarriesItsWasteAndItsWindowRowHiresWorkers() {
+        NewGame("Tutorial");
         BuildColony();
-        // No shipped scenario lists the waste recipe, so its build button stays hidden; this
-        // stands for one that does: the recipe, and the button UIButtonsLeft.Init then shows.
-        Crafting.Recipe waste = new Crafting.Recipe("Waste", "gWaste", Crafting.Recipe.Type.Crafter);
-        waste.Name = "dWaste";
-        Crafting.NewRecipe(waste);
-        Host.Find(Canvas + "Buttons_Left/SideDown/WasteDisposal").SetActive(true);
-        Button("SideDown/WasteDisposal"); Tiles(22, 14); Run("tile 0 0 1", "frames 600");
-        DragRoute(5, 3, 23, 15);
-        WorkerRoute route = Assert.Single(WorkerRoute.instanceList);
-        Assert.Same(B("Waste Disposal 1"), route.to);
+        Run("key E"); Tiles(16, 20, 16, 23, 20, 20, 20, 21);
+        Button("SubCrafters/dCoal"); Tiles(17, 21); Run("tile 0 0 1");
+        DragRoute(23, 20, 17, 21);
+        Button("SideDown/WasteDisposal"); Tiles(22, 15); Run("tile 0 0 1", "frames 600");
+        DragRoute(17, 21, 23, 16);
+        WorkerRoute route = WorkerRoute.instanceList.Find(r => r.to == B("Waste Disposal 1"));
+        Assert.Same(B("Coal 1"), route.from);
         Assert.Equal(new[] { GoodsType.Waste }, Goods(route));
+        Assert.True(RunUntil(() => B("Waste Disposal 1").GetStorageCount(GoodsType.Waste) > 0, 3000));
         Run("click pfCrafter4(Clone)");
         string row = Canvas + "pfWindow_WasteDisposal(Clone)/RouteContainer/Container/pfWindow_WasteDisposal_RouteItem(Clone)/";
-        Assert.Contains("\"Delivery Storage\"", Host.Run("show " + row + "Building"));
+        Assert.Contains("\"Coal 1\"", Host.Run("show " + row + "Building"));
         Run("click " + row + "AddWorkerBtn");
         Assert.Equal(2, route.GetWorkerCount());
     }

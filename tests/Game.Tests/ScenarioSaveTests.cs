@@ -38,25 +38,63 @@ public class ScenarioSaveTests {
 
     [Fact]
     public void TheTutorialHoldsTheHouseBackUntilItsStepAndStepsOnAsEachActionIsDone() {
-        Boot();
-        string scenarios = Application.dataPath + "/Resources/Scenarios/";
-        File.Copy(scenarios + "dRobotSupplier.txt", scenarios + "dBuildingBasics.txt", true);
-        try {
-            NewGame(0);
-            Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20);
-            Assert.Contains("Welcome! Build a Crafter.", Messages());
-            Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
-            Assert.Null(B("Worker House 1"));
-            Button("SubHarvesters/dWood"); Tiles(23, 20); Run("tile 0 0 1", "frames 300");
-            Assert.Contains("Drag a Worker Route", Messages());
-            DragRoute(23, 20, 4, 2);
-            Assert.Contains("Your Workers carry the goods", Messages());
-            Assert.True(RunUntil(() => Messages().Contains("Build a Worker House"), 1800));
-            Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
-            Assert.NotNull(B("Worker House 1"));
-        } finally {
-            File.Delete(scenarios + "dBuildingBasics.txt");
-        }
+        NewGame("Building Basics");
+        Run("key E"); Tiles(2, 19, 29, 19, 12, 10, 12, 18, 25, 20, 25, 20, 14, 20, 14, 20, 16, 6, 16, 8);
+        Run("key F"); Tiles(14, 2);
+        Assert.Contains("Welcome! Build a Crafter.", Messages());
+        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+        Assert.Null(B("Worker House 1"));
+        Button("SubHarvesters/dWood"); Tiles(23, 20); Run("tile 0 0 1", "frames 300");
+        Assert.Contains("Drag a Worker Route", Messages());
+        DragRoute(23, 20, 14, 2);
+        Assert.Contains("Your Workers carry the goods", Messages());
+        Assert.True(RunUntil(() => Messages().Contains("Build a Worker House"), 1800));
+        Run("key T"); Tiles(12, 21); Run("tile 0 0 1");
+        Assert.NotNull(B("Worker House 1"));
+        Assert.True(RunUntil(() => Messages().Contains("Upgrade a Building"), 1800));
+        // Tier 2 comes researched; Main crafts the two green tokens from the routed wood.
+        string canvas = "GameHandler/UI/Canvas/", token = canvas + "Window_Main/Recipes/Token1/CraftBtn";
+        Run("click pfMain(Clone)", "click " + token, "click " + token);
+        Assert.True(RunUntil(() => Building_Main.token1 == 2, 6000));
+        Run("click pfCrafter2(Clone)", "click " + canvas + "pfWindow_Crafter(Clone)/UpgradeBtn");
+        Assert.Contains("Upgrade a Worker Route.", Messages());
+        Tiles(14, 2); Run("click " + canvas + "pfWindow_Storage(Clone)/RouteContainer/Container/Route1/UpgradeBtn");
+        Assert.Contains("Tutorial complete!", Messages());
+    }
+
+    [Fact]
+    public void TheBlueprintTutorialHasTheMainsBlueprintMadeThenATokenCraftedAndSpentOnTheSecondIsland() {
+        NewGame("Crafting Blueprints");
+        Assert.Contains("Build a Lab.", Messages());
+        BuildColony();
+        BuildLab();
+        Assert.Contains("Open the Lab", Messages());
+        Run("click pfLab(Clone)");
+        Assert.Contains("Open the Main building", Messages());
+        string main = "GameHandler/UI/Canvas/Window_Main/", maker = "GameHandler/UI/Canvas/Window_BlueprintMaker/";
+        B("Storage 2").AddGoods(new Goods(G("dWood"), 6));
+        Run("click pfMain(Clone)", "click " + main + "Recipes/Token1/CraftBtn", "click " + main + "NewBlueprintBtn");
+        Run("click " + maker + "AddCrafterBtn", "click " + maker + "Program/StartLBtn", "click " + maker + "Program/StartDBtn");
+        foreach (string action in new[] { "_G", "MR", "_D", "MR", "_G", "MR", "_D", "ML", "ML", "ML" }) Run("click " + maker + "Program/Actions/" + action);
+        Run("click " + maker + "SaveBtn");
+        Assert.Contains("Wait for the Main building", Messages());
+        Assert.True(RunUntil(() => Messages().Contains("Craft a Token"), 3000));
+        Run("click " + main + "Recipes/Token1/CraftBtn");
+        Assert.True(RunUntil(() => Messages().Contains("Spend your Token"), 3000));
+        Run("click pfColonizeBtn(Clone)/Sprite");
+        Assert.True(MapManager.IsIslandColonized(1));
+        Assert.Contains("Tutorial complete!", Messages());
+    }
+
+    [Fact]
+    public void TheMoneyTutorialStepsOnWithAGrabbedContractItsDeliveryAndTheMissionOfTheSecondDay() {
+        NewGame("Making Money");
+        Assert.Contains("Grab a Contract.", Messages());
+        string offers = "GameHandler/UI/Canvas/Window_AvailableContracts/Available/Container/";
+        Run("key C", "click " + offers + "Item1/GrabBtn");
+        Assert.Contains("Deliver goods for your Contract.", Messages());
+        Assert.True(RunUntil(() => Messages().Contains("Complete a Mission Contract."), 2700));
+        Assert.True(RunUntil(() => Messages().Contains("Tutorial complete!"), 6000));
     }
 
     [Fact]

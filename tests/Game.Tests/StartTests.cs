@@ -33,7 +33,7 @@ public class StartTests {
         Assert.True(Host.Find("Music_Player").GetComponent<AudioSource>().isPlaying);
         Assert.True(Host.Find("TimeManager_Updater").TryGetComponent(out CursorManager_Updater _));
 
-        Run("click Canvas/PlayBtn", "click Canvas/Play/Container/Item0/Button", "frames 4");
+        Run("click Canvas/PlayBtn", "click Canvas/Play/Container/Item3/Button", "frames 4");
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         // The game scene's creator copy removes itself; the kept objects are there once.
         foreach (string name in new[] { "Dont_Destroy_Creator", "Sound_Manager", "TimeManager_Updater", "Music_Player", "BitmapFont_20000" }) {
@@ -52,8 +52,9 @@ public class StartTests {
         }
         Run("click Canvas/Workshop/CloseBtn");
         Assert.False(Host.Find("Canvas/Workshop").activeSelf);
-        // The built-in scenario is listed under Play with its readable name.
-        Assert.Equal("Robot Supplier", Host.Find("Canvas/Play/Container/Item0/Name").GetComponent<Text>().text);
+        // The built-in scenarios are listed under Play by file name, with their readable names.
+        string[] builtIn = { "Building Basics", "Crafting Blueprints", "Making Money", "Robot Supplier", "Tutorial" };
+        for (int i = 0; i < builtIn.Length; i++) Assert.Equal(builtIn[i], TextAt("Canvas/Play/Container/Item" + i + "/Name"));
 
         Run("click Canvas/PlayBtn", "click Canvas/OptionsBtn");
         Assert.False(Host.Find("Canvas/Play").activeSelf);

@@ -11,10 +11,12 @@ public static partial class TestGame {
 
     static StringWriter errors;
 
-    // The main menu's Play, then a row of its list: built-in scenarios by name, then the user's;
-    // row 0 is the default new game.
-    public static void NewGame(int row = 0) {
-        Start("click Canvas/PlayBtn", "click Canvas/Play/Container/Item" + row + "/Button");
+    // The main menu's Play, then the row of its list that bears that readable name: built-in
+    // scenarios by file name, then the user's; Robot Supplier is the default new game.
+    public static void NewGame(string name = "Robot Supplier") {
+        Start("click Canvas/PlayBtn");
+        Click(Row("Canvas/Play/Container", "Name", name).Find("Button"));
+        Run("frames 4");
     }
 
     // A sandbox game on four islands.
@@ -24,14 +26,16 @@ public static partial class TestGame {
 
     // Opens the built-in scenario in the editor, lets edit change it through Scenario_Info as the
     // editor's panels do, saves it with the editor's Save button and plays it from the main menu,
-    // where it follows the built-in scenario.
+    // where it follows the built-in scenarios.
     public static void PlayEdited(Action edit) {
-        Start("click Canvas/EditorBtn", "click Canvas/Editor/Container/Item0/Button");
+        Start("click Canvas/EditorBtn");
+        Enter("Canvas/Editor/NameInput", "Edited");
+        Run("click Canvas/Editor/Container/Item3/Button", "frames 4");
         edit();
         Run("click GameHandler/UI/EditorCanvas/Editor_ScenarioMap/SaveBtn");
         string scenarioName = Scenario_Info.sMapInfo.scenarioName;
         try {
-            NewGame(1);
+            NewGame("Edited");
             Assert.Equal(scenarioName, Scenario.name);
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + scenarioName, true);
