@@ -12,7 +12,7 @@ using myNameSpace;
 public class Editor_ScenarioMap : MonoBehaviour {
 
     private enum Tab {
-        Islands, Objectives, Missions, Messages, Buildings, Costs, Recipes, Events, Sprites
+        Islands, Objectives, Missions, Contracts, Messages, Buildings, Costs, Recipes, Events, Sprites
     }
 
     private static Editor_ScenarioMap instance;
@@ -68,6 +68,7 @@ public class Editor_ScenarioMap : MonoBehaviour {
             case Tab.Islands: ShowIslands(); break;
             case Tab.Objectives: ShowObjectives(); break;
             case Tab.Missions: ShowMissions(); break;
+            case Tab.Contracts: ShowContracts(); break;
             case Tab.Messages: ShowMessages(); break;
             case Tab.Buildings: ShowBuildings(); break;
             case Tab.Costs: ShowCosts(); break;
@@ -102,19 +103,63 @@ public class Editor_ScenarioMap : MonoBehaviour {
             SetBtn(row, "UpBtn", () => { Scenario_Info.sObjectives.MoveObjective(objective, pos - 1); Refresh_Instance(); });
             SetBtn(row, "DownBtn", () => { Scenario_Info.sObjectives.MoveObjective(objective, pos + 1); Refresh_Instance(); });
         }
-        SetBtn(Row("Add Objective"), "AddBtn", () => {
-            objectiveList.Add(new Objectives.Single(Scenario_Info.sObjectives.GetUniqueId(), "New Objective",
+        Transform addRow = Row("Add Objective");
+        InputField input = SetInput(addRow, "New Objective");
+        SetBtn(addRow, "AddBtn", () => {
+            objectiveList.Add(new Objectives.Single(Scenario_Info.sObjectives.GetUniqueId(), input.text,
                 new Scenario_Event.SingleSave(Scenario_Event.Type.None, Scenario_Event.GetFields(Scenario_Event.Type.None)), false));
             Refresh_Instance();
         });
     }
 
     private void ShowMissions() {
-        foreach (MissionHandler.SpecialMissionContractInfo mission in Scenario_Info.sMissions.missionContractList) {
+        Scenario_Info.S_Missions missions = Scenario_Info.sMissions;
+        SetStepBtns(Row("Mission Cooldown: " + missions.missionCooldown + " days"), step => { missions.missionCooldown += step; Refresh_Instance(); });
+        foreach (MissionHandler.SpecialMissionContractInfo mission in missions.missionContractList) {
             Transform row = Row(GetMissionName(mission));
-            SetBtn(row, "UpBtn", () => { Scenario_Info.sMissions.MoveUp(mission); Refresh_Instance(); });
-            SetBtn(row, "DownBtn", () => { Scenario_Info.sMissions.MoveDown(mission); Refresh_Instance(); });
+            SetBtn(row, "UpBtn", () => { missions.MoveUp(mission); Refresh_Instance(); });
+            SetBtn(row, "DownBtn", () => { missions.MoveDown(mission); Refresh_Instance(); });
+            // The step buttons change the amount; the gold comes one at a time.
+            SetStepBtns(row, step => { mission.limitedAmount += step; Refresh_Instance(); });
+            SetBtn(row, "AddGoldBtn", () => { mission.goldPerGood++; Refresh_Instance(); });
+            SetBtn(row, "RemGoldBtn", () => { mission.goldPerGood--; Refresh_Instance(); });
+            SetBtn(row, "DeleteBtn", () => { missions.missionContractList.Remove(mission); Refresh_Instance(); });
         }
+        SetBtn(Row("Add Mission"), "AddBtn", () => PickGoods(Goods.GetAllGoodTypes_Storage(), goodsType => {
+            missions.missionContractList.Add(new MissionHandler.SpecialMissionContractInfo(missions.GetUniqueId(), 0, goodsType, 0));
+            Refresh_Instance();
+        }));
+    }
+
+    private void ShowContracts() {
+        Scenario_Info.S_Contracts contracts = Scenario_Info.sContracts;
+        // The four lists are indexed together. A file may hold fewer events; a missing one is
+        // null, offered from the start.
+        while (contracts.events.Count < contracts.contracts.Count) contracts.events.Add(null);
+        for (int i = 0; i < contracts.contracts.Count; i++) {
+            Contract.ContractInfo contract = contracts.contracts[i];
+            int index = i;
+            string grab = contracts.grabDefault[i] ? ", grab at start x" + contracts.grabDefaultAmount[i] : string.Empty;
+            Transform row = EventRow(contract.goods.type.NameReadable + ", " + contract.goldPerGood + " gold each" + grab, contracts.events[i], save => contracts.events[index] = save);
+            SetStepBtns(row, step => { contract.ChangeGold(contract.goldPerGood + step); Refresh_Instance(); });
+            SetBtn(row, "GrabBtn", () => { contracts.grabDefault[index] = !contracts.grabDefault[index]; Refresh_Instance(); });
+            SetBtn(row, "AddAmountBtn", () => { contracts.grabDefaultAmount[index]++; Refresh_Instance(); });
+            SetBtn(row, "RemAmountBtn", () => { contracts.grabDefaultAmount[index]--; Refresh_Instance(); });
+            SetBtn(row, "DeleteBtn", () => {
+                contracts.contracts.RemoveAt(index);
+                contracts.events.RemoveAt(index);
+                contracts.grabDefault.RemoveAt(index);
+                contracts.grabDefaultAmount.RemoveAt(index);
+                Refresh_Instance();
+            });
+        }
+        SetBtn(Row("Add Contract"), "AddBtn", () => PickGoods(Goods.GetAllGoodTypes_Storage(), goodsType => {
+            contracts.contracts.Add(new Contract.ContractInfo(contracts.GetUniqueId(), goodsType, 0));
+            contracts.events.Add(null);
+            contracts.grabDefault.Add(false);
+            contracts.grabDefaultAmount.Add(0);
+            Refresh_Instance();
+        }));
     }
 
     private void ShowMessages() {
@@ -125,8 +170,12 @@ public class Editor_ScenarioMap : MonoBehaviour {
         foreach (Scenario_Info.S_Messages.T_Popup popup in messages.popupList) {
             EventRow("Popup: " + popup.text, popup.scenarioEventSingleSave, save => popup.scenarioEventSingleSave = save);
         }
-        SetBtn(Row("Add Side Message"), "AddBtn", () => { messages.AddNewSideMessage("New Message"); Refresh_Instance(); });
-        SetBtn(Row("Add Popup"), "AddBtn", () => { messages.AddNewPopup("New Popup"); Refresh_Instance(); });
+        Transform row = Row("Add Side Message");
+        InputField input = SetInput(row, "New Message");
+        SetBtn(row, "AddBtn", () => { messages.AddNewSideMessage(input.text); Refresh_Instance(); });
+        row = Row("Add Popup");
+        InputField popupInput = SetInput(row, "New Popup");
+        SetBtn(row, "AddBtn", () => { messages.AddNewPopup(popupInput.text); Refresh_Instance(); });
     }
 
     private void ShowBuildings() {
@@ -199,7 +248,9 @@ public class Editor_ScenarioMap : MonoBehaviour {
             }));
             SetBtn(row, "DeleteBtn", () => { Crafting.RemoveRecipe(recipe); Refresh_Instance(); });
         }
-        SetBtn(Row("Add Recipe"), "AddBtn", () => {
+        Transform addRow = Row("Add Recipe");
+        InputField input = SetInput(addRow, "New Recipe");
+        SetBtn(addRow, "AddBtn", () => {
             // A null value makes a crafter; a fertility type makes its harvester.
             List<Misc_PickOption.Option> options = new List<Misc_PickOption.Option>() { new Misc_PickOption.Option(null, "Crafter") };
             foreach (GoodsType fertilityType in GoodsType.GetFertilityTypes()) {
@@ -207,7 +258,7 @@ public class Editor_ScenarioMap : MonoBehaviour {
             }
             Misc_PickOption.Show(options.ToArray(), option => {
                 GoodsType fertilityType = (GoodsType)option.value;
-                Crafting.NewRecipe(new Crafting.Recipe("New Recipe", string.Empty, fertilityType == null ? Crafting.Recipe.Type.Crafter : Crafting.Recipe.Type.Harvester, fertilityType));
+                Crafting.NewRecipe(new Crafting.Recipe(input.text, string.Empty, fertilityType == null ? Crafting.Recipe.Type.Crafter : Crafting.Recipe.Type.Harvester, fertilityType));
                 Refresh_Instance();
             }, "New Recipe");
         });
@@ -318,6 +369,16 @@ public class Editor_ScenarioMap : MonoBehaviour {
         return row;
     }
 
+    /// <summary>
+    /// Shows the row's TextInput holding text, for what the row adds.
+    /// </summary>
+    private static InputField SetInput(Transform row, string text) {
+        row.Find("TextInput").gameObject.SetActive(true);
+        InputField input = row.Find("TextInput").GetComponent<InputField>();
+        input.text = text;
+        return input;
+    }
+
     private static string GetMissionName(MissionHandler.SpecialMissionContractInfo mission) {
         return mission.goodsType.NameReadable + " x" + mission.limitedAmount + ", " + mission.goldPerGood + " gold each";
     }
@@ -348,8 +409,9 @@ public class Editor_ScenarioMap : MonoBehaviour {
     }
 
     /// <summary>
-    /// A row has a "Text", a "Sprite" (hidden without one) and buttons named "...Btn". All buttons
-    /// start hidden, and SetBtn shows the ones the row uses.
+    /// A row has a "Text", a "Sprite" (hidden without one), buttons named "...Btn" and a
+    /// "TextInput". The buttons and the input start hidden; SetBtn and SetInput show the ones the
+    /// row uses.
     /// </summary>
     public static Transform NewRow(Transform pfRow, Transform rowContainer, Vector3 pos, string text, Sprite sprite = null) {
         Transform row = Instantiate(pfRow);
@@ -359,7 +421,7 @@ public class Editor_ScenarioMap : MonoBehaviour {
         row.Find("Sprite").GetComponent<Image>().sprite = sprite;
         row.Find("Sprite").gameObject.SetActive(sprite != null);
         foreach (Transform child in row) {
-            if (child.name.EndsWith("Btn")) child.gameObject.SetActive(false);
+            if (child.name.EndsWith("Btn") || child.name == "TextInput") child.gameObject.SetActive(false);
         }
         return row;
     }

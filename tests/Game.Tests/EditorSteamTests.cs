@@ -118,18 +118,38 @@ public class EditorSteamTests {
     }
 
     [Fact]
-    public void TheScenarioMapsTabsAddAnObjectiveAndRaiseABuildingCost() {
-        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
-        Run("click " + Map + "/Tabs/ObjectivesBtn");
-        Assert.Equal("OBJECTIVES", TextAt(Map + "/Title"));
-        Click(Row(MapRows, "Text", "Add Objective").Find("AddBtn"));
-        Assert.Equal(new[] { "Complete the research Tier 2", "New Objective" }, Scenario_Info.sObjectives.objectiveList.ConvertAll(o => o.objectiveText));
-        Assert.Contains("2. New Objective [None]", Host.Run("show " + Map));
-        Run("click " + Map + "/Tabs/CostsBtn");
-        Scenario_Info.BuildingCost lab = Scenario_Info.costs.GetBuildingCosts()[0];
-        int gold = lab.buildCost.gold;
-        Click(Row(MapRows, "Text", "Lab: " + lab.buildCost).Find("Add10Btn"));
-        Assert.Equal(gold + 100, lab.buildCost.gold);
+    public void TheScenarioMapsTabsAddRowsAndRaiseACostThatAGameFromTheMainMenuPlays() {
+        string picks = EditorUI + "Misc_PickOption/Container/Container";
+        PlayEdited(() => {
+            Run("click " + Map + "/Tabs/ObjectivesBtn");
+            Assert.Equal("OBJECTIVES", TextAt(Map + "/Title"));
+            Click(Row(MapRows, "Text", "Add Objective").Find("AddBtn"));
+            Assert.Equal(new[] { "Complete the research Tier 2", "New Objective" }, Scenario_Info.sObjectives.objectiveList.ConvertAll(o => o.objectiveText));
+            Assert.Contains("2. New Objective [None]", Host.Run("show " + Map));
+            Run("click " + Map + "/Tabs/CostsBtn");
+            Scenario_Info.BuildingCost lab = Scenario_Info.costs.GetBuildingCosts()[0];
+            int gold = lab.buildCost.gold;
+            Click(Row(MapRows, "Text", "Lab: " + lab.buildCost).Find("Add10Btn"));
+            Assert.Equal(gold + 100, lab.buildCost.gold);
+            Run("click " + Map + "/Tabs/ContractsBtn");
+            Click(Row(MapRows, "Text", "Add Contract").Find("AddBtn"));
+            Click(Row(picks, "Name", "Iron Ingot").Find("Button"));
+            Click(Row(MapRows, "Text", "Iron Ingot, 0 gold each [None]").Find("Add10Btn"));
+            Run("click " + Map + "/Tabs/MissionsBtn");
+            Click(Row(MapRows, "Text", "Add Mission").Find("AddBtn"));
+            Click(Row(picks, "Name", "Vegetables").Find("Button"));
+            Click(Row(MapRows, "Text", "Vegetables x0, 0 gold each").Find("Add10Btn"));
+            Run("click " + Map + "/Tabs/MessagesBtn");
+            Transform add = Row(MapRows, "Text", "Add Side Message");
+            add.Find("TextInput").GetComponent<InputField>().text = "Iron runs short";
+            Click(add.Find("AddBtn"));
+        });
+        Assert.Contains("Iron runs short", Messages());
+        Assert.Contains("New Mission Contract!", Messages());
+        Run("key C");
+        Assert.Equal("Vegetables x10", TextAt("GameHandler/UI/Canvas/Window_AvailableContracts/Mission/Text"));
+        Assert.Contains("\"Iron Ingot\"", Host.Run("show GameHandler/UI/Canvas/Window_AvailableContracts/Available/Container/Item2"));
+        Assert.Equal("10", TextAt("GameHandler/UI/Canvas/Window_AvailableContracts/Available/Container/Item2/Gold"));
     }
 
     [Fact]
