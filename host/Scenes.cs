@@ -17,8 +17,8 @@ public static class Scenes {
 
     static void BuildMainMenu() {
         NewCamera();
-        new GameObject("Dont_Destroy_Creator").AddComponent<Dont_Destroy_Creator>();
         new GameObject("CheckVideoReset").AddComponent<CheckVideoReset>();
+        new GameObject("Dont_Destroy_Creator").AddComponent<Dont_Destroy_Creator>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
         Fill(new GameObject("SpriteHolder").AddComponent<SpriteHolder>());
         Transform canvas = NewCanvas(null, "Canvas");

@@ -18,10 +18,15 @@ public class JobTests {
     public void AResetFileRestoresWindowedVideoOnceAtStart() {
         Boot();
         File.WriteAllText(Application.dataPath + "/reset.txt", "");
+        Options.isInit = false;
         Boot();
         Assert.False(File.Exists(Application.dataPath + "/reset.txt"));
         Assert.Equal(1024, Screen.width);
         Assert.Equal(768, PlayerPrefs.GetInt("ResolutionHeight", 0));
+        // The options read at start are the reset ones: Options, then Back, keeps them.
+        Host.Run("click Canvas/OptionsBtn");
+        Host.Run("click Canvas/Window_Options/ApplyBtn/Button");
+        Assert.Equal(1024, Screen.width);
     }
 
     [Fact]
