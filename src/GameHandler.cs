@@ -1194,6 +1194,7 @@ public class GameHandler : MonoBehaviour {
                 break;
             case BuildMode.Storage:
                 Tooltip_CostBuilding.ShowTip(cost);
+                CostBar.Show(cost);
                 OnWorldClickPositionInfo = (hasPositionInfo, positionInfo) => {
                     if (hasPositionInfo) {
                         if (Building.CanAffordBuildCosts(cost)) {

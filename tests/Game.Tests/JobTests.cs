@@ -36,6 +36,9 @@ public class JobTests {
         foreach (string name in new[] { "Storage 2", "Worker House 1", "Marketplace 1", "Wood 1", "Vegetables 1" }) Assert.NotNull(B(name));
         Assert.Equal(37 + 44, Building.instanceList.FindAll(b => b.type == Building.Type.Road).Count);
         Assert.True(B("Wood 1").GetStorageCount(G("dWood")) > 0);
+        // After the marketplace's, the storage's cost shows.
+        Button("SubHousing/Marketplace"); Run("key F");
+        Assert.Equal("5", TextAt("GameHandler/UI/Canvas/CostBar/Goods1/Text"));
     }
 
     [Fact]
