@@ -418,6 +418,7 @@ public class Building_Lab : Building {
                     new WorkerRoute(cycleWorkerRoute.from, this, WorkerRoute.GetAutoFillGoods(cycleWorkerRoute.from, this, out bAutoFillGoods), WorkerRoute.Type.Normal, true, true, cycleWorkerRoute.tier);
                 }
             }
+            workerRoutesGoingHere = null;
         }
 
         // Hide then Show refreshes the inner crafter view for the new blueprint.

@@ -85,8 +85,12 @@ public class JobTests {
         Research.Single tier2 = Research.GetResearchSingle("sTier2");
         // Window_PickResearch's call; the red vials stand for a route's deliveries.
         lab.SetResearchType(tier2);
+        DragRoute(5, 3, 27, 20);
         lab.AddGoods(new Goods(G("dRedVial"), 30));
         Assert.True(RunUntil(() => tier2.completed, 18000));
+        // The lab's route, taken down at the end, comes back once for the next research.
+        lab.SetResearchType(Research.GetResearchSingle("sTier3"));
+        Assert.Same(lab, Assert.Single(WorkerRoute.instanceList).to);
         Assert.True(storage.CanUpgradeIgnoreCosts());
         Assert.False(Research.CanUpgrade(1));
         Assert.Equal(1, Building_Main.instance.tier);
