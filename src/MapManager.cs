@@ -1056,17 +1056,18 @@ public static class MapManager {
     private const float SPACING_MAX_DISTANCE = 75f;
 
     /// <summary>
-    /// Lays a ship grid every SHIP_SPACING tiles from (0,0) to the far edge of the furthest island.
+    /// Lays a ship grid every SHIP_SPACING tiles from (0,0) to two spacings past the far edge of
+    /// the furthest island, so a port facing out beyond it still has water nodes near its ship.
     /// A point is kept only if it and the eight points 2 tiles away lie outside every island
-    /// rectangle. Water beyond the islands' extents gets no nodes.
+    /// rectangle.
     /// </summary>
     private static void SetupPathfindingNodes() {
         Pathfinding pathFinding = new Pathfinding(false);
         GameState.ShipPathfinding = pathFinding;
 
         // Test each generic node for a valid placement
-        int maxWidth = GetMaxWidth();
-        int maxHeight = GetMaxHeight();
+        int maxWidth = GetMaxWidth() + 2 * SHIP_SPACING;
+        int maxHeight = GetMaxHeight() + 2 * SHIP_SPACING;
         PathNode[,] arrNodes = new PathNode[maxWidth, maxHeight];
         List<Pathfinding.Pos> generatedNodes = new List<Pathfinding.Pos>();
         for (int x=0; x<maxWidth; x+=SHIP_SPACING) {

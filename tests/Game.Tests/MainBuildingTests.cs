@@ -107,7 +107,12 @@ public class MainBuildingTests {
 
     [Fact]
     public void AColonysPortShowsItsGoodsCostsMaintenanceUpgradesAndCannotBeDemolished() {
-        Sandbox();
+        // Every dock of a generated sandbox links to the ship grid, however its island was placed
+        // and turned (ten sandboxes drawn).
+        for (int i = 0; i < 10; i++) {
+            Sandbox();
+            Assert.All(MapManager.GetMap(), island => Assert.NotEmpty(island.portPathNode.connections));
+        }
         Building_Main.AddToken(1, 2);
         ClickSprite("pfColonizeBtn(Clone)", MapManager.GetCenterPos(2));
         Building_Port port = Building_Port.instanceList[1];
