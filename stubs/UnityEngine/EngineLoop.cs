@@ -84,7 +84,7 @@ namespace UnityEngine
             SceneManager.activeScene = "";
             Time.Reset();
             Screen.SetResolution(1280, 720, false);
-            Random.rng = new System.Random(0);
+            Random.rng = new System.Random();
             Input.Reset();
             PlayerPrefs.DeleteAll();
             Resources.cache.Clear();

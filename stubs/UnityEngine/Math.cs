@@ -168,10 +168,10 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
     }
 
-    // A fixed seed, so runs repeat.
+    // Seeded afresh at each start, as Unity does.
     public static class Random
     {
-        internal static System.Random rng = new System.Random(0);
+        internal static System.Random rng = new System.Random();
 
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }

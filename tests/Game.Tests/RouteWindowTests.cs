@@ -105,17 +105,17 @@ public class RouteWindowTests {
         string colonize = "pfColonizeBtn(Clone)/Sprite";
         // The pointer over the button shows the cost on the left, the token missing in red.
         EngineLoop.Hover(Host.Find(colonize));
-        string token = Canvas + "LeftBar/LeftCostBar/Token2";
-        Assert.Equal("Token2 (640,360)\n  Text (640,360) \"1\"\n", Host.Run("show " + token));
+        string token = Canvas + "LeftBar/LeftCostBar/Token1";
+        Assert.Equal("Token1 (640,360)\n  Text (640,360) \"1\"\n", Host.Run("show " + token));
         Assert.Equal(new Color(1f, .25f, .25f), Host.Find(token + "/Text").GetComponent<UnityEngine.UI.Text>().color);
         Run("click " + colonize);
         Assert.False(MapManager.IsIslandColonized(1));
         Assert.False(Host.Find(Canvas + "LeftBar/LeftCostBar").activeSelf);
-        // A blue token crafted at Main (J43).
-        Building_Main.AddToken(2, 1);
+        // A green token crafted at Main (J43).
+        Building_Main.AddToken(1, 1);
         Run("click " + colonize);
         Assert.True(MapManager.IsIslandColonized(1));
-        Assert.Equal(0, Building_Main.token2);
+        Assert.Equal(0, Building_Main.token1);
         Assert.Same(Building_Port.instanceList[1], MapManager.GetMap()[1].GetPort());
         Assert.Single(ShipTrading.instanceList);
     }

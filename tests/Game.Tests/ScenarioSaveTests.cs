@@ -75,6 +75,10 @@ public class ScenarioSaveTests {
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.True(GameHandler.isInEditorMode);
         Assert.StartsWith("uNewScenario_", Scenario_Info.sMapInfo.scenarioName);
+        // The next start draws other ids, so its new scenario does not overwrite this one.
+        string name = Scenario_Info.sMapInfo.scenarioName;
+        Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
+        Assert.NotEqual(name, Scenario_Info.sMapInfo.scenarioName);
     }
 
     [Fact]
@@ -87,7 +91,8 @@ public class ScenarioSaveTests {
         WorkerHappiness.TickHappiness(3, 0, 10, 0);
         B("Port 1").AddGoods(new Goods(G("dWood"), 3));
         Building_Main.QueueCrafting(Crafting.recipeList.Find(r => r.Name == "dToken Green"));
-        Run("frames 30");
+        // Paused, nothing ticks between this state and the save.
+        Run("frames 30", "key " + Options.K_SpeedPause);
         string saved = State();
         SaveAndLoad();
         Assert.Equal(saved, State());

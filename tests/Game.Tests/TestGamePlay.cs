@@ -17,9 +17,10 @@ public static partial class TestGame {
         Start("click Canvas/PlayBtn", "click Canvas/Play/Container/Item" + row + "/Button");
     }
 
-    // A sandbox game on four islands.
+    // A sandbox game on four islands, the three drawn small: each costs a green token to colonise.
     public static void Sandbox() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn",
+            "click Canvas/Sandbox/MediumIslands/LessBtn", "click Canvas/Sandbox/LargeIslands/LessBtn", "click Canvas/Sandbox/CreateBtn");
     }
 
     // Opens the built-in scenario in the editor, lets edit change it through Scenario_Info as the
