@@ -28,12 +28,15 @@ public class Window_AvailableContracts : MonoBehaviour {
         switch (trigger) {
             case Event_Trigger.Contract_Added:
             case Event_Trigger.Contract_Canceled:
-            case Event_Trigger.Contract_Completed:
             case Event_Trigger.Contract_Modified:
             case Event_Trigger.Contract_PriorityChanged:
             // Inflation raises the pay each day.
             case Event_Trigger.New_Day_Late:
                 Refresh();
+                break;
+            // A finished mission's contract is removed only after this broadcast.
+            case Event_Trigger.Contract_Completed:
+                FunctionTimer.NewTimer(Refresh, 0f);
                 break;
         }
     }

@@ -85,6 +85,9 @@ public class ContractTests {
         Run("click " + Held + "Item1/TopBtn", "click " + Held + "Item0/AddAmountBtn");
         Assert.True(RunUntil(() => first.completed, 2700));
         Assert.DoesNotContain(Contract.instanceList, c => c.IsMissionContract());
+        Run("frames 1");
+        Assert.Equal("-", TextAt(Window + "/Mission/Text"));
+        Assert.Equal("1/2", TextAt(Window + "/Mission/Completed"));
         Assert.Equal(first.id, Assert.Single(GameTimeline.missionTimelineList).id);
         // The next one after the cooldown of a day.
         int day = Clock.date;
