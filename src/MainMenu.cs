@@ -78,10 +78,11 @@ public class MainMenu : MonoBehaviour {
 
         Transform workshop = transform.Find("Workshop");
         // Is_Downloaded subscribes to an item not yet subscribed; Steam then installs it and
-        // Workshop copies it into the scenarios folder and calls RefreshWorkshop.
+        // Workshop copies it into the scenarios folder and calls RefreshWorkshop. Workshop's call
+        // results exist only once Steam has started, so without Steam it is not called.
         SetupButton(workshop, "SubscribeBtn", () => {
             string workshopId = workshop.Find("IdInput").GetComponent<InputField>().text;
-            SetWorkshopStatus(Workshop.Is_Downloaded(workshopId) ? "Downloaded" : "Downloading...");
+            SetWorkshopStatus(!SteamManager.Initialized ? "Download failed" : Workshop.Is_Downloaded(workshopId) ? "Downloaded" : "Downloading...");
         });
         SetupButton(workshop, "PageBtn", () => {
             SteamManager.ShowWorkshop(workshop.Find("IdInput").GetComponent<InputField>().text);
@@ -138,6 +139,11 @@ public class MainMenu : MonoBehaviour {
             string folder = userPacks[i];
             string nameReadable = folderNamesReadable[folder];
             AddItem(workshopContainer, i, nameReadable, Workshop.GetDescription(folder), null, () => {
+                // As for subscribing, without Steam the upload is not started.
+                if (!SteamManager.Initialized) {
+                    SetWorkshopStatus("Upload failed");
+                    return;
+                }
                 SetWorkshopStatus("Uploading " + nameReadable + "...");
                 Workshop.Try_Upload_Workshop_Pack(folder, () => SetWorkshopStatus("Uploaded " + nameReadable), () => SetWorkshopStatus("Upload failed"));
             });

@@ -218,16 +218,13 @@ public class EditorSteamTests {
     }
 
     [Fact]
-    public void UploadingAWorkshopPackWithoutSteamThrowsAndCreatesNoItem() {
+    public void UploadingAWorkshopPackWithoutSteamReportsTheFailureAndCreatesNoItem() {
         Boot();
         WriteScenarioFolder("uMyPack", "My Pack");
         try {
             Start("click Canvas/WorkshopBtn");
-            // The call result for Steam's answer is made only once Steam has started, so the upload
-            // throws (a fault left as it is; the real game never runs here without Steam).
-            Transform row = Row("Canvas/Workshop/Container", "Name", "My Pack");
-            Assert.Contains("NullReferenceException", ErrorsOf(() => EngineLoop.Click(row.Find("Button").gameObject)));
-            Assert.Equal("Uploading My Pack...", TextAt("Canvas/Workshop/StatusText"));
+            Click(Row("Canvas/Workshop/Container", "Name", "My Pack").Find("Button"));
+            Assert.Equal("Upload failed", TextAt("Canvas/Workshop/StatusText"));
             Assert.False(Directory.Exists(GameHandler.SCENARIOS_LOC + "_0"));
         } finally {
             Directory.Delete(GameHandler.SCENARIOS_LOC + "uMyPack", true);
@@ -235,23 +232,11 @@ public class EditorSteamTests {
     }
 
     [Fact]
-    public void ADownloadedWorkshopItemShowsAsDownloadedAndSubscribingToANewOneThrows() {
-        Boot();
-        WriteScenarioFolder("_424242", "Workshop Isle");
-        try {
-            Start("click Canvas/WorkshopBtn");
-            Enter("Canvas/Workshop/IdInput", "424242");
-            Run("click Canvas/Workshop/SubscribeBtn", "click Canvas/Workshop/PageBtn");
-            Assert.Equal("Downloaded", TextAt("Canvas/Workshop/StatusText"));
-            // Steam lists no subscriptions, so a new id is subscribed to; the call result for the
-            // answer is made only once Steam has started, so the click throws (a fault left as
-            // it is) and the status stays.
-            Enter("Canvas/Workshop/IdInput", "777");
-            Assert.Contains("NullReferenceException", ErrorsOf(() => Host.Run("click Canvas/Workshop/SubscribeBtn")));
-            Assert.Equal("Downloaded", TextAt("Canvas/Workshop/StatusText"));
-        } finally {
-            Directory.Delete(GameHandler.SCENARIOS_LOC + "_424242", true);
-        }
+    public void SubscribingToAWorkshopItemWithoutSteamReportsTheFailure() {
+        Start("click Canvas/WorkshopBtn");
+        Enter("Canvas/Workshop/IdInput", "777");
+        Run("click Canvas/Workshop/SubscribeBtn", "click Canvas/Workshop/PageBtn");
+        Assert.Equal("Download failed", TextAt("Canvas/Workshop/StatusText"));
     }
 
     [Fact]

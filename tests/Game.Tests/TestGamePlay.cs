@@ -108,19 +108,6 @@ public static partial class TestGame {
         return log.ToString();
     }
 
-    // What act logged as errors (exceptions the stand-in caught), kept out of the harness's check.
-    public static string ErrorsOf(Action act) {
-        TextWriter harnessErrors = Console.Error;
-        StringWriter log = new StringWriter();
-        Console.SetError(log);
-        try {
-            act();
-        } finally {
-            Console.SetError(harnessErrors);
-        }
-        return log.ToString();
-    }
-
     // A scenario event that fires on that day.
     public static Scenario_Event.SingleSave Day(int day) {
         return new Scenario_Event.SingleSave(Scenario_Event.Type.Day, new[] { new Scenario_Event.Field(Scenario_Event.Field.Type.Integer, "Day number", "" + day) });
