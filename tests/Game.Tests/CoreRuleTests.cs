@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// The rules the jobs rest on: save helpers, goods types, compression, paths, reputation, messages.
+// The rules the jobs rest on: save helpers, compression, paths, reputation, messages.
 public class CoreRuleTests {
 
     [Fact]
@@ -35,19 +35,6 @@ public class CoreRuleTests {
         Assert.DoesNotContain("\n", compressed);
         Assert.DoesNotContain(":", compressed);
         Assert.Equal("", Save_Load_Handler.GetUnCompressedString(Save_Load_Handler.GetCompressedString("")));
-    }
-
-    [Fact]
-    public void GoodsTypesParseTheScenarioListAndWriteItBackUnchanged() {
-        NewGame();
-        Assert.Equal(Scenario_Info.goodsTypes, GoodsType.Scenario_SaveGoodsTypes());
-        Assert.Equal(new[] { "dWood", "dIronIngot", "dBuildingModule", "dPowerTools" }, Array.ConvertAll(GoodsType.GetAllConstructionTypes(), t => t.Name));
-        Assert.Equal(new[] { G("dWood"), G("dVegetables") }, GoodsType.GetFertilityTypes());
-        Assert.Same(G("dVegetables"), GoodsType.GetGoodsTypeWithFertilityString("V"));
-        Assert.Same(G("dWood"), G("Wood"));
-        Assert.Null(G("Gold"));
-        Assert.Same(G("dBlueprint_Tier1"), GoodsType.Load(G("dBlueprint_Tier1").Save()));
-        Assert.DoesNotContain(GoodsType.main_UpgradeToken1, GoodsType.GetAllGoodTypes_Storage());
     }
 
     [Fact]

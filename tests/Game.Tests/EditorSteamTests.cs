@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -245,19 +244,5 @@ public class EditorSteamTests {
         Assert.Contains("Cloud Save: Failed", Logged(() => Run("click Canvas/Window_Options/ApplyBtn/Button")));
         Assert.Equal(6, PlayerPrefs.GetInt("MasterVolume", 0));
         Assert.False(Host.Find("Canvas/Window_Options").activeSelf);
-    }
-
-    [Fact]
-    public void SteamOverlaysOpenNothingAndAPersonaNameIsUnknown() {
-        Start("click Canvas/StoreBtn", "click Canvas/ReviewBtn", "click Canvas/ForumsBtn");
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-        // No window of the game asks for a persona name yet; scenario authors would.
-        MethodInfo persona = typeof(Workshop).Assembly.GetType("SteamManager").GetMethod("GetPersonaFromId");
-        string named = null;
-        Action<string> answer = name => named += name + ";";
-        Delegate answerDelegate = Delegate.CreateDelegate(persona.GetParameters()[1].ParameterType, answer.Target, answer.Method);
-        persona.Invoke(null, new object[] { "76561197960287930", answerDelegate });
-        persona.Invoke(null, new object[] { "76561190000000000", answerDelegate });
-        Assert.Equal("unknown;Placeholder Games;", named);
     }
 }

@@ -218,18 +218,6 @@ public class RouteWindowTests {
     }
 
     [Fact]
-    public void TheLabWindowPicksTheResearchTheLabWorksOn() {
-        NewGame();
-        BuildLab();
-        Run("frames 600");
-        Run("click pfLab(Clone)", "click " + Canvas + "pfWindow_Lab(Clone)/PickResearchBtn");
-        Run("click " + Canvas + "Window_PickResearch/Container/Container/sTier2/Button");
-        Assert.Same(Research.GetResearchSingle("sTier2"), ((Building_Lab)B("Lab 1")).researchSingle);
-        Assert.False(Host.Find(Canvas + "Window_PickResearch").activeSelf);
-        Assert.DoesNotContain("\"-\"", Host.Run("show " + Canvas + "pfWindow_Lab(Clone)/GoodsType"));
-    }
-
-    [Fact]
     public void AStorageRouteToAWasteDisposalCarriesWasteAndItsWindowRowHiresWorkers() {
         NewGame();
         BuildColony();

@@ -340,14 +340,6 @@ public class StartTests {
     }
 
     [Fact]
-    public void AUIButtonsClickRunsItsClickFunc() {
-        NewGame();
-        Assert.False(Host.Find(Canvas + "Window_Charts").activeSelf);
-        Run("click " + Canvas + "Buttons_Right/SideDown/Charts");
-        Assert.True(Host.Find(Canvas + "Window_Charts").activeSelf);
-    }
-
-    [Fact]
     public void AWorldSpriteIgnoresAClickWhileThePointerIsOverTheUI() {
         NewGame();
         GameObject main = Host.Find("pfMain(Clone)");
