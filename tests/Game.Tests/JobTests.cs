@@ -18,10 +18,15 @@ public class JobTests {
     public void AResetFileRestoresWindowedVideoOnceAtStart() {
         Boot();
         File.WriteAllText(Application.dataPath + "/reset.txt", "");
+        Options.isInit = false;
         Boot();
         Assert.False(File.Exists(Application.dataPath + "/reset.txt"));
         Assert.Equal(1024, Screen.width);
         Assert.Equal(768, PlayerPrefs.GetInt("ResolutionHeight", 0));
+        // The options read at start are the reset ones: Options, then Back, keeps them.
+        Host.Run("click Canvas/OptionsBtn");
+        Host.Run("click Canvas/Window_Options/ApplyBtn/Button");
+        Assert.Equal(1024, Screen.width);
     }
 
     [Fact]
@@ -31,6 +36,9 @@ public class JobTests {
         foreach (string name in new[] { "Storage 2", "Worker House 1", "Marketplace 1", "Wood 1", "Vegetables 1" }) Assert.NotNull(B(name));
         Assert.Equal(37 + 44, Building.instanceList.FindAll(b => b.type == Building.Type.Road).Count);
         Assert.True(B("Wood 1").GetStorageCount(G("dWood")) > 0);
+        // After the marketplace's, the storage's cost shows.
+        Button("SubHousing/Marketplace"); Run("key F");
+        Assert.Equal("5", TextAt("GameHandler/UI/Canvas/CostBar/Goods1/Text"));
     }
 
     [Fact]
@@ -77,8 +85,12 @@ public class JobTests {
         Research.Single tier2 = Research.GetResearchSingle("sTier2");
         // Window_PickResearch's call; the red vials stand for a route's deliveries.
         lab.SetResearchType(tier2);
+        DragRoute(5, 3, 27, 20);
         lab.AddGoods(new Goods(G("dRedVial"), 30));
         Assert.True(RunUntil(() => tier2.completed, 18000));
+        // The lab's route, taken down at the end, comes back once for the next research.
+        lab.SetResearchType(Research.GetResearchSingle("sTier3"));
+        Assert.Same(lab, Assert.Single(WorkerRoute.instanceList).to);
         Assert.True(storage.CanUpgradeIgnoreCosts());
         Assert.False(Research.CanUpgrade(1));
         Assert.Equal(1, Building_Main.instance.tier);

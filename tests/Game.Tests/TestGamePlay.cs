@@ -19,9 +19,10 @@ public static partial class TestGame {
         Run("frames 4");
     }
 
-    // A sandbox game on four islands.
+    // A sandbox game on four islands, the three drawn small: each costs a green token to colonise.
     public static void Sandbox() {
-        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/CreateBtn");
+        Start("click Canvas/SandboxBtn", "click Canvas/Sandbox/Islands/LessBtn", "click Canvas/Sandbox/Islands/LessBtn",
+            "click Canvas/Sandbox/MediumIslands/LessBtn", "click Canvas/Sandbox/LargeIslands/LessBtn", "click Canvas/Sandbox/CreateBtn");
     }
 
     // Opens the built-in scenario in the editor, lets edit change it through Scenario_Info as the
@@ -107,19 +108,6 @@ public static partial class TestGame {
             act();
         } finally {
             Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
-
-    // What act logged as errors (exceptions the stand-in caught), kept out of the harness's check.
-    public static string ErrorsOf(Action act) {
-        TextWriter harnessErrors = Console.Error;
-        StringWriter log = new StringWriter();
-        Console.SetError(log);
-        try {
-            act();
-        } finally {
-            Console.SetError(harnessErrors);
         }
         return log.ToString();
     }
