@@ -72,6 +72,7 @@ public class ScenarioSaveTests {
         Run("click pfLab(Clone)");
         Assert.Contains("Open the Main building", Messages());
         string main = "GameHandler/UI/Canvas/Window_Main/", maker = "GameHandler/UI/Canvas/Window_BlueprintMaker/";
+        // The wood a route would bring (this tutorial's harvesters wait for blueprints of the player's).
         B("Storage 2").AddGoods(new Goods(G("dWood"), 6));
         Run("click pfMain(Clone)", "click " + main + "Recipes/Token1/CraftBtn", "click " + main + "NewBlueprintBtn");
         Run("click " + maker + "AddCrafterBtn", "click " + maker + "Program/StartLBtn", "click " + maker + "Program/StartDBtn");
