@@ -96,7 +96,7 @@ public class Window_Main : MonoBehaviour {
 			bool used = crafterSingle.IsUsed();
 			slot.Find("Icon").GetComponent<Image>().sprite = used ? crafterSingle.recipe.GetOutputGoods()[0].sprite : null;
 			slot.Find("Name").GetComponent<Text>().text = crafterSingle.locked ? "LOCKED" : used ? crafterSingle.recipe.NameReadable : "EMPTY";
-			slot.Find("Progress").GetComponent<Text>().text = used ? Mathf.Round(crafterSingle.GetProgressPercentage() * 100f) + "%" : "";
+			slot.Find("Progress").GetComponent<Text>().text = used && crafterSingle.progressMax > 0 ? Mathf.Round(crafterSingle.GetProgressPercentage() * 100f) + "%" : "";
 			slot.Find("Sleeping").gameObject.SetActive(crafterSingle.IsSleeping());
 		}
 

@@ -218,9 +218,16 @@ public class RouteWindowTests {
     }
 
     [Fact]
-    public void ACoalCraftersRouteToAWasteDisposalCarriesItsWasteAndItsWindowRowHiresWorkers() {
+    public void ATutorialIronOreHarvesterFeedsAnIronIngotCrafterAndACoalCraftersRouteToAWasteDisposalCarriesItsWasteAndItsWindowRowHiresWorkers() {
         NewGame("Tutorial");
         BuildColony();
+        Button("SubHarvesters/dIronOre"); Tiles(20, 4);
+        Run("key E"); Tiles(22, 4, 22, 8);
+        // The recipe's name holds a space, which a typed click path cannot.
+        Run("click " + Canvas + "Buttons_Left/SideDown/Crafters");
+        Click(Host.Find(Canvas + "Buttons_Left/SubCrafters/dIron Ingot").transform); Tiles(13, 10); Run("tile 0 0 1");
+        DragRoute(20, 4, 13, 10);
+        Assert.True(RunUntil(() => B("Iron Ingot 1").GetStorageCount(G("dIronIngot")) > 0, 6000));
         Run("key E"); Tiles(16, 20, 16, 23, 20, 20, 20, 21);
         Button("SubCrafters/dCoal"); Tiles(17, 21); Run("tile 0 0 1");
         DragRoute(23, 20, 17, 21);

@@ -74,7 +74,10 @@ public class ScenarioSaveTests {
         string main = "GameHandler/UI/Canvas/Window_Main/", maker = "GameHandler/UI/Canvas/Window_BlueprintMaker/";
         // The wood a route would bring (this tutorial's harvesters wait for blueprints of the player's).
         B("Storage 2").AddGoods(new Goods(G("dWood"), 6));
-        Run("click pfMain(Clone)", "click " + main + "Recipes/Token1/CraftBtn", "click " + main + "NewBlueprintBtn");
+        Run("click pfMain(Clone)", "click " + main + "Recipes/Token1/CraftBtn");
+        // The slot waits for its first blueprint: no percentage while nothing runs.
+        Assert.Equal("", TextAt(main + "Slots/Slot1/Progress"));
+        Run("click " + main + "NewBlueprintBtn");
         Run("click " + maker + "AddCrafterBtn", "click " + maker + "Program/StartLBtn", "click " + maker + "Program/StartDBtn");
         foreach (string action in new[] { "_G", "MR", "_D", "MR", "_G", "MR", "_D", "ML", "ML", "ML" }) Run("click " + maker + "Program/Actions/" + action);
         Run("click " + maker + "SaveBtn");
