@@ -851,8 +851,9 @@ public class Building {
                     return building;
                 }
             }
+            Pathfinding.Pos buildingOrigin = MapManager.GetOrigin(building.islandId);
             foreach(Pathfinding.Pos buildingPos in building.GetPositionList()) {
-                if(posSearched == buildingPos) {
+                if(posSearched == buildingPos + buildingOrigin) {
                     return building;
                 }
             }
