@@ -120,8 +120,11 @@ public class Building_Delivery : Building {
 	/// </summary>
 	public override void Upgrade() {
 		base.Upgrade();
-		// Runs with the tier base.Upgrade leaves, and adds transporters each time it is called.
-		SetUpgradeTier(tier);
+		// Adds the transporters between the previous tier and the tier base.Upgrade leaves.
+		new UnitDeliveryTransporter();
+		if (tier == 1) new UnitDeliveryTransporter();
+		SetupDeliveryTimers();
+		UnitDeliveryTransporter.SetSpeedAll();
 		// Tiers count from 0, so tier 2 is the third tier.
 		if (tier == 2) Steamworks_Stats.TryAchievement("upgradeDeliveryTier3");
 	}
