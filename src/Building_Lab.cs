@@ -271,10 +271,12 @@ public class Building_Lab : Building {
 
             SetupMaxGoods();
             InnerCrafter_Handler.Hide(this);
-            // Requires workerRoute to be non-null here, so a route must have been set through
-            // SetWorkerRoute before the research finishes.
-            workerRouteTier = workerRoute.GetTier();
-            workerRouteWorkerCount = workerRoute.GetWorkerCount();
+            // Tier and worker count are taken from the route set through SetWorkerRoute, if one
+            // was set before the research finished.
+            if (workerRoute != null) {
+                workerRouteTier = workerRoute.GetTier();
+                workerRouteWorkerCount = workerRoute.GetWorkerCount();
+            }
             // The routes saved here are recreated in SetBlueprint for the next research.
             workerRoutesGoingHere = WorkerRoute.GetWorkerRoutesContaining(this);        // Save all the WorkerRoutes going here
             WorkerRoute.DestroyWorkerRoutesContaining(this);                            // Destroy that WorkerRoute, since we just use it
