@@ -192,8 +192,8 @@ public class Building_WasteDisposal : Building {
         blueprintInstance = new Crafting.BlueprintInstance(this, blueprint, 0, tier, true);
         blueprintInstance.CustomAllGoodsWelded = CustomAllGoodsWelded;
 
-        // It stays paused until UnderConstructionComplete unpauses it.
-        if (IsUnderConstruction()) {
+        // It stays paused until UnderConstructionComplete or TryWake unpauses it.
+        if (IsUnderConstruction() || IsSleeping()) {
             blueprintInstance.Pause();
         }
 
