@@ -234,8 +234,8 @@ public class Clock : MonoBehaviour {
 		return date+"-"+hourString+":"+minuteString;
 	}
 	public static bool Past(Clock_Time timePast){
-		int pastTicksWithDays = timePast.minute;
-		return tick >= pastTicksWithDays;
+		int pastTicksWithDays = timePast.day * ticksPerDay + timePast.minute;
+		return date * ticksPerDay + tick >= pastTicksWithDays;
 	}
 
 	public static Clock_Time GetClockTime(){
