@@ -244,6 +244,7 @@ public class Crafting {
 			blueprintInstance.ManualUpdate();
 		}
 
+		blueprintInstance.DestroySelf(false);
 		return blueprintInstance.speedPerDayRounded;
 	}
 	/// <summary>
@@ -265,6 +266,7 @@ public class Crafting {
 		}
 
 		float totalSpeed = 0f;
+		blueprintInstance.DestroySelf(false);
 		BlueprintSpeed speed = blueprintInstance.speedPerDay;
 		for (int i = 0; i < speed.speed.Length; i++) {
 			totalSpeed += speed.speed[i];
