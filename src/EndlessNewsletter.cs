@@ -49,8 +49,8 @@ public class EndlessNewsletter : MonoBehaviour {
                 }
             };
 
-            // Reads the input's child Text label, which holds the displayed characters.
-            Newsletter_Submit(Newsletter.Find("TxtEmail").Find("Text").GetComponent<UnityEngine.UI.Text>().text, delGetString);
+            // Reads the input field's full text, not only the displayed characters.
+            Newsletter_Submit(Newsletter.Find("TxtEmail").GetComponent<UnityEngine.UI.InputField>().text, delGetString);
             Newsletter.Find("Loading").gameObject.SetActive(true);
         };
 

@@ -112,8 +112,7 @@ public class StartTests {
         WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port);
         try {
             Task<string> request = Task.Run(() => Answer(server, "1"));
-            // Typing shows the address in the field's label.
-            input.transform.Find("Text").GetComponent<Text>().text = "player@example.com";
+            input.text = "player@example.com";
             Run("click " + news + "SubmitBtn");
             Assert.True(Host.Find(news + "Loading").activeSelf);
             Assert.True(WaitFor(() => Host.Find(news + "Result").activeSelf));
