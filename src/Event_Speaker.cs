@@ -18,7 +18,7 @@ public static class Event_Speaker {
 
     public static void Broadcast(Event_Trigger trigger, System.Object obj) {
         // Callbacks is null until a listener is added, and again after Reset_Listeners.
-        Callbacks(trigger, obj);
+        if (Callbacks != null) Callbacks(trigger, obj);
     }
 
     /*
