@@ -82,6 +82,11 @@ public class FunctionUpdater : MonoBehaviour {
         }
     }
 
+    // Keeps the list free of entries whose object was destroyed elsewhere
+    void OnDestroy() {
+        RemoveFunc(this);
+    }
+
     // Destroy this Func
     public void destroySelf() {
         RemoveFunc(this);
