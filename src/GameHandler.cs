@@ -602,6 +602,11 @@ public class GameHandler : MonoBehaviour {
         switch (activeEditorMouseMode) {
             case EditorMouseMode.None:
                 Editor_TopMessage.Hide();
+                OnUpdateGlobal = null;
+                OnWorldClickGlobal = null;
+                if (buildingMoveGhost != null) Destroy(buildingMoveGhost.gameObject);
+                if (squareGhost != null) foreach (Transform ghost in squareGhost) if (ghost != null) Destroy(ghost.gameObject);
+                squareGhost = null;
                 break;
             case EditorMouseMode.MoveMainBuildings:
                 Editor_TopMessage.Show("Click to move building");
@@ -1199,9 +1204,8 @@ public class GameHandler : MonoBehaviour {
                     if (hasPositionInfo) {
                         if (Building.CanAffordBuildCosts(cost)) {
                             int islandId = positionInfo.islandId;
-                            // Storage is always built with Layout.Down, whatever buildLayout
-                            // holds.
-                            Building.Build(Building.Type.Storage, positionInfo.localX, positionInfo.localY, Building.Layout.Down, true, null, false, false, Building_House.Type.Worker, islandId);
+                            // Storage is built with the current buildLayout.
+                            Building.Build(Building.Type.Storage, positionInfo.localX, positionInfo.localY, buildLayout, true, null, false, false, Building_House.Type.Worker, islandId);
                         } else {
                             Tooltip_UI_Warning.ShowWarning(Building.GetAffordBuildCostsWarning(cost), 1.5f);
                         }
