@@ -356,7 +356,7 @@ public static class GameState {
             int net = Money.GetNet();
             // Share of upkeep not covered, taken as |net| / MaintenanceCosts. Example: net -60
             // with costs of 200 gives 0.3.
-            float diffPercent = Mathf.Abs((float)net / MaintenanceCosts);
+            float diffPercent = MaintenanceCosts > 0 ? Mathf.Abs((float)net / MaintenanceCosts) : 0f;
             int workerCount_Int = workerCount.GetTotal();
             // That share is applied to the whole workforce, including the ten base workers.
             // Example: 0.3 * 50 workers = 15 unpaid.
@@ -846,6 +846,7 @@ public static class GameState {
         pfDelivery = null;
         for (int i = 0; i < list.Count; i++) {
             Scenario_Info.S_MapBuildings.ExtraBuilding extraBuilding = list[i];
+            pfDelivery = null;
 
             // Check if island exists!
             if (!MapManager.ExistsMapSingleFromIdString(extraBuilding.islandIdString)) {
@@ -1049,8 +1050,8 @@ public static class GameState {
                     }
                     GameHandler.SetEditorMouseMode(GameHandler.EditorMouseMode.MoveExtraBuilding, extraBuilding);
                 };
+                mapSprites.Add(pfDelivery);
             }
-            mapSprites.Add(pfDelivery);
         }
 
         // Roads
