@@ -34,8 +34,7 @@ public static class GameTimeline {
     public static int researchTier4;
 
     /// <summary>
-    /// Only the lists are recreated; the milestone day fields keep whatever values they already
-    /// hold.
+    /// Recreates the lists and clears the milestone day fields, so a new game starts fresh.
     /// </summary>
     public static void Init_Static() {
         objectiveTimelineList = new List<ObjectiveTimeline>();
@@ -43,6 +42,7 @@ public static class GameTimeline {
         missionTimelineList = new List<MissionTimeline>();
         airshipBuiltDays = new List<int>();
         shipBuiltDays = new List<int>();
+        firstToken1 = firstToken2 = firstToken3 = firstToken4 = firstToken5 = firstResearcher = firstEngineer = firstExpert = workers250 = researchers50 = engineers50 = experts20 = researchTier2 = researchTier3 = researchTier4 = 0;
     }
 
     /// <summary>
