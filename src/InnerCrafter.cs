@@ -156,21 +156,23 @@ public class InnerCrafter : MonoBehaviour {
         for (int x = 0; x < recipeMap.GetLength(0); x++) {
             for (int y = 0; y < recipeMap.GetLength(1); y++) {
                 if (recipeMap[x, y] != null) {
-                    GameObject goodsVisual = new GameObject("Ghost");
-                    //Set Layer for Camera Render
-                    goodsVisual.layer = InnerCrafter_Handler.layer;
+                    if (recipeMap[x, y].goodsType != null) {
+                        GameObject goodsVisual = new GameObject("Ghost");
+                        //Set Layer for Camera Render
+                        goodsVisual.layer = InnerCrafter_Handler.layer;
 
-                    goodsVisual.transform.parent = transform;
-                    goodsVisual.transform.localPosition = new Vector3(x * 10, y * 10);
+                        goodsVisual.transform.parent = transform;
+                        goodsVisual.transform.localPosition = new Vector3(x * 10, y * 10);
 
-                    SpriteRenderer spriteRenderer = goodsVisual.AddComponent<SpriteRenderer>();
-                    spriteRenderer.sprite = recipeMap[x, y].goodsType.sprite;
-                    var c = spriteRenderer.color;
-                    c.a = 0.3f;
-                    spriteRenderer.color = c;
-                    spriteRenderer.sortingLayerName = "Units";
-                    spriteRenderer.sortingOrder = -10;
-                    goodsVisual.transform.localScale = recipeMap[x, y].goodsType.spriteScale;
+                        SpriteRenderer spriteRenderer = goodsVisual.AddComponent<SpriteRenderer>();
+                        spriteRenderer.sprite = recipeMap[x, y].goodsType.sprite;
+                        var c = spriteRenderer.color;
+                        c.a = 0.3f;
+                        spriteRenderer.color = c;
+                        spriteRenderer.sortingLayerName = "Units";
+                        spriteRenderer.sortingOrder = -10;
+                        goodsVisual.transform.localScale = recipeMap[x, y].goodsType.spriteScale;
+                    }
 
                     switch (recipeMap[x, y].type) {
                         case Crafting.Recipe.MapSlot.T.Raw_Gather:
