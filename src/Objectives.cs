@@ -78,11 +78,11 @@ public class Objectives {
 	}
 
 	public static void FirstTick() {
-		if (objectiveList.Count > 0) {
+		if (objectiveList.Count > 0 && !Assistant.IsEnabled()) {
 			SetObjective(objectiveList[0]);
 		}
-		// With the assistant enabled, this clears the objective set above, so AllObjectivesDone is
-		// true from the start.
+		// With the assistant enabled, no objective is set and this clears the objective window, so
+		// AllObjectivesDone is true from the start.
 		if (Assistant.IsEnabled()) { 
 			SetObjective(null);
 		}
