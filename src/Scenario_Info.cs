@@ -642,8 +642,8 @@ public static class Scenario_Info {
 
         // The index order must match Init: 0 map, 1 recipes, 2 goods types, 3 costs, 4 map
         // buildings, 5 contracts, 6 objectives, 7 missions, 8 research, 9 workers, 10 map info, 11
-        // version, 12 sprites, 13 routes, 14 messages.
-        string[] text = new string[15];
+        // version, 12 sprites, 13 routes, 14 messages, 15 sandbox info.
+        string[] text = new string[16];
         text[0] = MapManager.Scenario_SaveMap();
         text[1] = Crafting.Scenario_SaveRecipes();
         text[2] = GoodsType.Scenario_SaveGoodsTypes();
@@ -661,6 +661,7 @@ public static class Scenario_Info {
         text[12] = sScenarioSprites.Save();
         text[13] = sRoutes.Save();
         text[14] = sMessages.Save();
+        text[15] = sSandboxInfo == null ? string.Empty : sSandboxInfo.Save();
 
         string text2 = string.Join("#SCENARIOINFO#", text);
         text2 = Save_Load_Handler.GetCompressedString(text2);
