@@ -589,7 +589,10 @@ public class SpriteHolder : MonoBehaviour {
             if (scenarioName == null) {
                 // Reads only sprites already loaded into Scenario_Info; nothing is read from disk
                 // on this path.
-                return Scenario_Info.sScenarioSprites.loadedScenarioSprites[name];
+                Sprite loadedSprite;
+                if (Scenario_Info.sScenarioSprites.loadedScenarioSprites.TryGetValue(name, out loadedSprite)) {
+                    return loadedSprite;
+                }
             } else {
                 // Same relative form as the path ImportExternalSprite writes to, minus the
                 // SCENARIOS_LOC prefix.
