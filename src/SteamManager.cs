@@ -18,6 +18,8 @@ internal class SteamManager : MonoBehaviour {
 
 	private SteamAPIWarningMessageHook_t m_SteamAPIWarningMessageHook;
 
+	private Callback<PersonaStateChange_t> m_PersonaStateChange;
+
 	private static SteamManager Instance {
 		get { return s_instance ?? (new GameObject("SteamManager").AddComponent<SteamManager>()); }
 	}
@@ -109,6 +111,8 @@ internal class SteamManager : MonoBehaviour {
 		}
 
 		s_EverInialized = true;
+
+		m_PersonaStateChange = Callback<PersonaStateChange_t>.Create(OnPersonaStateChange);
 	}
 
 	// This should only ever get called on first load and after an Assembly reload, You should never Disable the Steamworks Manager yourself.
