@@ -290,6 +290,7 @@ public static class Structs
                 {
                     if (newList[i].type == goods.type)
                     {
+                        newList[i] = newList[i].Clone();
                         newList[i].amt += goods.amt;
                         goodsAdded = true;
                         break;
@@ -308,7 +309,19 @@ public static class Structs
 
         public static bool operator ==(Cost a, Cost b)
         {
-            return a.gold == b.gold && a.workers == b.workers && a.goodsList == b.goodsList && a.tokenCost == b.tokenCost;
+            return a.gold == b.gold && a.workers == b.workers && GoodsEqual(a, b) && a.tokenCost == b.tokenCost;
+        }
+        private static bool GoodsEqual(Cost a, Cost b)
+        {
+            if (a.goodsList == null || b.goodsList == null)
+                return a.goodsList == b.goodsList;
+            foreach (Goods g in a.goodsList)
+                if (a.GetGoodsAmount(g.type) != b.GetGoodsAmount(g.type))
+                    return false;
+            foreach (Goods g in b.goodsList)
+                if (a.GetGoodsAmount(g.type) != b.GetGoodsAmount(g.type))
+                    return false;
+            return true;
         }
         public static bool operator !=(Cost a, Cost b)
         {
