@@ -119,13 +119,17 @@ public class UIButtonsLeft : MonoBehaviour {
 
         // Add in crafters
         // Remove already-placed buttons
-        foreach (Transform trans in subHarvesters) {
+        for (int i = subHarvesters.childCount - 1; i >= 0; i--) {
+            Transform trans = subHarvesters.GetChild(i);
             if (trans.name != "BG") {
+                trans.SetParent(null, false);
                 Destroy(trans.gameObject);
             }
         }
-        foreach (Transform trans in subCrafters) {
+        for (int i = subCrafters.childCount - 1; i >= 0; i--) {
+            Transform trans = subCrafters.GetChild(i);
             if (trans.name != "BG") {
+                trans.SetParent(null, false);
                 Destroy(trans.gameObject);
             }
         }

@@ -50,6 +50,8 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
+        public Transform GetChild(int index) { return children[index]; }
+
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
