@@ -219,6 +219,7 @@ public class UnitDeliveryTransporter : Unit {
 	/// Destroys the GameObject, then removes the unit from the Unit list and listeners.
 	/// </summary>
 	public void DestroySelf() {
+		instanceList.Remove(this);
 		Object.Destroy(transform.gameObject);
 		base.DestroySelf();
 	}
