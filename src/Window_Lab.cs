@@ -218,6 +218,7 @@ public class Window_Lab : MonoBehaviour {
 			// Tier is stored zero-based and shown one-based.
 			transform.Find("GoodsType").GetComponent<Text>().text = building.researchSingle + ", Tier " + (building.tier + 1);
 			transform.Find("Blueprints").Find("NewBlueprintBtn").gameObject.SetActive(true);
+			transform.Find("Blueprints").Find("DefaultBlueprintBtn").gameObject.SetActive(true);
 			transform.Find("Blueprints").Find("NewBlueprintBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
 				Window_BlueprintMaker.Show(recipe, null);
 			};
@@ -352,6 +353,7 @@ public class Window_Lab : MonoBehaviour {
 	private void Hide_Instance() {
 		instanceDic.Remove(building);
 		Event_Speaker.Remove_Listener(Event_Callback, "Window_Lab");
+		FunctionUpdater.DestroyFunc(sleepFuncUpdater);
 		Destroy(gameObject);
 	}
 	/// <summary>
