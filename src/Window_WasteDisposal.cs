@@ -488,6 +488,7 @@ public class Window_WasteDisposal : MonoBehaviour
     {
         instanceDic.Remove(building);
         Event_Speaker.Remove_Listener(Event_Callback,"Window_WasteDisposal");
+        FunctionUpdater.DestroyFunc(sleepFuncUpdater);
         Destroy(gameObject);
     }
         
