@@ -360,7 +360,7 @@ public static class Workshop
         ulong SizeOnDisk;
         string Folder;
         uint TimeStamp;
-        bool bIsInstalled = SteamUGC.GetItemInstallInfo(m_PublishedFileId, out SizeOnDisk, out Folder, 1024, out TimeStamp);
+        bool bIsInstalled = SteamUGC.GetItemInstallInfo(pCallback.m_nPublishedFileId, out SizeOnDisk, out Folder, 1024, out TimeStamp);
 
         if(bIsInstalled){
             Workshop_Downloaded_Check();
