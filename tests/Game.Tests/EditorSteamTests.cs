@@ -66,6 +66,10 @@ public class EditorSteamTests {
     public void EditorMouseModesShowTheirHintAndMoveBuildingsAddIslandsAndRoutes() {
         Start("click Canvas/EditorBtn", "click Canvas/Editor/NewBtn");
         string top = EditorUI + "Editor_TopMessage";
+        // A right click cancels a move: the next click moves nothing.
+        Pathfinding.Pos mainPos = Scenario_Info.sMapBuildings.mainPos;
+        Run("click pfEditor_Main(Clone)/MoveBtn", "tile 112 112 1", "tile 112 112");
+        Assert.Equal(mainPos, Scenario_Info.sMapBuildings.mainPos);
         // Move building: the hint, then the next tile click places Main there (island 0 at 100,100).
         Run("click pfEditor_Main(Clone)/MoveBtn");
         Assert.Equal("Click to move building", TextAt(top + "/Text"));

@@ -200,10 +200,15 @@ public class ProductionTests {
         Assert.Equal("dBlueprint Tier 1", lab.GetRecipe().Name);
         Assert.Equal("Default Blueprint Tier 1", lab.GetBlueprint().Name);
         Assert.Equal("Tier 2, Tier 1", TextAt(Lab + "GoodsType"));
+        Assert.True(Host.Find(Lab + "Blueprints/DefaultBlueprintBtn").activeSelf);
         // Completed research is no longer offered.
         Research.ResearchCompleted(tier2, false);
         Run("click " + Lab + "PickResearchBtn");
         Assert.Equal(new[] { "sTier3", "sTier4" }, Rows());
+        // The next game records its own first researcher day.
+        Assert.NotEqual(0, GameTimeline.firstResearcher);
+        NewGame();
+        Assert.Equal(0, GameTimeline.firstResearcher);
     }
 
     static string[] Rows() {

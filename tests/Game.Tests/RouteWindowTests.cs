@@ -137,6 +137,12 @@ public class RouteWindowTests {
         Assert.Equal(0, Building_Main.token1);
         Assert.Equal(transporters + 2, UnitDeliveryTransporter.instanceList.Count);
         Assert.Contains("\"Tier 2\"", Host.Run("show " + Canvas + "pfWindow_Delivery(Clone)/Tier"));
+        // The next upgrade hires one more, as many as a save at that tier loads.
+        Research.ResearchCompleted(Research.GetResearchSingle("sTier3"), true);
+        Building_Main.AddToken(2, 1);
+        Run("click " + Canvas + "pfWindow_Delivery(Clone)/UpgradeBtn");
+        Assert.Equal(2, B("Delivery").tier);
+        Assert.Equal(transporters + 3, UnitDeliveryTransporter.instanceList.Count);
     }
 
     [Fact]
