@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// The build modes (jobs.md §3 D) driven from the left build menu, with the aids shown while placing:
+// The build modes driven from the left build menu, with the aids shown while placing:
 // the ghost, the cost bar, the cost tooltip and the build area.
 public class BuildTests {
 

@@ -115,7 +115,7 @@ public class ContractTests {
         Assert.True(Host.Find(win).activeSelf);
         Assert.Equal("Days: 1", TextAt(win + "/DaysText"));
         Assert.Equal("Average Reputation: 0", TextAt(win + "/ReputationText"));
-        // The leaderboards (J78): Steam never answers the look-up of the scenario's boards, so no
+        // The leaderboards: Steam never answers the look-up of the scenario's boards, so no
         // score is sent.
         Assert.Contains("Robot Supplier Days leaderboard not set!", log);
         Assert.Contains("Robot Supplier Reputation leaderboard not set!", log);

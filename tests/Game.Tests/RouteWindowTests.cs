@@ -74,7 +74,7 @@ public class RouteWindowTests {
         Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
         Run("click " + row + "CenterBuilding", "frames 120");
         Assert.True(Vector2.Distance(Camera.main.transform.position, B("Wood 1").GetCenterWorldPosition()) < 2);
-        // Tier 2 researched (the lab's call, J42) and a green token crafted (Main's, J43).
+        // Tier 2 researched (the lab's call) and a green token crafted (Main's).
         Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), true);
         Building_Main.AddToken(1, 1);
         Run("click pfStorage(Clone)", "click " + row + "UpgradeBtn");
@@ -111,7 +111,7 @@ public class RouteWindowTests {
         Run("click " + colonize);
         Assert.False(MapManager.IsIslandColonized(1));
         Assert.False(Host.Find(Canvas + "LeftBar/LeftCostBar").activeSelf);
-        // A green token crafted at Main (J43).
+        // A green token crafted at Main.
         Building_Main.AddToken(1, 1);
         Run("click " + colonize);
         Assert.True(MapManager.IsIslandColonized(1));
@@ -120,7 +120,7 @@ public class RouteWindowTests {
         Assert.Single(ShipTrading.instanceList);
     }
 
-    // Tier 2 researched (the lab's call, J42) and green tokens crafted (Main's, J43): what the
+    // Tier 2 researched (the lab's call) and green tokens crafted (Main's): what the
     // first upgrades ask.
     static void Tier2AndTokens(int tokens) {
         Research.ResearchCompleted(Research.GetResearchSingle("sTier2"), true);
