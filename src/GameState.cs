@@ -1318,9 +1318,9 @@ public static class GameState {
 
                     // Red Pulse
                     GameObject queueRed = queueCounterTrans.Find("Circle").gameObject;
-                    Color roadColor = new Color(1, 0, 0, 1f);
+                    Color queueRedColor = new Color(1, 0, 0, 1f);
                     SpriteRenderer queueRedSprite = queueRed.GetComponent<SpriteRenderer>();
-                    queueRedSprite.color = roadColor;
+                    queueRedSprite.color = queueRedColor;
                     queueRed.SetActive(false);
 
                     // Counter text updates every tick. The red circle turns on at 6 or more queued
@@ -1845,11 +1845,11 @@ public static class GameState {
                         GoodsType goodsType = inputGoods[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + crafter.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + crafter.GetStorageCount(goodsType));
                         // Red Pulse
                         GameObject circleRed = pfWorldGoods.Find("Circle").gameObject;
                         circleRed.GetComponent<SpriteRenderer>().color = new Color(1,0,0);
@@ -1857,7 +1857,7 @@ public static class GameState {
 
                         updateWorldGoods += () => {
                             int diff = crafter.GetStorageCount(goodsType);
-                            waddle.SetText(diff.ToString());
+                            countLabel.SetText(diff.ToString());
                             // Input goods turn red when empty.
                             circleRed.SetActive(diff <= 0);
                         };
@@ -1872,11 +1872,11 @@ public static class GameState {
                         GoodsType goodsType = outputGoods[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + crafter.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + crafter.GetStorageCount(goodsType));
                         // Red Pulse
                         GameObject circleRed = pfWorldGoods.Find("Circle").gameObject;
                         circleRed.GetComponent<SpriteRenderer>().color = new Color(1,0,0);
@@ -1887,7 +1887,7 @@ public static class GameState {
                         bool isWaste = goodsType == GoodsType.Waste;
                         updateWorldGoods += () => {
                             int diff = crafter.GetStorageCount(goodsType);
-                            waddle.SetText(diff.ToString());
+                            countLabel.SetText(diff.ToString());
 
                             if (isWaste) {
                                 if (circleRed.activeSelf && diff < 10) {
@@ -2071,14 +2071,14 @@ public static class GameState {
                         GoodsType goodsType = inputGoods2[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + lab.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + lab.GetStorageCount(goodsType));
 
                         updateWorldGoods += () => {
-                            waddle.SetText("" + lab.GetStorageCount(goodsType));
+                            countLabel.SetText("" + lab.GetStorageCount(goodsType));
                         };
 
                         mapSprites.Add(pfWorldGoods);
@@ -2090,14 +2090,14 @@ public static class GameState {
                         GoodsType goodsType = outputGoods2[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + lab.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + lab.GetStorageCount(goodsType));
 
                         updateWorldGoods += () => {
-                            waddle.SetText("" + lab.GetStorageCount(goodsType));
+                            countLabel.SetText("" + lab.GetStorageCount(goodsType));
                         };
 
                         mapSprites.Add(pfWorldGoods);
@@ -2122,11 +2122,11 @@ public static class GameState {
                     // Main Sprite
                     worldPos = building.GetCenterWorldPosition();
                     // Waste disposals use the pfCrafter4 body.
-                    Transform pfWaddle2 = UnityEngine.Object.Instantiate(GameHandler.instance.pfCrafter4, worldPos, Quaternion.identity);
-                    mapSprites.Add(pfWaddle2);
-                    pfWaddle2.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
+                    Transform pfWasteDisposal = UnityEngine.Object.Instantiate(GameHandler.instance.pfCrafter4, worldPos, Quaternion.identity);
+                    mapSprites.Add(pfWasteDisposal);
+                    pfWasteDisposal.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
                     
-                    pfWaddle2.GetComponent<Button_Sprite>().ClickFunc = () => {
+                    pfWasteDisposal.GetComponent<Button_Sprite>().ClickFunc = () => {
                         // Show WasteDisposal
                         if (UICanvas.IsPointerOverGameObject()) {
                             return;
@@ -2145,7 +2145,7 @@ public static class GameState {
 
                     if (wasteDisposal.IsUnderConstruction()) {
                         // Under-Construction
-                        GameObject inConstructionSprite = pfWaddle2.Find("InConstruction").gameObject;
+                        GameObject inConstructionSprite = pfWasteDisposal.Find("InConstruction").gameObject;
 
                         MyUtils.DelVoid handleUnderConstruction = null;
                         handleUnderConstruction = () => {
@@ -2162,11 +2162,11 @@ public static class GameState {
                     }
                     else {
                         // Delete Under-Construction-Sprite
-                        UnityEngine.Object.Destroy(pfWaddle2.Find("InConstruction").gameObject);
+                        UnityEngine.Object.Destroy(pfWasteDisposal.Find("InConstruction").gameObject);
                     }
 
                     // Upgrade Sprite
-                    upgradeTrans = pfWaddle2.Find("Upgrade");
+                    upgradeTrans = pfWasteDisposal.Find("Upgrade");
                     updateWorldGoods += () => {
                         if (wasteDisposal.tier == 0) {
                             // No Upgrade Sprite
@@ -2192,7 +2192,7 @@ public static class GameState {
                     };
 
                     // Sleeping Sprite
-                    GameObject sleepingIcon3 = pfWaddle2.Find("SleepingIcon").gameObject;
+                    GameObject sleepingIcon3 = pfWasteDisposal.Find("SleepingIcon").gameObject;
                     sleepingIcon3.SetActive(false);
 
                     updateWorldGoods += () => {
@@ -2200,7 +2200,7 @@ public static class GameState {
                     };
 
                     // No Blueprint Sprite
-                    GameObject noBlueprintIcon3 = pfWaddle2.Find("NoBlueprintIcon").gameObject;
+                    GameObject noBlueprintIcon3 = pfWasteDisposal.Find("NoBlueprintIcon").gameObject;
                     noBlueprintIcon3.SetActive(!wasteDisposal.HasBlueprint());
                     // As with the crafter, the blueprint updater is added only when the blueprint
                     // is missing at draw time.
@@ -2211,7 +2211,7 @@ public static class GameState {
                     }
 
                     // No Input Sprite 
-                    GameObject noInputIcon3 = pfWaddle2.Find("NoInputIcon").gameObject;
+                    GameObject noInputIcon3 = pfWasteDisposal.Find("NoInputIcon").gameObject;
                     updateWorldGoods += () => {
                         noInputIcon3.SetActive(!wasteDisposal.HasInputRoute());
                     };
@@ -2238,23 +2238,23 @@ public static class GameState {
                                 if (specialPosition.dir == SpecialPosition.Dir.Right) {
                                     worldPos += new Vector3(6.35f, -1.0f);
                                 }
-                                pfWaddle2 = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
+                                pfWasteDisposal = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
                                 if (specialPosition.dir == SpecialPosition.Dir.Right) {
-                                    pfWaddle2.localScale = new Vector3(-1, 1);
+                                    pfWasteDisposal.localScale = new Vector3(-1, 1);
                                 }
                                 break;
                             case SpecialPosition.Dir.Up:
                                 entranceTrans = GameHandler.instance.pfEntrance_Crafter_VU;
                                 worldPos += new Vector3(0, 5.6f);
-                                pfWaddle2 = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
+                                pfWasteDisposal = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
                                 break;
                             case SpecialPosition.Dir.Down:
                                 entranceTrans = GameHandler.instance.pfEntrance_Crafter_VD;
                                 worldPos += new Vector3(-0.11f, -4f);
-                                pfWaddle2 = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
+                                pfWasteDisposal = UnityEngine.Object.Instantiate(entranceTrans, worldPos, Quaternion.identity);
                                 break;
                         }
-                        mapSprites.Add(pfWaddle2);
+                        mapSprites.Add(pfWasteDisposal);
                     }
 
                     // All input entries are listed, not the unique ones, so each entry gets its
@@ -2277,13 +2277,13 @@ public static class GameState {
                         GoodsType goodsType = inputGoods3[i].type;
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + wasteDisposal.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + wasteDisposal.GetStorageCount(goodsType));
                         updateWorldGoods += () => {
-                            waddle.SetText("" + wasteDisposal.GetStorageCount(goodsType));
+                            countLabel.SetText("" + wasteDisposal.GetStorageCount(goodsType));
                         };
 
                         mapSprites.Add(pfWorldGoods);
@@ -2309,7 +2309,7 @@ public static class GameState {
 
                     // Main Sprite
                     worldPos = building.GetCenterWorldPosition();
-                    Transform pfWaddle3;
+                    Transform pfHouse;
 
                     // A house without a type falls back to the worker prefab, here and for its
                     // entrances.
@@ -2318,30 +2318,30 @@ public static class GameState {
                         switch (houseType) {
                             default:
                             case Building_House.Type.Worker:
-                                pfWaddle3 = GameHandler.instance.pfHouse_Worker;
+                                pfHouse = GameHandler.instance.pfHouse_Worker;
                                 break;
                             case Building_House.Type.Researcher:
-                                pfWaddle3 = GameHandler.instance.pfHouse_Researcher;
+                                pfHouse = GameHandler.instance.pfHouse_Researcher;
                                 break;
                             case Building_House.Type.Engineer:
-                                pfWaddle3 = GameHandler.instance.pfHouse_Engineer;
+                                pfHouse = GameHandler.instance.pfHouse_Engineer;
                                 break;
                             case Building_House.Type.Expert:
-                                pfWaddle3 = GameHandler.instance.pfHouse_Expert;
+                                pfHouse = GameHandler.instance.pfHouse_Expert;
                                 break;
                         }
                     }
                     else {
-                        pfWaddle3 = GameHandler.instance.pfHouse_Worker;
+                        pfHouse = GameHandler.instance.pfHouse_Worker;
                     }
 
-                    // pfWaddle3 held the prefab and now holds the spawned instance.
-                    pfWaddle3 = UnityEngine.Object.Instantiate(pfWaddle3, worldPos, Quaternion.identity);
-                    mapSprites.Add(pfWaddle3);
+                    // pfHouse held the prefab and now holds the spawned instance.
+                    pfHouse = UnityEngine.Object.Instantiate(pfHouse, worldPos, Quaternion.identity);
+                    mapSprites.Add(pfHouse);
 
-                    pfWaddle3.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
+                    pfHouse.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
 
-                    pfWaddle3.GetComponent<Button_Sprite>().ClickFunc = () => {
+                    pfHouse.GetComponent<Button_Sprite>().ClickFunc = () => {
                         // Show House
                         if (UICanvas.IsPointerOverGameObject()) {
                             return;
@@ -2361,7 +2361,7 @@ public static class GameState {
 
                     if (house.IsUnderConstruction()) {
                         // Under-Construction
-                        GameObject inConstructionSprite = pfWaddle3.Find("InConstruction").gameObject;
+                        GameObject inConstructionSprite = pfHouse.Find("InConstruction").gameObject;
 
                         MyUtils.DelVoid handleUnderConstruction = null;
                         handleUnderConstruction = () => {
@@ -2378,11 +2378,11 @@ public static class GameState {
                     }
                     else {
                         // Delete Under-Construction-Sprite
-                        UnityEngine.Object.Destroy(pfWaddle3.Find("InConstruction").gameObject);
+                        UnityEngine.Object.Destroy(pfHouse.Find("InConstruction").gameObject);
                     }
 
                     // Upgrade Sprite
-                    upgradeTrans = pfWaddle3.Find("Upgrade");
+                    upgradeTrans = pfHouse.Find("Upgrade");
                     updateWorldGoods += () => {
                         if (house.tier == 0) {
                             // No Upgrade Sprite
@@ -2457,20 +2457,20 @@ public static class GameState {
                         switch (specialPosition.dir) {
                             default:
                             case SpecialPosition.Dir.Left:
-                                pfWaddle3 = UnityEngine.Object.Instantiate(arr[0], worldPos + new Vector3(-6.1f, -0.32f), Quaternion.identity);
+                                pfHouse = UnityEngine.Object.Instantiate(arr[0], worldPos + new Vector3(-6.1f, -0.32f), Quaternion.identity);
                                 break;
                             case SpecialPosition.Dir.Right:
-                                pfWaddle3 = UnityEngine.Object.Instantiate(arr[1], worldPos + new Vector3(+5.9f, -0.18f), Quaternion.identity);
+                                pfHouse = UnityEngine.Object.Instantiate(arr[1], worldPos + new Vector3(+5.9f, -0.18f), Quaternion.identity);
                                 break;
                             case SpecialPosition.Dir.Up:
-                                pfWaddle3 = UnityEngine.Object.Instantiate(arr[2], worldPos + new Vector3(-0.22f, 5.9f), Quaternion.identity);
+                                pfHouse = UnityEngine.Object.Instantiate(arr[2], worldPos + new Vector3(-0.22f, 5.9f), Quaternion.identity);
                                 break;
                             case SpecialPosition.Dir.Down:
-                                pfWaddle3 = UnityEngine.Object.Instantiate(arr[3], worldPos + new Vector3(-0.65f, -6.26f), Quaternion.identity);
+                                pfHouse = UnityEngine.Object.Instantiate(arr[3], worldPos + new Vector3(-0.65f, -6.26f), Quaternion.identity);
                                 break;
                         }
 
-                        mapSprites.Add(pfWaddle3);
+                        mapSprites.Add(pfHouse);
 
                         Pathfinding.Pos specLocalPos = specialPosition.localPos;
                         int islandId = building.islandId;
@@ -2512,16 +2512,16 @@ public static class GameState {
                         GoodsType goodsType = needsList[i];
                         pfWorldGoods.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
                         pfWorldGoods.Find("Sprite").localScale = goodsType.spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + house.GetStorageCount(goodsType));
+                        BitmapFontLabel countLabel = pfWorldGoods.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + house.GetStorageCount(goodsType));
                         GameObject goodsRed = pfWorldGoods.Find("Red").gameObject;
                         updateWorldGoods += () => {
                             int diff = house.GetStorageCount(goodsType);
 
-                            waddle.SetText(diff.ToString());
+                            countLabel.SetText(diff.ToString());
 
                             // The red marker shows while the house holds none of that good.
                             if (goodsRed.activeSelf && diff > 0) {
@@ -2554,22 +2554,22 @@ public static class GameState {
 
                     // Main Sprite
                     worldPos = building.GetCenterWorldPosition();
-                    Transform pfWaddle4;
+                    Transform pfMarketplace;
 
                     // Up/Down and Left/Right layouts use different prefabs.
                     if (marketplace.layout == Building.Layout.Up || marketplace.layout == Building.Layout.Down) {
-                        pfWaddle4 = UnityEngine.Object.Instantiate(GameHandler.instance.pfMarketplace_UD, worldPos, Quaternion.identity);
+                        pfMarketplace = UnityEngine.Object.Instantiate(GameHandler.instance.pfMarketplace_UD, worldPos, Quaternion.identity);
                     }
                     else {
-                        pfWaddle4 = UnityEngine.Object.Instantiate(GameHandler.instance.pfMarketplace_LR, worldPos, Quaternion.identity);
+                        pfMarketplace = UnityEngine.Object.Instantiate(GameHandler.instance.pfMarketplace_LR, worldPos, Quaternion.identity);
                     }
 
 
-                    mapSprites.Add(pfWaddle4);
+                    mapSprites.Add(pfMarketplace);
 
-                    pfWaddle4.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
+                    pfMarketplace.GetComponent<BoxCollider2D>().size = new Vector3(building.GetWidth() * 10, building.GetHeight() * 10, 1);
 
-                    pfWaddle4.GetComponent<Button_Sprite>().ClickFunc = () => {
+                    pfMarketplace.GetComponent<Button_Sprite>().ClickFunc = () => {
                         // Show Marketplace
                         if (UICanvas.IsPointerOverGameObject()) {
                             return;
@@ -2588,7 +2588,7 @@ public static class GameState {
 
                     if (marketplace.IsUnderConstruction()) {
                         // Under-Construction
-                        GameObject inConstructionSprite = pfWaddle4.Find("InConstruction").gameObject;
+                        GameObject inConstructionSprite = pfMarketplace.Find("InConstruction").gameObject;
 
                         MyUtils.DelVoid handleUnderConstruction = null;
                         handleUnderConstruction = () => {
@@ -2605,11 +2605,11 @@ public static class GameState {
                     }
                     else {
                         // Delete Under-Construction-Sprite
-                        UnityEngine.Object.Destroy(pfWaddle4.Find("InConstruction").gameObject);
+                        UnityEngine.Object.Destroy(pfMarketplace.Find("InConstruction").gameObject);
                     }
 
                     // Upgrade Sprite
-                    upgradeTrans = pfWaddle4.Find("Upgrade");
+                    upgradeTrans = pfMarketplace.Find("Upgrade");
                     updateWorldGoods += () => {
                         if (marketplace.tier == 0) {
                             // No Upgrade Sprite
@@ -2635,7 +2635,7 @@ public static class GameState {
                     };
 
                     // No Input Sprite
-                    GameObject noInputIcon4 = pfWaddle4.Find("NoInputIcon").gameObject;
+                    GameObject noInputIcon4 = pfMarketplace.Find("NoInputIcon").gameObject;
 
                     updateWorldGoods += () => {
                         noInputIcon4.SetActive(!marketplace.HasInputRoute());
@@ -2651,31 +2651,31 @@ public static class GameState {
                             default:
                             case SpecialPosition.Dir.Left:
                             case SpecialPosition.Dir.Right:
-                                pfWaddle4 = GameHandler.instance.pfEntrance_Marketplace_Horiz;
+                                pfMarketplace = GameHandler.instance.pfEntrance_Marketplace_Horiz;
                                 if (specialPosition.dir == SpecialPosition.Dir.Left) {
                                     worldPos += new Vector3(-5.23f, -1f);
                                 }
                                 if (specialPosition.dir == SpecialPosition.Dir.Right) {
                                     worldPos += new Vector3(+5.24f, -1f);
                                 }
-                                pfWaddle4 = UnityEngine.Object.Instantiate(pfWaddle4, worldPos, Quaternion.identity);
+                                pfMarketplace = UnityEngine.Object.Instantiate(pfMarketplace, worldPos, Quaternion.identity);
                                 if (specialPosition.dir == SpecialPosition.Dir.Left) {
-                                    pfWaddle4.localScale = new Vector3(-1, 1);
+                                    pfMarketplace.localScale = new Vector3(-1, 1);
                                 }
                                 break;
                             case SpecialPosition.Dir.Up:
-                                pfWaddle4 = GameHandler.instance.pfEntrance_Marketplace_U;
+                                pfMarketplace = GameHandler.instance.pfEntrance_Marketplace_U;
                                 worldPos += new Vector3(0, 5.73f);
-                                pfWaddle4 = UnityEngine.Object.Instantiate(pfWaddle4, worldPos, Quaternion.identity);
+                                pfMarketplace = UnityEngine.Object.Instantiate(pfMarketplace, worldPos, Quaternion.identity);
                                 break;
                             case SpecialPosition.Dir.Down:
-                                pfWaddle4 = GameHandler.instance.pfEntrance_Marketplace_D;
+                                pfMarketplace = GameHandler.instance.pfEntrance_Marketplace_D;
                                 worldPos += new Vector3(-0.2f, -4.72f);
-                                pfWaddle4 = UnityEngine.Object.Instantiate(pfWaddle4, worldPos, Quaternion.identity);
+                                pfMarketplace = UnityEngine.Object.Instantiate(pfMarketplace, worldPos, Quaternion.identity);
                                 break;
                         }
 
-                        mapSprites.Add(pfWaddle4);
+                        mapSprites.Add(pfMarketplace);
                     }
 
                     // Add WorldGoods Display
@@ -2749,17 +2749,17 @@ public static class GameState {
                         pfWorldGoods4 = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldGoodsBitmap", null), leftBottom5 + multipleOff, Quaternion.identity);
                         pfWorldGoods4.Find("Sprite").GetComponent<SpriteRenderer>().sprite = goodsList[i].sprite;
                         pfWorldGoods4.Find("Sprite").localScale = goodsList[i].spriteScaleNormalized * 10f;
-                        BitmapFontLabel waddle = pfWorldGoods4.Find("Text").GetComponent<BitmapFontLabel>();
-                        waddle.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
-                        waddle.SortingLayer = "Buildings";
-                        waddle.SortingOrder = 10;
-                        waddle.SetText("" + marketplace.GetStorageCount(goodsList[i]));
+                        BitmapFontLabel countLabel = pfWorldGoods4.Find("Text").GetComponent<BitmapFontLabel>();
+                        countLabel.SetFont(Dont_Destroy_Creator.bitmapFont_20000);
+                        countLabel.SortingLayer = "Buildings";
+                        countLabel.SortingOrder = 10;
+                        countLabel.SetText("" + marketplace.GetStorageCount(goodsList[i]));
                         int tmp = i;
                         // The good is copied inside the loop body, so each label's updater reads
                         // its own good.
                         GoodsType tmpGoods = goodsList[tmp];
                         updateWorldGoods += () => {
-                            waddle.SetText("" + marketplace.GetStorageCount(tmpGoods));
+                            countLabel.SetText("" + marketplace.GetStorageCount(tmpGoods));
                         };
 
                         mapSprites.Add(pfWorldGoods4);
