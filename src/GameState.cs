@@ -2754,10 +2754,9 @@ public static class GameState {
                         countLabel.SortingLayer = "Buildings";
                         countLabel.SortingOrder = 10;
                         countLabel.SetText("" + marketplace.GetStorageCount(goodsList[i]));
-                        int tmp = i;
                         // The good is copied inside the loop body, so each label's updater reads
                         // its own good.
-                        GoodsType tmpGoods = goodsList[tmp];
+                        GoodsType tmpGoods = goodsList[i];
                         updateWorldGoods += () => {
                             countLabel.SetText("" + marketplace.GetStorageCount(tmpGoods));
                         };
@@ -2887,9 +2886,8 @@ public static class GameState {
             Transform routeTrans = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Circle, workerRoute.from.GetCenterWorldPosition(), Quaternion.identity);
             routeVisualTransforms.Add(routeTrans);
 
-            Color col = tempColor;
             SpriteRenderer background = routeTrans.Find("Background").GetComponent<SpriteRenderer>();
-            background.color = col;
+            background.color = tempColor;
 
             // Dash
             Transform dash = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Dash, workerRoute.from.GetCenterWorldPosition(), Quaternion.identity);
@@ -2977,9 +2975,8 @@ public static class GameState {
         Transform routeTrans = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Circle, from.GetCenterWorldPosition(), Quaternion.identity);
         routeGhostTransforms.Add(routeTrans);
 
-        Color col = tempColor;
         SpriteRenderer background = routeTrans.Find("Background").GetComponent<SpriteRenderer>();
-        background.color = col;
+        background.color = tempColor;
 
         // Dash
         Transform dash = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Dash, from.GetCenterWorldPosition(), Quaternion.identity);
@@ -3032,9 +3029,8 @@ public static class GameState {
         Transform routeTrans = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Circle, from.GetCenterWorldPosition(), Quaternion.identity);
         routeGhostTransforms.Add(routeTrans);
 
-        Color col = tempColor;
         SpriteRenderer background = routeTrans.Find("Background").GetComponent<SpriteRenderer>();
-        background.color = col;
+        background.color = tempColor;
 
         // Dash
         Transform dash = UnityEngine.Object.Instantiate(GameHandler.instance.pfRouteVisual_Dash, from.GetCenterWorldPosition(), Quaternion.identity);
