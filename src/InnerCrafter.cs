@@ -120,7 +120,7 @@ public class InnerCrafter : MonoBehaviour {
         //Give each crafter worker a unique visual
         if (blueprintInstance != null) {
             foreach (var v in blueprintInstance.workers) {
-                Transform up = (Transform)Instantiate(InnerCrafter_Handler.pfUnitCrafter);
+                Transform up = Instantiate(InnerCrafter_Handler.pfUnitCrafter);
                 up.gameObject.layer = InnerCrafter_Handler.layer;
 
                 up.parent = transform;
@@ -198,7 +198,7 @@ public class InnerCrafter : MonoBehaviour {
         //Give each crafter worker a unique visual
         if (blueprintInstance != null) {
             foreach (var v in blueprintInstance.workers) {
-                Transform up = (Transform)Instantiate(InnerCrafter_Handler.pfUnitCrafter);
+                Transform up = Instantiate(InnerCrafter_Handler.pfUnitCrafter);
                 up.gameObject.layer = InnerCrafter_Handler.layer;
 
                 up.parent = transform;
