@@ -50,7 +50,7 @@ public class Clock : MonoBehaviour {
 		// Speed is already Normal here, so TimeKey(Normal) alone would return early. Switching to
 		// Fast first forces the Normal branch to run, which sets Time.timeScale to 1 and
 		// broadcasts the change.
-		TimeKey(2);
+		TimeKey((int) Speed.Fast);
 		TimeKey( (int) Speed.Normal);
 	}
 	static int maintenanceTickMod;
@@ -374,7 +374,7 @@ public class Clock : MonoBehaviour {
 		date = int.Parse(data[0]);
 		tick = int.Parse(data[1]);
 		// This resumes at Normal unless a locked pause is in place.
-		TimeKey (1);
+		TimeKey ((int) Speed.Normal);
 	}
 }
 public class Date{
