@@ -1470,9 +1470,9 @@ public class Crafting {
 
 			// This is the length of the 300-tick window in seconds, not a day. With timeTotal 0.5
 			// it is 150, and 18 outputs then give 18 × Clock.secondsPerDay / 150 per day.
-			float dayInSeconds = speedTickMax * timeTotal;
+			float windowInSeconds = speedTickMax * timeTotal;
 			speedPerDay = speed.Clone();
-			speedPerDay.CalculateSpeedPerDay(Clock.secondsPerDay / dayInSeconds);
+			speedPerDay.CalculateSpeedPerDay(Clock.secondsPerDay / windowInSeconds);
 			speedPerDayRounded = speedPerDay.Clone();
 			speedPerDayRounded.Round();
 		}
@@ -1931,8 +1931,8 @@ public class Crafting {
 								}
 							}
 							map[x, y] = goodsType;
-							int growBack = Mathf.RoundToInt(recipe.GetWasteAmount() * 1.5f);
-							for (int i = 0; i < growBack; i++) {
+							int wasteAmount = Mathf.RoundToInt(recipe.GetWasteAmount() * 1.5f);
+							for (int i = 0; i < wasteAmount; i++) {
 								if(CustomAddGoods != null) {
 									CustomAddGoods(GoodsType.Waste);
 								} else {

@@ -47,16 +47,16 @@ public class Tile_Ground : Overlay_Base {
         // The atlas is 500 px, split into 100 px cells. Each cell is inset 6 px so filtering does
         // not sample its neighbours. Cell (j=1, i=0) spans x 106..194 and y 6..94. Index i*5+j
         // allows 25 entries, so 2 + roadSprite must stay below 25.
-        int hypotenuse = 100;
+        int cellSize = 100;
 
         for (int i = 0; i < VerticalCount; i++) {
             for (int j = 0; j < horizontalCount; j++) {
                 list.Add(
                     new UVVectors(
-                        new Vector2(hypotenuse * j + pixelGap, hypotenuse * i + hypotenuse - pixelGap),
-                        new Vector2(hypotenuse * j + pixelGap, hypotenuse * i + pixelGap),
-                        new Vector2(hypotenuse * j + hypotenuse - pixelGap, hypotenuse * i + pixelGap),
-                        new Vector2(hypotenuse * j + hypotenuse - pixelGap, hypotenuse * i + hypotenuse - pixelGap)
+                        new Vector2(cellSize * j + pixelGap, cellSize * i + cellSize - pixelGap),
+                        new Vector2(cellSize * j + pixelGap, cellSize * i + pixelGap),
+                        new Vector2(cellSize * j + cellSize - pixelGap, cellSize * i + pixelGap),
+                        new Vector2(cellSize * j + cellSize - pixelGap, cellSize * i + cellSize - pixelGap)
                    )
                 );
             }
