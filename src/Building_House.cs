@@ -376,8 +376,7 @@ public class Building_House : Building
 
     public override TypeComplex GetTypeComplex()
     {
-        Type t = houseType;
-        return new TypeComplex(type, null, t);
+        return new TypeComplex(type, null, houseType);
     }
 
     public override Type? GetHouseType()

@@ -549,8 +549,7 @@ public class Building_Lab : Building {
             "" + MyUtils.Save_Index<Building>(Building.instanceList, workerRouteFromStorage),
         };
 
-        string output = string.Join("#LAB#", stringString);
-        return output;
+        return string.Join("#LAB#", stringString);
     }
 
     public static Building_Lab Load(string save) {

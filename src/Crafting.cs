@@ -211,13 +211,11 @@ public class Crafting {
 	}
 
 	public static Blueprint GetTutorialBlueprintWood() {
-		Blueprint blueprint = Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintWood")).text);
-		return blueprint;
+		return Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintWood")).text);
 	}
 
 	public static Blueprint GetTutorialBlueprintRedVial() {
-		Blueprint blueprint = Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintRedVial")).text);
-		return blueprint;
+		return Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintRedVial")).text);
 	}
 
 	/// <summary>
