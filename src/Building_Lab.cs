@@ -286,7 +286,7 @@ public class Building_Lab : Building {
 
     public override bool CanUpgradeIgnoreCosts() {
         // Caps the lab at tier 3, matching the three upgrade costs below.
-        return Research.CanUpgrade(tier) && tier < 3;
+        return Research.CanUpgrade(tier) && tier < tierMax;
     }
 
     public override bool CanUpgrade() {
