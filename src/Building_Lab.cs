@@ -286,7 +286,7 @@ public class Building_Lab : Building {
 
     public override bool CanUpgradeIgnoreCosts() {
         // Caps the lab at tier 3, matching the three upgrade costs below.
-        return Research.CanUpgrade(tier) && tier < 3;
+        return Research.CanUpgrade(tier) && tier < tierMax;
     }
 
     public override bool CanUpgrade() {
@@ -549,8 +549,7 @@ public class Building_Lab : Building {
             "" + MyUtils.Save_Index<Building>(Building.instanceList, workerRouteFromStorage),
         };
 
-        string output = string.Join("#LAB#", stringString);
-        return output;
+        return string.Join("#LAB#", stringString);
     }
 
     public static Building_Lab Load(string save) {

@@ -211,13 +211,11 @@ public class Crafting {
 	}
 
 	public static Blueprint GetTutorialBlueprintWood() {
-		Blueprint blueprint = Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintWood")).text);
-		return blueprint;
+		return Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintWood")).text);
 	}
 
 	public static Blueprint GetTutorialBlueprintRedVial() {
-		Blueprint blueprint = Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintRedVial")).text);
-		return blueprint;
+		return Blueprint.Load(((TextAsset)Resource_Loader.Load("TutorialBlueprintRedVial")).text);
 	}
 
 	/// <summary>
@@ -1470,9 +1468,9 @@ public class Crafting {
 
 			// This is the length of the 300-tick window in seconds, not a day. With timeTotal 0.5
 			// it is 150, and 18 outputs then give 18 × Clock.secondsPerDay / 150 per day.
-			float dayInSeconds = speedTickMax * timeTotal;
+			float windowInSeconds = speedTickMax * timeTotal;
 			speedPerDay = speed.Clone();
-			speedPerDay.CalculateSpeedPerDay(Clock.secondsPerDay / dayInSeconds);
+			speedPerDay.CalculateSpeedPerDay(Clock.secondsPerDay / windowInSeconds);
 			speedPerDayRounded = speedPerDay.Clone();
 			speedPerDayRounded.Round();
 		}
@@ -1931,8 +1929,8 @@ public class Crafting {
 								}
 							}
 							map[x, y] = goodsType;
-							int growBack = Mathf.RoundToInt(recipe.GetWasteAmount() * 1.5f);
-							for (int i = 0; i < growBack; i++) {
+							int wasteAmount = Mathf.RoundToInt(recipe.GetWasteAmount() * 1.5f);
+							for (int i = 0; i < wasteAmount; i++) {
 								if(CustomAddGoods != null) {
 									CustomAddGoods(GoodsType.Waste);
 								} else {
