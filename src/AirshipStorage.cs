@@ -60,7 +60,7 @@ public class AirshipStorage : MonoBehaviour {
 
 	public static AirshipStorage Spawn (Vector3 pos) {
 
-		Transform airshipTransform = (Transform)Instantiate (Resource_Loader.Load ("pfAirshipStorage", null));
+		Transform airshipTransform = Instantiate (Resource_Loader.Load ("pfAirshipStorage", null));
 		AirshipStorage airshipStorage = airshipTransform.gameObject.AddComponent<AirshipStorage> ();
 		airshipStorage.Setup (pos);
 
@@ -600,7 +600,7 @@ public class AirshipStorage : MonoBehaviour {
 	public static AirshipStorage Load (string save) {
 		if (save == "") return null;
 
-		Transform airshipTransform = (Transform)Instantiate (Resource_Loader.Load ("pfAirshipStorage", null));
+		Transform airshipTransform = Instantiate (Resource_Loader.Load ("pfAirshipStorage", null));
 		AirshipStorage airshipStorage = airshipTransform.gameObject.AddComponent<AirshipStorage> ();
 		airshipStorage.Load_Instance (save);
 
