@@ -579,8 +579,7 @@ public static class Scenario_Info {
         // saved island has to be moved into one of them. WriteAllText replaces a file that already
         // has that name.
         text = text2 + "_" + (files.Length+1).ToString() + ".txt";
-        string contents = mapSingle.Save();
-        System.IO.File.WriteAllText(text, contents);
+        System.IO.File.WriteAllText(text, mapSingle.Save());
         Debug.Log("Sandbox island Saved!");
     }
 
@@ -783,8 +782,6 @@ public static class Scenario_Info {
                 // Silent activation runs the setup without showing the message.
                 if (!silent)
                 {
-                    string spriteName = this.spriteName;
-
                     SideMessages.Add_Message(SideMessages.Thumb.Custom, text, false, spriteName);
                 }
             }
@@ -1071,9 +1068,8 @@ public static class Scenario_Info {
             /// </summary>
             public static void ParseObjArr(object[] objArr, out string str, out BuildingType buildingType)
             {
-                object a = objArr[0];
                 object b = objArr[1];
-                string type = (string)a;
+                string type = (string)objArr[0];
                 switch (type)
                 {
                     case "Construction":
@@ -1184,8 +1180,7 @@ public static class Scenario_Info {
         public static List<string> GetSpriteFiles(string info)
         {
             string[] saveArray = MyUtils.SplitString(info, "#S_SCENARIOSPRITES#");
-            List<string> testShow = MyUtils.Load_List<string>(saveArray[0], str => str, "#SCENARIOSPRITELIST#");
-            return testShow;
+            return MyUtils.Load_List<string>(saveArray[0], str => str, "#SCENARIOSPRITELIST#");
         }
     }
 
