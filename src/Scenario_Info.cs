@@ -421,9 +421,9 @@ public static class Scenario_Info {
             sMapInfo.scenarioNameReadable = scenarioNameReadable;
             // The 'u' prefix keeps user scenarios out of the 'd' branch in Save. "My Isle" becomes
             // "uMyIsle_" followed by the GetIdStringLong(10) id.
-            string empty = "u" + scenarioNameReadable.Replace(" ", string.Empty);
-            empty += "_" + MyUtils.GetIdStringLong(10);
-            sMapInfo.scenarioName = empty;
+            string scenarioName = "u" + scenarioNameReadable.Replace(" ", string.Empty);
+            scenarioName += "_" + MyUtils.GetIdStringLong(10);
+            sMapInfo.scenarioName = scenarioName;
         };
         Loader.Load("GameScene");
     }
@@ -438,9 +438,9 @@ public static class Scenario_Info {
         modifyName = delegate ()
         {
             sMapInfo.scenarioNameReadable = scenarioNameReadable;
-            string empty = "u" + scenarioNameReadable.Replace(" ", string.Empty);
-            empty += "_" + MyUtils.GetIdStringLong(10);
-            sMapInfo.scenarioName = empty;
+            string scenarioName = "u" + scenarioNameReadable.Replace(" ", string.Empty);
+            scenarioName += "_" + MyUtils.GetIdStringLong(10);
+            sMapInfo.scenarioName = scenarioName;
         };
         Loader.Load("GameScene");
     }
@@ -570,16 +570,16 @@ public static class Scenario_Info {
 
     public static void SaveMapSingleSandbox(MapManager.MapSingle mapSingle)
     {
-        string text;
-        string text2 = (Application.dataPath + "/Resources/") + "SandboxIslands/";
-        System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(text2);
+        string filePath;
+        string folderPath = (Application.dataPath + "/Resources/") + "SandboxIslands/";
+        System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(folderPath);
         System.IO.FileInfo[] files = directoryInfo.GetFiles("*.txt");
         // The file is named _N.txt, where N is the count of .txt files directly in SandboxIslands
         // plus one. LoadMapSingleSandbox only reads the small, medium and large subfolders, so a
         // saved island has to be moved into one of them. WriteAllText replaces a file that already
         // has that name.
-        text = text2 + "_" + (files.Length+1).ToString() + ".txt";
-        System.IO.File.WriteAllText(text, mapSingle.Save());
+        filePath = folderPath + "_" + (files.Length+1).ToString() + ".txt";
+        System.IO.File.WriteAllText(filePath, mapSingle.Save());
         Debug.Log("Sandbox island Saved!");
     }
 
@@ -1068,7 +1068,7 @@ public static class Scenario_Info {
             /// </summary>
             public static void ParseObjArr(object[] objArr, out string str, out BuildingType buildingType)
             {
-                object b = objArr[1];
+                object id = objArr[1];
                 string type = (string)objArr[0];
                 switch (type)
                 {
@@ -1081,11 +1081,11 @@ public static class Scenario_Info {
                         buildingType = BuildingType.DeliveryStorage;
                         break;
                     case "Port":
-                        str = (string)b;
+                        str = (string)id;
                         buildingType = BuildingType.Port;
                         break;
                     case "ExtraBuilding":
-                        str = (string)b;
+                        str = (string)id;
                         buildingType = BuildingType.ExtraBuilding;
                         break;
                     default:
@@ -1350,18 +1350,18 @@ public static class Scenario_Info {
 
             // Field layout: 0–7 unlock events, 8 inflation, 9 cooldown, 10–14 supply base, 15–19
             // extra day, 20 readable name, 21 name, 22 sprite. These fields are required.
-            float num = float.Parse(saveArray[8]);
-            int num2 = int.Parse(saveArray[9]);
-            int num3 = int.Parse(saveArray[10]);
-            int num4 = int.Parse(saveArray[11]);
-            int num5 = int.Parse(saveArray[12]);
-            int num6 = int.Parse(saveArray[13]);
-            int num7 = int.Parse(saveArray[14]);
-            int num8 = int.Parse(saveArray[15]);
-            int num9 = int.Parse(saveArray[16]);
-            int num10 = int.Parse(saveArray[17]);
-            int num11 = int.Parse(saveArray[18]);
-            int num12 = int.Parse(saveArray[19]);
+            float inflation = float.Parse(saveArray[8]);
+            int supplyDropCooldown = int.Parse(saveArray[9]);
+            int supplyDropBase1 = int.Parse(saveArray[10]);
+            int supplyDropBase2 = int.Parse(saveArray[11]);
+            int supplyDropBase3 = int.Parse(saveArray[12]);
+            int supplyDropBase4 = int.Parse(saveArray[13]);
+            int supplyDropBase5 = int.Parse(saveArray[14]);
+            int supplyDropExtraDay1 = int.Parse(saveArray[15]);
+            int supplyDropExtraDay2 = int.Parse(saveArray[16]);
+            int supplyDropExtraDay3 = int.Parse(saveArray[17]);
+            int supplyDropExtraDay4 = int.Parse(saveArray[18]);
+            int supplyDropExtraDay5 = int.Parse(saveArray[19]);
             string scenarioNameReadable = saveArray[20];
             string scenarioName = saveArray[21];
             string scenarioSpriteName = saveArray[22];
@@ -1371,10 +1371,10 @@ public static class Scenario_Info {
                 airshipAvailableEvent,
                 shipAvailableEvent,
                 token1AvailableEvent, token2AvailableEvent, token3AvailableEvent, token4AvailableEvent, token5AvailableEvent,
-                num,
-                num2,
-                num3, num4, num5, num6, num7,
-                num8, num9, num10, num11, num12);
+                inflation,
+                supplyDropCooldown,
+                supplyDropBase1, supplyDropBase2, supplyDropBase3, supplyDropBase4, supplyDropBase5,
+                supplyDropExtraDay1, supplyDropExtraDay2, supplyDropExtraDay3, supplyDropExtraDay4, supplyDropExtraDay5);
 
             // A missing field 23 defaults to "User Scenario". Missing fields 24–34 default to
             // transporters 2/1/1/1 and iterations 5, 8, 3, 3, 5, 5, 5.
@@ -1515,10 +1515,10 @@ public static class Scenario_Info {
         {
             string[] saveArray = MyUtils.SplitString(save, "#S_WORKERS#");
             
-            List<Need> l1 = MyUtils.Load_List(saveArray[0], Need.Load, "#WORKERNEEDLIST#");
-            List<Need> l2 = MyUtils.Load_List(saveArray[1], Need.Load, "#WORKERNEEDLIST#");
-            List<Need> l3 = MyUtils.Load_List(saveArray[2], Need.Load, "#WORKERNEEDLIST#");
-            List<Need> l4 = MyUtils.Load_List(saveArray[3], Need.Load, "#WORKERNEEDLIST#");
+            List<Need> workerNeeds = MyUtils.Load_List(saveArray[0], Need.Load, "#WORKERNEEDLIST#");
+            List<Need> researcherNeeds = MyUtils.Load_List(saveArray[1], Need.Load, "#WORKERNEEDLIST#");
+            List<Need> engineerNeeds = MyUtils.Load_List(saveArray[2], Need.Load, "#WORKERNEEDLIST#");
+            List<Need> expertNeeds = MyUtils.Load_List(saveArray[3], Need.Load, "#WORKERNEEDLIST#");
 
             
             Scenario_Event.SingleSave researcherAvailableEvent = saveArray[4] == string.Empty ? null : Scenario_Event.SingleSave.Load(saveArray[4]);
@@ -1541,7 +1541,7 @@ public static class Scenario_Info {
             }
             
 
-            return new S_Workers(l1, l2, l3, l4, researcherAvailableEvent, engineerAvailableEvent, expertAvailableEvent);
+            return new S_Workers(workerNeeds, researcherNeeds, engineerNeeds, expertNeeds, researcherAvailableEvent, engineerAvailableEvent, expertAvailableEvent);
         }
 
         /// <summary>
@@ -1838,9 +1838,9 @@ public static class Scenario_Info {
         public static S_Missions Load(string save)
         {
             string[] saveArray = MyUtils.SplitString(save, "#S_MISSIONS#");
-            List<MissionHandler.SpecialMissionContractInfo> bp = MyUtils.Load_List(saveArray[0],
+            List<MissionHandler.SpecialMissionContractInfo> missionContractList = MyUtils.Load_List(saveArray[0],
                 MissionHandler.SpecialMissionContractInfo.Load, "#MISSIONCONTRACTLIST#");
-            int i = int.Parse(saveArray[1]);
+            int missionCooldown = int.Parse(saveArray[1]);
 
             Scenario_Event.SingleSave spawnFirstEvent = saveArray[2]==string.Empty ? null : Scenario_Event.SingleSave.Load(saveArray[2]);
             // SpawnFirstMission is always registered. A missing or None event is replaced by a
@@ -1853,7 +1853,7 @@ public static class Scenario_Info {
             {
                 Scenario_Event.AddSetupEvent(new Scenario_Event.SingleSave(Scenario_Event.Type.None, null), MissionHandler.SpawnFirstMission);
             }
-            return new S_Missions(bp, i, spawnFirstEvent);
+            return new S_Missions(missionContractList, missionCooldown, spawnFirstEvent);
         }
 
         public MissionHandler.SpecialMissionContractInfo GetMissionWithId(string id)
@@ -2065,14 +2065,14 @@ public static class Scenario_Info {
                 goods = GoodsGroup.Load(saveArray[3]);
                 if(GameHandler.IsSavePrevious("0.11", Scenario_Info.version))
                 {
-                    int _i = 0;
-                    if (int.TryParse(saveArray[4], out _i))
+                    int islandIndex = 0;
+                    if (int.TryParse(saveArray[4], out islandIndex))
                     {
                         // The callback runs when MapManager invokes FixMapIdStrings. The numeric
                         // index captured here is turned into the island's id string then.
                         MapManager.FixMapIdStrings += () =>
                         {
-                            islandIdString = MapManager.GetIslandIdStringFromId(_i);
+                            islandIdString = MapManager.GetIslandIdStringFromId(islandIndex);
                         };
                     }
                 }
