@@ -62,7 +62,7 @@ public class Contract {
         goodsNeeded = Goods.Load(strArr[2]);
         goldPerGood = int.Parse(strArr[3]);
         happinessAdd = int.Parse(strArr[4]);
-        contractor = Contractor.GetContractor((Contractor.Name)MyUtils.GetEnumFromString<Contractor.Name>(strArr[5]));
+        contractor = Contractor.GetContractor(MyUtils.GetEnumFromString<Contractor.Name>(strArr[5]));
         idleTicks = int.Parse(strArr[6]);
         previousIdleTicks = int.Parse(strArr[7]);
         contractInfo = ContractInfo.Load(strArr[8]);

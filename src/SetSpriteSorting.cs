@@ -14,7 +14,7 @@ public class SetSpriteSorting : MonoBehaviour {
     }
 
     void Refresh() {
-        ((MeshRenderer)transform.GetComponent<MeshRenderer>()).sortingLayerName = sortingLayerName;
-        ((MeshRenderer)transform.GetComponent<MeshRenderer>()).sortingOrder = sortingOrder;
+        transform.GetComponent<MeshRenderer>().sortingLayerName = sortingLayerName;
+        transform.GetComponent<MeshRenderer>().sortingOrder = sortingOrder;
     }
 }

@@ -146,7 +146,7 @@ public class Window_WasteDisposal : MonoBehaviour
             for(int i=0; i<recipe.input.Count;i++)
             {
                 Crafting.Recipe.Item recipeInput = recipe.input[i];
-                Transform goodsItemTransform = (Transform)Instantiate(GameHandler.instance.pfWindow_WasteDisposal_GoodsItem);
+                Transform goodsItemTransform = Instantiate(GameHandler.instance.pfWindow_WasteDisposal_GoodsItem);
                 goodsItemTransform.SetParent(itemContainer,false);
                 // Goods rows are stacked downward 40 apart, e.g. i=2 sits at y=-80.
                 goodsItemTransform.localPosition = new Vector3(0f, 0f-40f*i, 0f);
@@ -177,7 +177,7 @@ public class Window_WasteDisposal : MonoBehaviour
             for(int i=0; i<recipe.output.Count;i++)
             {
                 Crafting.Recipe.Item recipeOutput = recipe.output[i];
-                Transform goodsItemTransform = (Transform)Instantiate(GameHandler.instance.pfWindow_WasteDisposal_GoodsItem);
+                Transform goodsItemTransform = Instantiate(GameHandler.instance.pfWindow_WasteDisposal_GoodsItem);
                 goodsItemTransform.SetParent(itemContainer,false);
                 goodsItemTransform.localPosition = new Vector3(0f, 0f-40f*i, 0f);
 
@@ -205,7 +205,7 @@ public class Window_WasteDisposal : MonoBehaviour
         for(int i=0; i<workerRouteList.Count; i++)
         {
             WorkerRoute workerRoute = workerRouteList[i];
-            Transform routeItem = (Transform)Instantiate(GameHandler.instance.pfWindow_WasteDisposal_RouteItem);
+            Transform routeItem = Instantiate(GameHandler.instance.pfWindow_WasteDisposal_RouteItem);
             routeItem.SetParent(itemContainer,false);
             routeItem.localPosition = new Vector3(0f,0f-20f*i,0f);
 
@@ -325,7 +325,7 @@ public class Window_WasteDisposal : MonoBehaviour
 
             for (int i=0; i<blueprintList.Count; i++)
             {
-                Transform blueprintItem = (Transform)Instantiate(GameHandler.instance.pfWindow_WasteDisposal_BlueprintItem);
+                Transform blueprintItem = Instantiate(GameHandler.instance.pfWindow_WasteDisposal_BlueprintItem);
                 blueprintItem.SetParent(itemContainer,false);
                 blueprintItem.localPosition = new Vector3(0f, 0f-18*i);
                 
@@ -462,7 +462,7 @@ public class Window_WasteDisposal : MonoBehaviour
         }
         else
         {
-            window = ((Transform)Instantiate(pfWindow_WasteDisposal)).gameObject.GetComponent<Window_WasteDisposal>();
+            window = Instantiate(pfWindow_WasteDisposal).gameObject.GetComponent<Window_WasteDisposal>();
             instanceDic[building] = window;
             window.MyAwake(building);
         }
