@@ -205,8 +205,7 @@ public class Building_Road : Building
     public override string Save()
     {
         // For example, x=3, y=5, island 1 gives "3#ROAD#5#ROAD#1", which Load splits back apart.
-        string s = this.x + "#ROAD#" + this.y + "#ROAD#" + this.islandId;
-        return s;
+        return this.x + "#ROAD#" + this.y + "#ROAD#" + this.islandId;
     }
     public static Building_Road Load(string save)
     {

@@ -549,8 +549,7 @@ public static class MapManager {
         }
 
         public void Colonize() {
-            int islandId = this.islandId;
-            Building.Build(Building.Type.Port, this.portInfo.x, this.portInfo.y, this.portInfo.layout, true, null, false, false, Building_House.Type.Worker, islandId, true);
+            Building.Build(Building.Type.Port, this.portInfo.x, this.portInfo.y, this.portInfo.layout, true, null, false, false, Building_House.Type.Worker, this.islandId, true);
         }
 
         public Vector3 GetCenterPos() {
@@ -1032,8 +1031,7 @@ public static class MapManager {
         }
         if (!HasFertility(islandId, goodsType))
             return 0;
-        int[,] test = GetFertilityMap(islandId, goodsType);
-        return test[x, y];
+        return GetFertilityMap(islandId, goodsType)[x, y];
     }
 
     public static bool HasFertility(int islandId, GoodsType goodsType) {

@@ -19,8 +19,7 @@ public static class Tile_EdgeSquare_Manager {
             tile.transform.parent = GameHandler.instance.transform;
             tile.transform.position = new Vector3(10*mapSingle.x, 10*mapSingle.y);
             Tile_EdgeSquare tileGround = tile.AddComponent<Tile_EdgeSquare>();
-            MapManager.MapSingle mapSingle2 = mapSingle;
-            tileGround.Init(mapSingle2);
+            tileGround.Init(mapSingle);
             tiles.Add(tileGround);
             mapSingleIdx++;
         }

@@ -761,8 +761,7 @@ public class WorkerRoute {
 		} else {
 			// The constructor adds the route to instanceList itself, so LoadAll needs no return
 			// value.
-			WorkerRoute workerRoute = new WorkerRoute(save);
-			return workerRoute;
+			return new WorkerRoute(save);
 		}
 	}
 }
