@@ -199,14 +199,14 @@ public class Contract {
         // contract with the largest amount (the earlier one on ties). This leaves room for the new
         // contract's own units.
         if (Contract.instanceList.Count > 0 && !CanAddAmount()) {
-            Contract lowestGrabbedContract = Contract.instanceList[0];
+            Contract largestContract = Contract.instanceList[0];
             for (int i = 1; i < Contract.instanceList.Count; i++) {
                 Contract allContract = Contract.instanceList[i];
-                if (allContract.GetGoods().amt > lowestGrabbedContract.GetGoods().amt) {
-                    lowestGrabbedContract = allContract;
+                if (allContract.GetGoods().amt > largestContract.GetGoods().amt) {
+                    largestContract = allContract;
                 }
             }
-            lowestGrabbedContract.DelAmount();
+            largestContract.DelAmount();
         }
 
         // The contract isn't in the list yet, so CanAddAmount sees a total of 0. Starting from 1,
@@ -756,8 +756,8 @@ public class Contract {
             if (strArr[4] != "-1") {
                 specialMissionContractInfo = MissionHandler.instanceList[int.Parse(strArr[4])];
             }
-            string assigner = strArr[5];
-            return new ContractInfo(assigner, goodsType, goldType, specialMissionContractInfo);
+            string id = strArr[5];
+            return new ContractInfo(id, goodsType, goldType, specialMissionContractInfo);
         }
 
     }

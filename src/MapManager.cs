@@ -288,15 +288,15 @@ public static class MapManager {
             for (int count=0; count<dir; count++) {
                 int newWidth = this.height;
                 int newHeight = this.width;
-                MapNode[,] oldMap = new MapNode[newWidth, newHeight];
-                bool[,] oldLandMap = new bool[newWidth, newHeight];
-                bool[,] oldRoadMap = new bool[newWidth, newHeight];
+                MapNode[,] newMap = new MapNode[newWidth, newHeight];
+                bool[,] newLandMap = new bool[newWidth, newHeight];
+                bool[,] newRoadMap = new bool[newWidth, newHeight];
 
                 for (int i = 0; i < newWidth; i++) {
                     for (int j = 0; j < newHeight; j++) {
-                        oldMap[i,j] = this.map[j,this.height-1-i];
-                        oldLandMap[i,j] = this.landMap[j,this.height-1-i];
-                        oldRoadMap[i,j] = this.roadMap[j,this.height-1-i];
+                        newMap[i,j] = this.map[j,this.height-1-i];
+                        newLandMap[i,j] = this.landMap[j,this.height-1-i];
+                        newRoadMap[i,j] = this.roadMap[j,this.height-1-i];
                     }
                 }
 
@@ -338,9 +338,9 @@ public static class MapManager {
 
                 this.width = newWidth;
                 this.height = newHeight;
-                this.map = oldMap;
-                this.landMap = oldLandMap;
-                this.roadMap = oldRoadMap;
+                this.map = newMap;
+                this.landMap = newLandMap;
+                this.roadMap = newRoadMap;
             }
 
             // Corners and fertility are rebuilt after the loop at the final size. Fertility is not
@@ -920,22 +920,22 @@ public static class MapManager {
     }
 
     /// <summary>
-    /// Draws new ids until no loaded island holds one; foundConflict is true only after a pass
+    /// Draws new ids until no loaded island holds one; isUnique is true only after a pass
     /// finds no match.
     /// </summary>
     public static string GetUniqueId() {
         string idString = MyUtils.GetIdStringLong();
-        bool foundConflict = true;
+        bool isUnique = true;
         do {
-            foundConflict = true;
+            isUnique = true;
             foreach (MapSingle mapSingle in map) {
                 if (mapSingle.islandIdString == idString) {
-                    foundConflict = false;
+                    isUnique = false;
                     idString = MyUtils.GetIdStringLong();
                     break;
                 }
             }
-        } while (!foundConflict);
+        } while (!isUnique);
         return idString;
     }
 

@@ -18,9 +18,9 @@ public static class Tile_EdgeSquare_Manager {
             tile.name = "Tile_EdgeLine_" + mapSingleIdx;
             tile.transform.parent = GameHandler.instance.transform;
             tile.transform.position = new Vector3(10*mapSingle.x, 10*mapSingle.y);
-            Tile_EdgeSquare tileGround = tile.AddComponent<Tile_EdgeSquare>();
-            tileGround.Init(mapSingle);
-            tiles.Add(tileGround);
+            Tile_EdgeSquare edgeSquare = tile.AddComponent<Tile_EdgeSquare>();
+            edgeSquare.Init(mapSingle);
+            tiles.Add(edgeSquare);
             mapSingleIdx++;
         }
     }
