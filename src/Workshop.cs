@@ -187,12 +187,12 @@ public static class Workshop
             // are skipped.
             bool continueIfTrue = SteamUGC.GetItemInstallInfo(thePublishedFileID, out sizeOnDisk, out folder, 1024, out timeStamp);
             if(continueIfTrue){
-                string[] getVer = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfoPath(folder));
+                string[] scenarioInfo = Scenario_Info.GetScenarioInfo(Scenario_Info.GetFullScenarioInfoPath(folder));
                 // The copy is named after the first entry of the item's own scenario info, not the
                 // workshop id.
-                bool didCopy = CopyDirectory(folder, getVer[0]);
+                bool didCopy = CopyDirectory(folder, scenarioInfo[0]);
                 if(didCopy){
-                    folderIgnore.Add(getVer[0]);
+                    folderIgnore.Add(scenarioInfo[0]);
                 }
             }
         }
