@@ -547,7 +547,7 @@ public class Building_Main : Building {
 			// writes to goodsVisual.Length - 1 because of this.
 			crafterSingle.goodsVisual = new CrafterSingle.GoodsVisual[goodsGroup.Length + 1];
 			for (int j = 0; j < goodsGroup.Length; j++) {
-				Transform visualTransform = (Transform) UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsInput", null), GetInnerCrafterPosition(index) + new Vector3(4f * j, 11f), Quaternion.identity);
+				Transform visualTransform = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsInput", null), GetInnerCrafterPosition(index) + new Vector3(4f * j, 11f), Quaternion.identity);
 				GoodsType goodsType = goodsGroup[j].type;
 				visualTransform.Find ("Sprite").GetComponent<SpriteRenderer>().sprite = goodsType.sprite;
 				visualTransform.Find ("Sprite").localScale = goodsType.spriteScaleNormalized * 13f;
@@ -558,7 +558,7 @@ public class Building_Main : Building {
 				crafterSingle.goodsVisual[j].textMesh.text = goodsGroup[j].amt.ToString();
 			}
 			// Output
-			Transform outputVisual = (Transform) UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsOutput", null), GetInnerCrafterPosition(index) + new Vector3(18f, 11f), Quaternion.identity);
+			Transform outputVisual = UnityEngine.Object.Instantiate(Resource_Loader.Load("pfWorldMainGoodsOutput", null), GetInnerCrafterPosition(index) + new Vector3(18f, 11f), Quaternion.identity);
 			outputVisual.Find ("Sprite").GetComponent<SpriteRenderer>().sprite = crafterSingle.recipe.GetOutputGoods()[0].sprite;
 			outputVisual.Find ("Sprite").localScale = crafterSingle.recipe.GetOutputGoods()[0].spriteScaleNormalized * 13f;
 			TextMesh outputTextMesh = outputVisual.Find ("Text").GetComponent<TextMesh> ();
