@@ -414,8 +414,7 @@ public class Building_Main : Building {
 		crafterSingleList[index].airships.Remove(airshipMain);
 		if (crafterSingleList[index].IsUsed()) {
 			crafterSingleList[index].availableAirships++;
-			GoodsGroup goodsGroup = crafterSingleList[index].neededGoods;
-			goodsGroup.RemoveKeepZero(goods);
+			crafterSingleList[index].neededGoods.RemoveKeepZero(goods);
 			crafterSingleList[index].storage.AddGoodsMerge(goods);
 			crafterSingleList[index].storageTotal.AddGoodsMerge(goods);
 			crafterSingleList[index].UpdateVisual();
