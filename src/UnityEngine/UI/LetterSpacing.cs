@@ -47,9 +47,8 @@ namespace UnityEngine.UI
             // included, has its own quad in verts.
             string[] lines = text.text.Split('\n');
             Vector3 pos;
-            // Despite the name, this holds the extra offset per character: spacing 10 at font size
-            // 40 gives 4 units.
-            float fontSize = spacing * text.fontSize / 100f;
+            // The extra offset per character: spacing 10 at font size 40 gives 4 units.
+            float letterOffset = spacing * text.fontSize / 100f;
             float alignmentFactor = 0f;
 
             // Controls where the added width goes: 0 grows to the right, 0.5 to both sides, 1 to
@@ -80,7 +79,7 @@ namespace UnityEngine.UI
                 string line = lines[i];
                 // Example: 5 characters with a step of 4, centered, give 16 * 0.5 = 8, so the
                 // characters shift by -8, -4, 0, 4, 8.
-                float lineOffset = ((line.Length - 1) * fontSize) * alignmentFactor;
+                float lineOffset = ((line.Length - 1) * letterOffset) * alignmentFactor;
 
                 for (int j = 0; j < line.Length; j++)
                 {
@@ -102,7 +101,7 @@ namespace UnityEngine.UI
                     UIVertex vert3 = verts[index3];
 
                     // Offset the set by the total width of the line of characters - multiplied by the spacing required
-                    pos = (Vector3.right * ((fontSize * j) - lineOffset));
+                    pos = (Vector3.right * ((letterOffset * j) - lineOffset));
 
                     // Apply the offset to the set of 4 vertices
                     vert.position += pos;
