@@ -1205,26 +1205,26 @@ public class Building {
     /// equals end, the result is that single cell.
     /// </summary>
     public static List<Pathfinding.Pos> GetRoadDrag(Pathfinding.Pos startPos, Pathfinding.Pos endPos, int islandId = -1) {
-        List<Pathfinding.Pos> tempPosList = new List<Pathfinding.Pos>();
+        List<Pathfinding.Pos> posList_X = new List<Pathfinding.Pos>();
         List<Pathfinding.Pos> posList_Y = new List<Pathfinding.Pos>();
 
         // First Check X
         if(endPos.x > startPos.x) {
             for(int x = startPos.x; x < endPos.x; x++) {
-                tempPosList.Add(new Pathfinding.Pos(x, startPos.y));
+                posList_X.Add(new Pathfinding.Pos(x, startPos.y));
             }
         } else {
             for(int x = startPos.x; x > endPos.x; x--) {
-                tempPosList.Add(new Pathfinding.Pos(x, startPos.y));
+                posList_X.Add(new Pathfinding.Pos(x, startPos.y));
             }
         }
         if(endPos.y > startPos.y) {
             for(int y = startPos.y; y <= endPos.y; y++) {
-                tempPosList.Add(new Pathfinding.Pos(endPos.x, y));
+                posList_X.Add(new Pathfinding.Pos(endPos.x, y));
             }
         } else {
             for(int y = startPos.y; y >= endPos.y; y--) {
-                tempPosList.Add(new Pathfinding.Pos(endPos.x, y));
+                posList_X.Add(new Pathfinding.Pos(endPos.x, y));
             }
         }
 
@@ -1251,8 +1251,8 @@ public class Building {
         List<Pathfinding.Pos> posList_X_Ret = new List<Pathfinding.Pos>();
         List<Pathfinding.Pos> posList_Y_Ret = new List<Pathfinding.Pos>();
 
-        for(int i = 0; i < tempPosList.Count; i++) {
-            Pathfinding.Pos pos = tempPosList[i];
+        for(int i = 0; i < posList_X.Count; i++) {
+            Pathfinding.Pos pos = posList_X[i];
             if(MapManager.CanBuildAt(pos.x, pos.y, islandId)) {
                 posList_X_Ret.Add(pos);
             } else {

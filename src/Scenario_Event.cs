@@ -270,25 +270,25 @@ public static class Scenario_Event
                     triggerList.Add(TriggerType.Goods_Added);
 
                     // The GoodsType is resolved once, at construction.
-                    GoodsType goodsTypeGrabbed = GoodsType.Get(fields[0].value);
+                    GoodsType goodsTypeDelivered = GoodsType.Get(fields[0].value);
                     Trigger = (obj) => {
                         if(!(obj is Structs.ObjectArr)) return false;
 
-                        Structs.ObjectArr arrGrabbed = (Structs.ObjectArr)obj;
+                        Structs.ObjectArr arrDelivered = (Structs.ObjectArr)obj;
                         // obj must be an ObjectArr with the receiving building at index 0 and the
                         // goods type at index 1. Option "0" matches only the first entry of
                         // Building_Storage.instanceList, while "2" matches any storage, including
                         // that one.
                         return 
-                            (GoodsType)arrGrabbed.obj[1] == goodsTypeGrabbed
+                            (GoodsType)arrDelivered.obj[1] == goodsTypeDelivered
                             && (
-                                    (fields[1].value == "0" && Building_Storage.instanceList != null && Building_Storage.instanceList.Count >= 1 && arrGrabbed.obj[0] == Building_Storage.instanceList[0])
-                                    || (fields[1].value == "1" && arrGrabbed.obj[0] is Building_Construction)
-                                    || (fields[1].value == "2" && arrGrabbed.obj[0] is Building_Storage)
-                                    || (fields[1].value == "3" && arrGrabbed.obj[0] is Building_Marketplace)
-                                    || (fields[1].value == "4" && arrGrabbed.obj[0] is Building_Port)
-                                    || (fields[1].value == "5" && arrGrabbed.obj[0] is Building_Lab)
-                                    || (fields[1].value == "6" && arrGrabbed.obj[0] is Building_WasteDisposal)
+                                    (fields[1].value == "0" && Building_Storage.instanceList != null && Building_Storage.instanceList.Count >= 1 && arrDelivered.obj[0] == Building_Storage.instanceList[0])
+                                    || (fields[1].value == "1" && arrDelivered.obj[0] is Building_Construction)
+                                    || (fields[1].value == "2" && arrDelivered.obj[0] is Building_Storage)
+                                    || (fields[1].value == "3" && arrDelivered.obj[0] is Building_Marketplace)
+                                    || (fields[1].value == "4" && arrDelivered.obj[0] is Building_Port)
+                                    || (fields[1].value == "5" && arrDelivered.obj[0] is Building_Lab)
+                                    || (fields[1].value == "6" && arrDelivered.obj[0] is Building_WasteDisposal)
                             );
                     };
                     break;
