@@ -1176,10 +1176,9 @@ public class Building {
                 for(int i = 0; i < roadDrag.Count; i++) {
                     Pathfinding.Pos pos = roadDrag[i];
                     bool isLast = i == roadDrag.Count - 1;
-                    bool tempFreeBuildCosts = freeBuildCosts;
                     // Only the last segment triggers events, so the sound and built events happen
                     // once per drag. Roads are always built instantly.
-                    Build(Type.Road, pos.x, pos.y, Layout.Down, isLast, null, tempFreeBuildCosts, true, Building_House.Type.Worker, startInfo.islandId);
+                    Build(Type.Road, pos.x, pos.y, Layout.Down, isLast, null, freeBuildCosts, true, Building_House.Type.Worker, startInfo.islandId);
                 }
                 Event_Speaker.Broadcast(Event_Trigger.Road_Built);
             }
@@ -1193,8 +1192,7 @@ public class Building {
         for(int i = 0; i < roadDrag.Count; i++) {
             Pathfinding.Pos pos = roadDrag[i];
             bool isLast = i == roadDrag.Count - 1;
-            bool tempFreeBuildCosts = freeBuildCosts;
-            Build(Type.Road, pos.x, pos.y, Layout.Down, isLast, null, tempFreeBuildCosts, true, Building_House.Type.Worker, islandId);
+            Build(Type.Road, pos.x, pos.y, Layout.Down, isLast, null, freeBuildCosts, true, Building_House.Type.Worker, islandId);
         }
         Event_Speaker.Broadcast(Event_Trigger.Road_Built);
     }

@@ -100,8 +100,7 @@ public class Tile_EdgeSquare : MonoBehaviour {
         // A half-extent of 5 gives 10-unit quads, matching the 10-unit spacing used to place map
         // pieces.
         Vector3 baseDir = new Vector3(5,5);
-        var list2 = mapSingle.CalcEdges();
-        foreach (MapManager.MapEdge edge in list2) {
+        foreach (MapManager.MapEdge edge in mapSingle.CalcEdges()) {
             if (edge.down) {
                 // Subtracting transform.position turns the world position into mesh-local space.
                 // The -10 puts the quad one tile below the edge, and 2 selects the third atlas
