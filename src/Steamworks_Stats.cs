@@ -79,7 +79,7 @@ public class Steamworks_Stats : MonoBehaviour {
     private void OnUserStatsReceived(UserStatsReceived_t pCallback) {
 		Debug.Log("value.GameID: "+pCallback.m_nGameID);
 		// we may get callbacks for other games' stats arriving, ignore them
-		if ((ulong)pCallback.m_nGameID == 454060) {
+		if ((ulong)pCallback.m_nGameID == GameHandler.appId) {
 			// Only a successful result touches the counters; on failure they keep whatever they
 			// held.
 			if (EResult.k_EResultOK == pCallback.m_eResult)
@@ -175,7 +175,7 @@ public class Steamworks_Stats : MonoBehaviour {
 
 	private static void OnUserStatsStored(UserStatsStored_t pCallback) {
 		// we may get callbacks for other games' stats arriving, ignore them
-		if ((ulong)pCallback.m_nGameID == 454060) {
+		if ((ulong)pCallback.m_nGameID == GameHandler.appId) {
 			if (EResult.k_EResultOK != pCallback.m_eResult)
 			{
 				Debug.LogError("Failed to Store stats, " + pCallback.m_eResult);
