@@ -70,13 +70,13 @@ public class UIButtonsRight : MonoBehaviour
     /// </summary>
     private void HideAllButtons_Instance()
     {
-        Transform ca=transform.Find("SideDown");
+        Transform sideDown=transform.Find("SideDown");
 
-        ca.Find("Contracts").gameObject.SetActive(false);
-        ca.Find("RouteList").gameObject.SetActive(false);
-        ca.Find("Main").gameObject.SetActive(false);
-        ca.Find("NewRoute").gameObject.SetActive(false);
-        ca.Find("Charts").gameObject.SetActive(false);
-        ca.Find("Info").gameObject.SetActive(false);
+        sideDown.Find("Contracts").gameObject.SetActive(false);
+        sideDown.Find("RouteList").gameObject.SetActive(false);
+        sideDown.Find("Main").gameObject.SetActive(false);
+        sideDown.Find("NewRoute").gameObject.SetActive(false);
+        sideDown.Find("Charts").gameObject.SetActive(false);
+        sideDown.Find("Info").gameObject.SetActive(false);
     }
 }
