@@ -250,8 +250,8 @@ public class Window_Lab : MonoBehaviour {
 				};
 				blueprintTrans.Find("DeleteBtn").GetComponent<Button_UI>().ClickFunc = delegate () {
 					Question_Dialog.Show("Delete Blueprint?", delegate () {
-						foreach(Building_WasteDisposal disposer in Building_WasteDisposal.instanceList) {
-							if (disposer.GetBlueprint() == blueprint) {
+						foreach(Building_Lab lab in Building_Lab.instanceList) {
+							if (lab.GetBlueprint() == blueprint) {
 								Tooltip_UI_Warning.ShowWarning("Blueprint is in use by a Building, cannot delete!", 1.5f);
 								return;
 							}

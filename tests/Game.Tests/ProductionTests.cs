@@ -201,6 +201,9 @@ public class ProductionTests {
         Assert.Equal("Default Blueprint Tier 1", lab.GetBlueprint().Name);
         Assert.Equal("Tier 2, Tier 1", TextAt(Lab + "GoodsType"));
         Assert.True(Host.Find(Lab + "Blueprints/DefaultBlueprintBtn").activeSelf);
+        // Delete is refused for the blueprint the lab runs.
+        Run("click " + Lab + "Blueprints/Container/pfWindow_Lab_BlueprintItem(Clone)/DeleteBtn", "click " + Canvas + "Question_Dialog/YesBtn");
+        Assert.Equal(new[] { "Default Blueprint Tier 1" }, Names(lab.GetRecipe()));
         // Completed research is no longer offered.
         Research.ResearchCompleted(tier2, false);
         Run("click " + Lab + "PickResearchBtn");
