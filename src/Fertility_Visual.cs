@@ -76,7 +76,7 @@ public class Fertility_Visual : Overlay_Base {
     }
 
     /// <summary>
-    /// Land cells always get index 4. Other cells use their map value directly, so values must lie
+    /// Water cells always get index 4. Other cells use their map value directly, so values must lie
     /// in 0..4, and landMap must be at least as large as map.
     /// </summary>
     public void Show(int[,] map, bool[,] landMap) {
@@ -86,7 +86,7 @@ public class Fertility_Visual : Overlay_Base {
 
         for (int x = 0; x < map.GetLength(0); x++)
             for (int y = 0; y < map.GetLength(1); y++)
-                if (landMap[x, y]) SetUV(x, y, 4);
+                if (!landMap[x, y]) SetUV(x, y, 4);
                 else SetUV(x, y, map[x, y]);
 
         // Without a Renderer the UVs are still set but nothing becomes visible.

@@ -512,7 +512,7 @@ public static class MapManager {
         public bool HasLand(int x, int y) {
             if (x < 0 || x >= this.width || y < 0 || y >= this.height)
                 return false;
-            return (!this.landMap[x, y]);
+            return this.landMap[x, y];
         }
 
         public bool HasFertility(GoodsType goodsType) {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One island's build area for Overlay_Building_Area_Manager. Each cell is clear, green
-/// (buildable) or red (land that is taken). Cells with the landMap flag are not land
+/// (buildable) or red (land that is taken). Cells without the landMap flag are not land
 /// (MapSingle.HasLand) and stay clear.
 /// </summary>
 public class Overlay_Building_Area : Overlay_Base {
@@ -42,7 +42,7 @@ public class Overlay_Building_Area : Overlay_Base {
         cells = new int[landMap.GetLength(0), landMap.GetLength(1)];
         for (int x = 0; x < cells.GetLength(0); x++)
             for (int y = 0; y < cells.GetLength(1); y++)
-                cells[x, y] = landMap[x, y] ? Clear : Red;
+                cells[x, y] = landMap[x, y] ? Red : Clear;
         foreach (Pathfinding.Pos pos in buildableNodes) {
             cells[pos.x, pos.y] = onlyRed ? Clear : Green;
         }

@@ -126,6 +126,9 @@ public class BuildTests {
         // A harvester's area leaves free land clear, over the fertility, and taken land red.
         Assert.Equal(Clear, AreaCell(14, 2));
         Assert.Equal(Red, AreaCell(main.x, main.y));
+        // The wood's fertility shows on the land where it grows: its atlas column.
+        Mesh fertility = Host.Find("GameHandler/Fertility_Visual_0").GetComponent<MeshFilter>().mesh;
+        Assert.Equal(2, Mathf.RoundToInt(fertility.uv[4 * (25 * MapManager.GetMap()[0].GetMapHeight() + 20)].x * 8));
         Tiles(14, 2);
         Assert.Null(MapManager.GetBuildingAt(14, 2, 0));
         Assert.Equal("Fertility: 0", Ghost().Find("Fertility/Text").GetComponent<BitmapFontLabel>().text);

@@ -185,10 +185,15 @@ public class EditorSteamTests {
         string buttons = EditorUI + "UIEditorButtons/";
         Assert.True(Host.Find(EditorUI + "UIEditorButtons").activeSelf);
         // Island 0's origin is 100,100.
-        Run("click " + buttons + "Land_1", "tile 105 105");
+        Run("click " + buttons + "Land_0", "tile 105 105");
         bool[,] land = MapManager.GetLandMap(0);
+        Assert.False(land[5, 5]);
+        Assert.True(land[6, 5]);
+        // Nothing is built on water, and land stays free to build on.
+        Assert.False(MapManager.GetMap()[0].CanBuildAt(5, 5));
+        Assert.True(MapManager.GetMap()[0].CanBuildAt(6, 5));
+        Run("click " + buttons + "Land_1", "tile 105 105");
         Assert.True(land[5, 5]);
-        Assert.False(land[6, 5]);
         Run("click " + buttons + "Wood", "click " + buttons + "Fertility_3", "click " + buttons + "Brush_2", "tile 110 110");
         int[,] wood = MapManager.GetFertilityMap(0, G("dWood"));
         Assert.Equal(new[] { 3, 3, 3, 3 }, new[] { wood[9, 9], wood[11, 11], wood[9, 11], wood[11, 9] });
